@@ -1,0 +1,18 @@
+using NLog;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography.X509Certificates;
+
+using SockData = IxdaLin.Data.EventNotificationData;
+using CommonUtils = IxdaLin.Tools.CommonUtils;
+
+namespace IxdaLin.Manager
+{
+    public interface WebsocketClientChangedObserver
+    {
+        /// <summary>
+        /// The online flag reports connection state for one user and device pair.
+        /// </summary>
+        void connectionStatusChanged(string userid, string did, bool online);
+    }
+}
