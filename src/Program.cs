@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
-using Makaretu.Dns;
 using IxdaLin.Business;
 using IxdaLin.Data.Database;
 using NLog.Config;

@@ -565,7 +565,7 @@ namespace IxdaLin.Business
             }
 
             WebsocketBusiness websocketBiz = new WebsocketBusiness();
-            websocketBiz.SharefileUpdatedForUsers(userids.ToList());
+            websocketBiz.SharefileUpdatedForUsers(userids.ToList(), WebsocketBusiness.SHARE_FILE_ACTION_DELETE);
 
             #endregion
 
@@ -583,7 +583,7 @@ namespace IxdaLin.Business
                 offlinefileBiz.InsertOrUpdateOfflinefile(off);
             }
 
-            websocketBiz.OfflineFileUpdatedForUsers(offlineuserids.ToList());
+            websocketBiz.OfflineFileUpdatedForUsers(offlineuserids.ToList(), WebsocketBusiness.OFFLINE_FILE_ACTION_DELETE);
 
             #endregion
         }
@@ -648,7 +648,7 @@ namespace IxdaLin.Business
             }
 
             WebsocketBusiness websocketBiz = new WebsocketBusiness();
-            websocketBiz.SharefileUpdatedForUsers(userids.ToList());
+            websocketBiz.SharefileUpdatedForUsers(userids.ToList(), WebsocketBusiness.SHARE_FILE_ACTION_DELETE);
 
             #endregion
 
@@ -708,7 +708,7 @@ namespace IxdaLin.Business
                 }
             }
 
-            websocketBiz.OfflineFileUpdatedForUsers(offlineuserids.ToList());
+            websocketBiz.OfflineFileUpdatedForUsers(offlineuserids.ToList(), WebsocketBusiness.OFFLINE_FILE_ACTION_DELETE);
 
             #endregion
         }

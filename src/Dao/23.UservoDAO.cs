@@ -1,6 +1,5 @@
 using Dapper;
 using IxdaLin.Data.Database;
-using IxdaLin.Service;
 using IxdaLin.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Dapper;
 using IxdaLin.Data.Database;
-using IxdaLin.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
 using IxdaLin.Business;
 using IxdaLin.Data.Database;
-using IxdaLin.Model;
-using IxdaLin.View;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using IxdaLin.Business;
-using IxdaLin.Model;
 
 namespace IxdaLin.Manager
 {

@@ -3,8 +3,6 @@ using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography.X509Certificates;
 
-using SockData = IxdaLin.Data.EventNotificationData;
-using CommonUtils = IxdaLin.Tools.CommonUtils;
 
 namespace IxdaLin.Manager
 {

@@ -49,7 +49,6 @@ namespace IxdaLin.UI.SubView
         private Panel panel_Pd;
         private Panel panel_Note;
         private Panel panel_Name;
-        private InstallerActions.RemoveFiles removeFiles1;
         private Label label_PlaceholderEnterPd;
         private Label label_PlaceholderConfirmPd;
         private Label label_CreateAccountButton;
@@ -479,7 +478,6 @@ namespace IxdaLin.UI.SubView
             this.panel_Pd = new Panel();
             this.label_PlaceholderEnterPd = new Label();
             this.panel_Account = new Panel();
-            this.removeFiles1 = new InstallerActions.RemoveFiles();
             this.label_ProfileImgButton = new Label();
             ((ISupportInitialize)(this.pictureBox_ProfileImage)).BeginInit();
             ((ISupportInitialize)(this.pictureBox_BackButton)).BeginInit();

@@ -8,9 +8,7 @@ using IxdaLin.Business;
 using IxdaLin.Data;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
-using IxdaLin.Module;
 using IxdaLin.Properties;
-using IxdaLin.UI.StandardView;
 using IxdaLin.Utils;
 
 namespace IxdaLin.UI.SubView

@@ -464,7 +464,7 @@ namespace IxdaLin.UI.SubView
             }
             else
             {
-                pictureBox_CheckStartOnBoot.Image = Resources.checkbox__unchecked;
+                pictureBox_CheckStartOnBoot.Image = Resources.checkbox_unchecked;
                 // Passing false means a missing value does not throw.
                 rkApp.DeleteValue(Properties.Resources.AppName, false);
             }

@@ -7,7 +7,6 @@ using IxdaLin.Business;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using IxdaLin.Properties;
-using IxdaLin.Service;
 using IxdaLin.UI.SubView.SetupWizard;
 using IxdaLin.Utils;
 

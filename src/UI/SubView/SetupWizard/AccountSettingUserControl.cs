@@ -8,7 +8,6 @@ using IxdaLin.Properties;
 using IxdaLin.UI.SubView.FormDialog;
 using IxdaLin.Utils;
 using Newtonsoft.Json;
-using static IxdaLin.Manager.WizardManager;
 
 namespace IxdaLin.UI.SubView.SetupWizard
 {

@@ -32,7 +32,7 @@ namespace IxdaLin.UI.SubView.SetupWizard
         }
 
 
-        public void PerformLocalization()
+        public override void PerformLocalization()
         {
             this.label_Title.Text = IxdaLin.Properties.strings.SysfolderSelectPathLabel;
             // The label is built from the same resource that Next saves in default mode, so the
@@ -44,7 +44,7 @@ namespace IxdaLin.UI.SubView.SetupWizard
             label_NextButton.Text = IxdaLin.Properties.strings.NextButton;
         }
 
-        private void RenderUITheme()
+        public override void RenderUITheme()
         {
             this.panel_SysfolderPath.BackColor = System.Drawing.ColorTranslator.FromHtml(Properties.Resources.TextBoxBackColor);
             label_Title.ForeColor = System.Drawing.ColorTranslator.FromHtml(Properties.Resources.TextColor);
