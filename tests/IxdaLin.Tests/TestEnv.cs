@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IxdaLin.Tests
+{
+    /// <summary>
+    /// Points the application-data folder (where SQLiteManager keeps its database) at a new temporary folder
+    /// before any test touches the program, and creates the tables as MainForm_Load does after the device check.
+    /// Call TestEnv.Init() first in every test class.
+    /// </summary>
+    public static class TestEnv
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ixdalin-tests-" + Guid.NewGuid().ToString("N"));
+
+        static TestEnv()
+        {
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            SQLiteManager.Instance.CreateTableIfNotExists();
+        }
+
+        public static void Init()
+        {
+        }
+    }
+}
