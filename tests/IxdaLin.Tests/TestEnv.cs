@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using IxdaLin.Business;
+using IxdaLin.Data.Database;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,8 +25,29 @@ namespace IxdaLin.Tests
             SQLiteManager.Instance.CreateTableIfNotExists();
         }
 
+        public static readonly string Sysfolder = Path.Combine(Root, "sys").Replace('\\', '/');
+        public const string OwnerUserid = "owner";
+        public const string OwnerPd = "owner-pd";
+
         public static void Init()
         {
+        }
+
+        /// <summary>
+        /// The cloudpc as the setup wizard's account step leaves it: initiated with a system folder under Root and a first user.
+        /// </summary>
+        public static Cloudpc InitiatedCloudpc()
+        {
+            lock (Root)
+            {
+                CloudpcBusiness business = new CloudpcBusiness();
+                if (!business.IsCloudpcInitiated())
+                {
+                    business.InitCloudpc(new Uservo { userid = OwnerUserid, pwd = OwnerPd, username = "Owner", note = "" },
+                        new Cloudpc { sysfolder = Sysfolder, locale = "en" });
+                }
+                return business.GetCloudpc();
+            }
         }
     }
 }
