@@ -1,34 +1,44 @@
-namespace IxdaLin.Dao
-{
-    using IxdaLin.Data.Database;
-    using System;
+using IxdaLin.Data.Database;
+using System;
 
+namespace IxdaLin.Dao {
     /// <summary>
-    /// DAO of the eventlog table.
+    /// Event log rows are append-only; DeleteOldLogs keeps the newest rows only.
     /// </summary>
-    public class EventlogDAO : BasicDAO
-    {
-        public override String TableName { get { return "eventlog"; } }
-
-        public void createTable()
-        {
-            SQLiteManager.Instance.ExecuteStatement(
-                "create table if not exists eventlog (id integer primary key autoincrement, logcate text, logsubcate text, "
-                + "logkey1 text, logkey2 text, logdata text, cdate datetime)");
+    public class EventlogDAO : BasicDAO {
+        public override string TableName {
+            get { return "eventlog"; }
         }
 
-        public long InsertLog(Eventlog eventlog)
-        {
+        public void createTable() {
+            SQLiteManager.Instance.createTable(
+                @"
+CREATE TABLE IF NOT EXISTS eventlog (
+    id INTEGER PRIMARY KEY AUTOINCREMENT,
+    logcate TEXT,
+    logsubcate TEXT,
+    logkey1 TEXT,
+    logkey2 TEXT,
+    logdata TEXT,
+    cdate TIMESTAMP
+)"
+                );
+        }
+
+        public long InsertLog(Eventlog eventlog) {
             return SQLiteManager.Instance.Insert<Eventlog>(eventlog);
         }
 
         /// <summary>
-        /// Deletes all but the newest keep rows; returns the number of rows deleted.
+        /// Deletes every row but the newest keep rows, and returns the number of rows deleted.
         /// </summary>
-        public long DeleteOldLogs(long keep)
-        {
+        public long DeleteOldLogs(long keep) {
             return SQLiteManager.Instance.ExecuteStatement(
-                "delete from eventlog where id not in (select id from eventlog order by id desc limit @keep)", new { keep });
+@"
+DELETE FROM eventlog WHERE id NOT IN (SELECT id FROM eventlog ORDER BY id DESC LIMIT @keep)
+", new {
+                keep = keep
+            });
         }
     }
 }
