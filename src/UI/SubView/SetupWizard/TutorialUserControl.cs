@@ -11,5 +11,9 @@ namespace IxdaLin.UI.SubView.SetupWizard
         {
             parentView = parent;
         }
+
+        public void SetUser(Uservo uservo)
+        {
+        }
     }
 }
