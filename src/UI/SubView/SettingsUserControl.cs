@@ -113,7 +113,7 @@ namespace IxdaLin.UI.SubView
             currentCloudpcPort = textBox_CloudpcPort.Text;
             label_SysfolderVal.Text = cloudpc.sysfolder;
             // Any value under AppName counts as enabled, whatever path it holds.
-            var rkApp = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            var rkApp = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             var curValue = rkApp.GetValue(Properties.Resources.AppName);
             logger.Info($"RegistryKey :{curValue}");
             if (curValue == null)
@@ -286,7 +286,7 @@ namespace IxdaLin.UI.SubView
             {
                 new Tuple<int, string>(60, strings.Setting_NotifyIntervalSetting_1min) ,
                 new Tuple<int, string>(300, strings.Setting_NotifyIntervalSetting_5min) ,
-                new Tuple<int, string>(900, strings.Setting_NotifyIntervalSetting_30min) ,
+                new Tuple<int, string>(1800, strings.Setting_NotifyIntervalSetting_30min) ,
                 new Tuple<int, string>(3600, strings.Setting_NotifyIntervalSetting_1hour) ,
                 new Tuple<int, string>(43200, strings.Setting_NotifyIntervalSetting_12hour) ,
                 new Tuple<int, string>(86400, strings.Setting_NotifyIntervalSetting_24hour) ,
@@ -453,7 +453,7 @@ namespace IxdaLin.UI.SubView
         {
             // Uses the per-user Run key. The value name is AppName and the data is the executable
             // path.
-            var rkApp = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            var rkApp = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             // The flag flips first, and the registry write follows the new state.
             pictureBoxStartOnBootChecked = !pictureBoxStartOnBootChecked;
 
