@@ -368,8 +368,10 @@ namespace IxdaLin.UI.SubView
             //结果显示面板列表
             tableLayoutPanel.ColumnCount = 6;
             tableLayoutPanel.Height = TableRowHeight * tableLayoutPanel.RowCount;
-            // Widths: 40, 80, 65, 105, 80, matching the column order used by AddRow.
+            // Widths: 40, 80, 80, 65, 105, 80, matching the header's columns and the column order
+            // used by AddRow.
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 40));
+            tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 80));
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 80));
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 65));
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 85 + 20));
