@@ -12,7 +12,7 @@ namespace IxdaLin.Manager
 
         public string userid { get; set; }
         public string did { get; set; }
-        public DateTime ConnectedTime { get; private set; }
+        public DateTime ConnectedTime { get; set; }
         /// <summary>
         /// Null until the client has logged in with 1001.
         /// </summary>
