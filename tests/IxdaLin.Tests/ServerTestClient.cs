@@ -20,7 +20,8 @@ namespace IxdaLin.Tests
 {
     /// <summary>
     /// The real server, started by PCServiceServer.Instance.Start() on a free port saved first through
-    /// CloudpcBusiness.UpdateCloudpcPort, and stopped through PCServiceServer.StopServer; plus a client of its HTTPS API
+    /// CloudpcBusiness.UpdateCloudpcPort (the cloudpc's own port is put back at the end), and stopped through
+    /// PCServiceServer.StopServer; plus a client of its HTTPS API
     /// that accepts the self-signed certificate, as a phone app does.
     /// </summary>
     public sealed class ServerFixture : IDisposable, WebServerChangedObserver
@@ -32,11 +33,13 @@ namespace IxdaLin.Tests
             ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => true
         }) { Timeout = TimeSpan.FromSeconds(30) };
 
+        private readonly int cloudpcPort;
+
         public int Port { get; private set; }
 
         public ServerFixture()
         {
-            TestEnv.InitiatedCloudpc();
+            cloudpcPort = TestEnv.InitiatedCloudpc().port;
             new CloudpcBusiness().UpdateCloudpcPort(FreePort());
             PCServiceServer.Instance.AddWebserverChangedObserver(observerName, this);
             PCServiceServer.Instance.Start();
@@ -69,6 +72,7 @@ namespace IxdaLin.Tests
         {
             PCServiceServer.Instance.StopServer();
             PCServiceServer.Instance.RemoveWebserverChangedObserver(observerName);
+            new CloudpcBusiness().UpdateCloudpcPort(cloudpcPort);
             http.Dispose();
         }
 
