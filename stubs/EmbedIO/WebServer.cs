@@ -139,7 +139,8 @@ namespace EmbedIO
                         var listener = new TcpListener(address, port);
                         if (EndPointManager.UseIpv6)
                             listener.Server.DualMode = true;
-                        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                        // No ReuseAddress: Mono maps it to SO_REUSEPORT too, which lets a second server share a taken
+                        // port. Mono's listeners re-bind over TIME_WAIT without it.
                         listeners.Add(listener);
                         listener.Start();
                     }
