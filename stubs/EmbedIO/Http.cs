@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -25,18 +26,13 @@ namespace EmbedIO
             HasCustomMessage = message != null;
         }
 
-        public HttpException(HttpStatusCode statusCode, string message = null) : this((int)statusCode, message) { }
-
         public int StatusCode { get; }
 
         internal bool HasCustomMessage { get; }
 
         public static HttpException BadRequest(string message = null) => new HttpException(400, message);
         public static HttpException Unauthorized(string message = null) => new HttpException(401, message);
-        public static HttpException Forbidden(string message = null) => new HttpException(403, message);
         public static HttpException NotFound(string message = null) => new HttpException(404, message);
-        public static HttpException MethodNotAllowed(string message = null) => new HttpException(405, message);
-        public static HttpException InternalServerError(string message = null) => new HttpException(500, message);
     }
 
     public interface IHttpContext
@@ -45,7 +41,6 @@ namespace EmbedIO
         IHttpRequest Request { get; }
         IHttpResponse Response { get; }
         IPEndPoint RemoteEndPoint { get; }
-        IPEndPoint LocalEndPoint { get; }
     }
 
     public interface IHttpRequest
@@ -58,12 +53,8 @@ namespace EmbedIO
         NameValueCollection QueryString { get; }
         string ContentType { get; }
         long ContentLength64 { get; }
-        bool HasEntityBody { get; }
         Stream InputStream { get; }
-        Version ProtocolVersion { get; }
-        bool KeepAlive { get; }
         IPEndPoint RemoteEndPoint { get; }
-        IPEndPoint LocalEndPoint { get; }
     }
 
     public interface IHttpResponse
@@ -96,7 +87,7 @@ namespace EmbedIO
         public IHttpRequest Request => HttpRequest;
         public IHttpResponse Response => HttpResponse;
         public IPEndPoint RemoteEndPoint { get; }
-        public IPEndPoint LocalEndPoint { get; }
+        internal IPEndPoint LocalEndPoint { get; }
 
         internal HttpRequest HttpRequest { get; }
         internal HttpResponse HttpResponse { get; }
@@ -118,12 +109,12 @@ namespace EmbedIO
         public NameValueCollection QueryString { get; private set; }
         public string ContentType => Headers["Content-Type"];
         public long ContentLength64 { get; private set; } = -1;
-        public bool HasEntityBody => Body is ChunkedBody || ContentLength64 > 0;
         public Stream InputStream => Body;
-        public Version ProtocolVersion { get; private set; }
-        public bool KeepAlive { get; private set; }
         public IPEndPoint RemoteEndPoint { get; private set; }
-        public IPEndPoint LocalEndPoint { get; private set; }
+
+        internal bool HasEntityBody => Body is ChunkedBody || ContentLength64 > 0;
+        internal Version ProtocolVersion { get; private set; }
+        internal bool KeepAlive { get; private set; }
 
         /// <summary>The URL path, percent-decoded, used for routing.</summary>
         internal string Path { get; private set; }
@@ -150,9 +141,9 @@ namespace EmbedIO
                 RawUrl = parts[1],
                 ProtocolVersion = Version.TryParse(parts[2].Substring(5), out var v) ? v : new Version(1, 0),
                 RemoteEndPoint = remote,
-                LocalEndPoint = local,
             };
-            request.HttpVerb = Enum.TryParse(request.HttpMethod, true, out HttpVerbs verb) ? verb : HttpVerbs.Any;
+            request.HttpVerb = request.HttpMethod != "ANY" && request.HttpMethod.All(char.IsLetter)
+                && Enum.TryParse(request.HttpMethod, true, out HttpVerbs verb) ? verb : HttpVerbs.Any;
 
             for (var count = 0; ; count++)
             {

@@ -64,8 +64,6 @@ namespace EmbedIO.Actions
             this.handler = handler ?? throw new ArgumentNullException(nameof(handler));
         }
 
-        public ActionModule(Func<IHttpContext, Task> handler) : this("/", HttpVerbs.Any, handler) { }
-
         protected override async Task<bool> OnRequestAsync(IHttpContext context, string relativePath)
         {
             if (verb != HttpVerbs.Any && verb != context.Request.HttpVerb)
@@ -98,14 +96,9 @@ namespace EmbedIO.Files
 
         public FileModule(string baseRoute, string fileSystemPath, bool isMutable) : base(baseRoute)
         {
+            // isMutable: files may change while served. Nothing is cached here, so every request reads the disk.
             root = Path.GetFullPath(fileSystemPath).TrimEnd(Path.DirectorySeparatorChar);
-            IsMutable = isMutable;
         }
-
-        /// <summary>Files may change while served; nothing is cached, so this is informational.</summary>
-        public bool IsMutable { get; }
-
-        public string FileSystemPath => root;
 
         protected override async Task<bool> OnRequestAsync(IHttpContext context, string relativePath)
         {

@@ -12,7 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using EmbedIO.Actions;
 using EmbedIO.Files;
 using EmbedIO.Net;
 using EmbedIO.Security;
@@ -51,8 +50,6 @@ namespace EmbedIO
             return this;
         }
 
-        public WebServerOptions WithUrlPrefix(string urlPrefix) => WithUrlPrefixes(urlPrefix);
-
         public WebServerOptions WithMode(HttpListenerMode mode)
         {
             Mode = mode;
@@ -88,8 +85,6 @@ namespace EmbedIO
 
         public WebServerState State { get; private set; } = WebServerState.Created;
 
-        public WebServerOptions Options => options;
-
         public WebServer WithModule(IWebModule module)
         {
             modules.Add(module ?? throw new ArgumentNullException(nameof(module)));
@@ -111,9 +106,6 @@ namespace EmbedIO
 
         public WebServer WithStaticFolder(string baseRoute, string fileSystemPath, bool isMutable)
             => WithModule(new FileModule(baseRoute, fileSystemPath, isMutable));
-
-        public WebServer WithAction(string baseRoute, HttpVerbs verb, Func<IHttpContext, Task> handler)
-            => WithModule(new ActionModule(baseRoute, verb, handler));
 
         /// <summary>
         /// Binds the prefixes' ports and serves until the token is cancelled or Dispose is called.
@@ -160,6 +152,8 @@ namespace EmbedIO
                     Stop();
                     return;
                 }
+                if (Volatile.Read(ref stopped) != 0)
+                    return; // disposed while binding: Stopped was already reported
                 SetState(WebServerState.Listening);
                 List<Task> loops;
                 lock (sync)

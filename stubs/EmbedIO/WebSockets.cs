@@ -16,7 +16,6 @@ namespace EmbedIO.WebSockets
         /// <summary>Unique per connection.</summary>
         string HttpContextId { get; }
         IPEndPoint RemoteEndPoint { get; }
-        IPEndPoint LocalEndPoint { get; }
     }
 
     public interface IWebSocketReceiveResult
@@ -54,9 +53,6 @@ namespace EmbedIO.WebSockets
         /// <summary>Sends a text message; errors (e.g. a closed connection) are swallowed.</summary>
         protected Task SendAsync(IWebSocketContext context, string payload)
             => (context as Connection)?.SendAsync(Encoding.GetBytes(payload ?? ""), WebSocketMessageType.Text) ?? Task.CompletedTask;
-
-        protected Task SendAsync(IWebSocketContext context, byte[] payload)
-            => (context as Connection)?.SendAsync(payload ?? new byte[0], WebSocketMessageType.Binary) ?? Task.CompletedTask;
 
         /// <summary>Starts the closing handshake; the connection is cut if the peer does not answer within 5 seconds.</summary>
         protected Task CloseAsync(IWebSocketContext context)
@@ -166,13 +162,11 @@ namespace EmbedIO.WebSockets
                 this.client = client;
                 HttpContextId = http.Id;
                 RemoteEndPoint = http.RemoteEndPoint;
-                LocalEndPoint = http.LocalEndPoint;
             }
 
             public WebSocket Socket { get; }
             public string HttpContextId { get; }
             public IPEndPoint RemoteEndPoint { get; }
-            public IPEndPoint LocalEndPoint { get; }
 
             public async Task SendAsync(byte[] data, WebSocketMessageType type)
             {
