@@ -88,15 +88,15 @@ namespace IxdaLin.Manager
                     {
                         interval = cloudpc.filenotify_timeinterval;
                     }
-                    // Intervals of 1 to 59 seconds are raised to 60. Zero or negative passes the
-                    // elapsed test below on every pass, so events go out on each 5-second loop.
+                    // Intervals of 1 to 59 seconds are raised to 60. Zero or negative ("never",
+                    // stored as -1 by the Settings page) keeps waiting, so nothing is sent.
                     if (interval > 0) { 
                         if (interval < 1 * 60) { interval = 1 * 60; }
                     } else { isWaiting = true; }
 
                     // Example: with interval 300, the loop rechecks once a minute, so sends land
                     // between about 300 and 360 seconds apart.
-                    if ((now - lastCheckTime).TotalSeconds >= interval)
+                    if (interval > 0 && (now - lastCheckTime).TotalSeconds >= interval)
                     {
                         isWaiting = false;
                     }
