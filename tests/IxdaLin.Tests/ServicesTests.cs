@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Security;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using System.Net.WebSockets;
-using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using IxdaLin.Business;
 using IxdaLin.Dao;
@@ -75,11 +71,7 @@ namespace IxdaLin.Tests
         [Fact]
         public async Task AfterThePortIsChangedTheAdvertisementFollowsTheServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int newPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
+            int newPort = ServerFixture.FreePort();
             ServicesManager.Instance.InitServices();
             try
             {
@@ -104,36 +96,23 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
-        public async Task AccountCreatedIsStoredSentToLoggedInClientsAndPushedToEachRegisteredDevice()
+        public void AccountCreatedIsStoredSentToLoggedInClientsAndPushedToEachRegisteredDevice()
         {
             string androidToken = LoginDevice("svc-android", Userauth.OSTYPE_ANDROID, 0, "reg-android", null);
             LoginDevice("svc-iphone", Userauth.OSTYPE_IOS, 1, "reg-iphone", "voip-iphone");
             int pushesBefore = PushGateway.Sent.Count;
 
-            PCServiceServer.Instance.Start();
-            try
+            using (ServerFixture server = new ServerFixture())
+            using (WsClient client = server.Connect())
             {
-                await GetVersionAsync(TimeSpan.FromSeconds(60));
-                using (CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(20)))
-                using (WebSocket ws = await ConnectWebSocketAsync(new CloudpcBusiness().GetCloudpc().port))
-                {
-                    await ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(
-                        new JObject { ["taskid"] = 1, ["msgid"] = 1001, ["did"] = "svc-android", ["token"] = androidToken }.ToString())),
-                        WebSocketMessageType.Text, true, cts.Token);
-                    Assert.Equal(200, (int)(await ReceiveUntilAsync(ws, 5001, cts.Token))["rcode"]);
+                Assert.Equal(200, client.Login("svc-android", androidToken));
 
-                    new UserBusiness().InsertUser(new Uservo { userid = "svc-new", pwd = "new-pd", username = "New", note = "" });
+                new UserBusiness().InsertUser(new Uservo { userid = "svc-new", pwd = "new-pd", username = "New", note = "" });
 
-                    await ReceiveUntilAsync(ws, 7007, cts.Token);
-                }
-            }
-            finally
-            {
-                PCServiceServer.Instance.StopServer();
+                Assert.NotNull(client.Next(7007));
             }
 
-            Notify notify = SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify ORDER BY id DESC LIMIT 5")
-                .First(n => n.msg.Contains("svc-new"));
+            Notify notify = Assert.Single(SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE msg LIKE '%svc-new%'"));
             string text = new NotifyBusiness().ConvertNotifyMsg(notify);
             Assert.Equal("Account New (svc-new) was created.", text);
 
@@ -270,49 +249,6 @@ namespace IxdaLin.Tests
                     }
                 }
             }
-        }
-
-        private static async Task<JObject> ReceiveUntilAsync(WebSocket ws, int msgid, CancellationToken token)
-        {
-            byte[] buffer = new byte[64 * 1024];
-            while (true)
-            {
-                StringBuilder text = new StringBuilder();
-                WebSocketReceiveResult result;
-                do
-                {
-                    result = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), token);
-                    text.Append(Encoding.UTF8.GetString(buffer, 0, result.Count));
-                } while (!result.EndOfMessage);
-                JObject message = JObject.Parse(text.ToString());
-                if ((int)message["msgid"] == msgid)
-                {
-                    return message;
-                }
-            }
-        }
-
-        /// <summary>
-        /// A WebSocket client of wss://127.0.0.1:port/ws that accepts the server's self-signed certificate (Mono's
-        /// ClientWebSocket does not let a caller accept it).
-        /// </summary>
-        private static async Task<WebSocket> ConnectWebSocketAsync(int port)
-        {
-            TcpClient tcp = new TcpClient();
-            await tcp.ConnectAsync(IPAddress.Loopback, port);
-            SslStream ssl = new SslStream(tcp.GetStream(), false, (s, c, ch, e) => true);
-            await ssl.AuthenticateAsClientAsync("127.0.0.1");
-            byte[] request = Encoding.ASCII.GetBytes("GET /ws HTTP/1.1\r\nHost: 127.0.0.1:" + port + "\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n"
-                + "Sec-WebSocket-Key: " + Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + "\r\nSec-WebSocket-Version: 13\r\n\r\n");
-            await ssl.WriteAsync(request, 0, request.Length);
-            StringBuilder head = new StringBuilder();
-            byte[] one = new byte[1];
-            while (!head.ToString().EndsWith("\r\n\r\n") && await ssl.ReadAsync(one, 0, 1) == 1)
-            {
-                head.Append((char)one[0]);
-            }
-            Assert.StartsWith("HTTP/1.1 101", head.ToString());
-            return WebSocketProtocol.CreateFromStream(ssl, false, null, TimeSpan.FromSeconds(30));
         }
 
         /// <summary>
