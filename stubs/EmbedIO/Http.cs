@@ -578,7 +578,7 @@ namespace EmbedIO
         private static readonly Encoding Utf8 = new UTF8Encoding(false);
 
         /// <summary>
-        /// Reads the request body as T: JSON, or form-urlencoded fields mapped by name.
+        /// Reads the request body as JSON into T, whatever its content type.
         /// A body that cannot be read as T gives HttpException 400.
         /// </summary>
         public static async Task<T> GetRequestDataAsync<T>(this IHttpContext context)
@@ -588,16 +588,6 @@ namespace EmbedIO
                 text = await reader.ReadToEndAsync().ConfigureAwait(false);
             try
             {
-                var contentType = context.Request.ContentType ?? "";
-                if (contentType.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
-                {
-                    var form = HttpRequest.ParseQuery(text);
-                    var obj = new JObject();
-                    foreach (string key in form)
-                        if (key != null)
-                            obj[key] = form[key];
-                    return obj.ToObject<T>();
-                }
                 return JsonConvert.DeserializeObject<T>(text);
             }
             catch (JsonException e)
