@@ -513,11 +513,10 @@ WHERE filenamefull=@filenamefull and isdirectory=@isdirectory", new
         }
 
         /// <summary>
-        /// The pattern has no "/" separator, so "/a" also marks "/ab" and "/abc/..." along with
-        /// "/a" itself and its subtree.
+        /// Marks the subtree under "/a" ("/a/..."); the "/" keeps a sibling such as "/ab" out.
         /// </summary>
         public long UpdateDdateByFilenamefullStartedWith(string parentpath, DateTime ddate, DateTime udate) {
-            String parentpathWithLikeSyntax = parentpath + "%";
+            String parentpathWithLikeSyntax = parentpath + "/%";
 
             return SQLiteManager.Instance.ExecuteStatement(
 @"
@@ -543,8 +542,7 @@ WHERE parentpath=@parentpath", new {
         }
 
         /// <summary>
-        /// Like the method above, the missing separator makes "/a" also match sibling parents such
-        /// as "/ab".
+        /// The missing separator makes "/a" also match sibling parents such as "/ab".
         /// </summary>
         public long UpdateDdateByParentStartedWith(string parentpath, DateTime ddate, DateTime udate) {
             String parentpathWithLikeSyntax = parentpath + "%";

@@ -118,10 +118,10 @@ WHERE filenamefull=@filenamefull", new
         }
 
         /// <summary>
-        /// No "/" separator here, so sibling paths that share the prefix are also marked deleted.
+        /// Marks the subtree under the path; the "/" keeps sibling paths that share the prefix out.
         /// </summary>
         public long UpdateDdateByFilenamefullStartedWith(string parentpath, DateTime ddate, DateTime udate) {
-            String parentpathWithLikeSyntax = parentpath + "%";
+            String parentpathWithLikeSyntax = parentpath + "/%";
 
             return SQLiteManager.Instance.ExecuteStatement(
 @"

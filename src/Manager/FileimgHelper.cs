@@ -126,7 +126,7 @@ namespace IxdaLin.Manager
                     return;
                 }
 
-                string fullpath = TextUtil.ToWindowsPath(fileimg.filenamefull);
+                string fullpath = fileimg.filenamefull;
                 if (!File.Exists(fullpath))
                 {
                     logger.Error("File does not exist:" + fullpath);

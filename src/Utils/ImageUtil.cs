@@ -30,6 +30,23 @@ namespace IxdaLin.Utils
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
 
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        /// <summary>
+        /// On Linux, Magick.Native carries its own GLib. Loaded before its first call with RTLD_NOW | RTLD_DEEPBIND, it
+        /// keeps to that copy instead of clashing with the system GLib that libgdiplus (System.Drawing) loads, which
+        /// aborts the process.
+        /// </summary>
+        static ImageUtil()
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                string arch = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "arm64" : "x64";
+                dlopen(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libMagick.Native-Q8-" + arch + ".dll.so"), 0x2 | 0x8);
+            }
+        }
+
         /// <summary>
         /// Expects the extension without its dot, so ".jpg" returns false. Matching ignores case;
         /// null or empty gives false.

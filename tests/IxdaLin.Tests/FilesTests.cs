@@ -46,7 +46,7 @@ namespace IxdaLin.Tests
             ApiOutRestSyncFileindex sync = new FileBusiness().RestSyncFileindex(new ApiInRestSyncFileindex
             { did = did, token = token, filenamefull = folder, isdirectory = 1, page_no = 1, max_result = 1000, row_count = -1, page_count = -1 });
             Assert.Equal(200, sync.rcode);
-            return sync.obj.vos;
+            return sync.obj.vos.Where(v => v.filenamefull != folder).ToList();
         }
 
         static void SavePng(string path)
