@@ -353,6 +353,9 @@ namespace IxdaLin.WebApi
                 if (!fbiz.CheckFileWriteRight(userauth.userid, filenamefull))
                 {
                     logger.Error("CheckFileWriteRight failed:" + userauth.userid + "," + filenamefull);
+                    apiOut = new ApiOutRestFileUploadFile();
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
+                    apiOut.rdesc = ApiOut.RDESC_UNAUTHORIZED;
                     return;
                 }
                 string fileUserid = fbiz.GetUseridByPath(filenamefull);
@@ -423,6 +426,10 @@ namespace IxdaLin.WebApi
             try
             {
                 logger.Debug("HandleUploadFileEnd:" + filenamefull);
+                if (apiOut != null)
+                {
+                    return; // refused at the start: that answer stands
+                }
                 if (userauth != null && !String.IsNullOrEmpty(userauth.userid))
                 {
                     FileBusiness fbiz = new FileBusiness();

@@ -92,5 +92,23 @@ namespace IxdaLin.Tests
                        && now.Any(v => v.filename == "notes.txt.bak") && now.Any(v => v.filename == "todo.txt" && v.filesize == 3);
             }));
         }
+
+        [Fact]
+        public void TestSysFolderPathSaysWhyAFolderCannotBeTheSystemFolder()
+        {
+            string root = TestEnv.Root + "/sysfolder-" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(root + "/used");
+            File.WriteAllText(root + "/used/file.txt", "x");
+            File.WriteAllText(root + "/plainfile", "x");
+            SysfolderSettingHelper helper = SysfolderSettingHelper.Instance;
+
+            helper.TestSysFolderPath(root + "/new/IxdaLinCloud");
+            helper.SetSysFolderPath(root + "/new/IxdaLinCloud");
+            Assert.True(Directory.Exists(root + "/new/IxdaLinCloud/Home"));
+            Assert.Equal(Properties.strings.ErrorMsgPELRAVELCloudDirectoryAlreadyExists,
+                Assert.Throws<ArgumentException>(() => helper.TestSysFolderPath(root + "/used")).Message);
+            Assert.StartsWith(string.Format(Properties.strings.ErrorMsgInvalidPELRAVELCloudDirectory, ""),
+                Assert.Throws<ArgumentException>(() => helper.TestSysFolderPath(root + "/plainfile/IxdaLinCloud")).Message);
+        }
     }
 }
