@@ -33,6 +33,8 @@ namespace IxdaLin.Manager
 
         private readonly Dictionary<string, FileChangedObserver> observers = new Dictionary<string, FileChangedObserver>();
         private readonly BlockingCollection<FileChangeTask> tasks = new BlockingCollection<FileChangeTask>();
+        private readonly BlockingCollection<Action<FileChangedObserver>> callbacks = new BlockingCollection<Action<FileChangedObserver>>();
+        private Thread notifyThread;
         private int pendingTasks;
         private Thread workerThread;
         private FileSystemWatcher watcher;
@@ -570,24 +572,44 @@ namespace IxdaLin.Manager
             }
         }
 
+        /// <summary>
+        /// The observers (pages that Invoke onto the UI thread) are called in order on a thread of their own, so that
+        /// indexing never waits for the UI.
+        /// </summary>
         private void NotifyObservers(Action<FileChangedObserver> callback)
         {
-            List<FileChangedObserver> list;
-            lock (observers)
+            lock (callbacks)
             {
-                list = observers.Values.ToList();
-            }
-            foreach (FileChangedObserver observer in list)
-            {
-                try
+                if (notifyThread == null)
                 {
-                    callback(observer);
-                }
-                catch (Exception e)
-                {
-                    logger.Error(e);
+                    notifyThread = new Thread(() =>
+                    {
+                        foreach (Action<FileChangedObserver> next in callbacks.GetConsumingEnumerable())
+                        {
+                            List<FileChangedObserver> list;
+                            lock (observers)
+                            {
+                                list = observers.Values.ToList();
+                            }
+                            foreach (FileChangedObserver observer in list)
+                            {
+                                try
+                                {
+                                    next(observer);
+                                }
+                                catch (Exception e)
+                                {
+                                    logger.Error(e);
+                                }
+                            }
+                        }
+                    });
+                    notifyThread.IsBackground = true;
+                    notifyThread.Name = "FileIndexObservers";
+                    notifyThread.Start();
                 }
             }
+            callbacks.Add(callback);
         }
 
         private bool IsInSysfolder(string path)
