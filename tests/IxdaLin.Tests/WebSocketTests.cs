@@ -143,7 +143,7 @@ namespace IxdaLin.Tests
 
                 JObject list = client.Call(2001, new { parentpath = home, page_no = 1, max_result = 50, row_count = -1 });
                 Assert.Equal(200, (int)list["rcode"]);
-                Assert.Equal(new[] { file, home + "/ws-made" }, list["obj"]["vos"].Select(o => (string)o["filenamefull"]).OrderBy(f => f).ToArray());
+                Assert.Equal(new[] { home + "/ws-made", file }, list["obj"]["vos"].Select(o => (string)o["filenamefull"]).OrderBy(f => f).ToArray());
 
                 JObject search = client.Call(2006, new { keyword = "ws-report", page_no = 1, max_result = 50, row_count = -1 });
                 Assert.Equal(new[] { file }, search["obj"]["vos"].Select(o => (string)o["filenamefull"]).ToArray());
