@@ -34,15 +34,13 @@ namespace IxdaLin.Manager
 
         public void InitServices()
         {
-            Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
-
             // The server tells its listening port here, also when it moved to a free one, so the
             // advertisement follows it.
             PCServiceServer.Instance.RemoveWebserverChangedObserver(GetType().Name);
             PCServiceServer.Instance.AddWebserverChangedObserver(GetType().Name, this);
             PCServiceServer.Instance.Start();
 
-            FileIndexHelper.Instance.CreateFileIndex(cloudpc.sysfolder);
+            FileIndexHelper.Instance.StartIndexing();
             FileChangedAppNotifyManager.Instance.StartCheckingFileChangedEventAndSendNotify();
             EventlogCheckManager.Instance.StartChecking();
 
@@ -63,6 +61,7 @@ namespace IxdaLin.Manager
 
             StopMDNSService();
 
+            FileIndexHelper.Instance.StopIndexing();
             FileChangedAppNotifyManager.Instance.StopCheckingFileChangedEventAndSendNotify();
             EventlogCheckManager.Instance.StopChecking();
 

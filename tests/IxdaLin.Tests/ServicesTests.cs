@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -54,6 +55,12 @@ namespace IxdaLin.Tests
                 List<Notify> notices = SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE touserid='svc-files'");
                 Assert.Equal("3 files were updated in the last 5 minute(s).", new NotifyBusiness().ConvertNotifyMsg(Assert.Single(notices)));
 
+                // The file watch: once the first index is done, a new file is indexed as it appears.
+                Assert.True(await WaitForAsync(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60));
+                string watched = cloudpc.sysfolder + "/Home/" + TestEnv.OwnerUserid + "/svc-watched.txt";
+                File.WriteAllText(watched, "watched");
+                Assert.True(await WaitForAsync(() => new FileDAO().GetFile(watched) != null, 30));
+
                 JObject version = await GetVersionAsync(TimeSpan.FromSeconds(60));
                 Assert.Equal(cloudpc.cloudpcid, (string)version["cloudpcid"]);
                 port = new CloudpcBusiness().GetCloudpc().port;
@@ -66,6 +73,10 @@ namespace IxdaLin.Tests
             }
 
             Assert.True(await CanListenAsync(port, TimeSpan.FromSeconds(10)), "port " + port + " still taken after stopThreads");
+            string unwatched = cloudpc.sysfolder + "/Home/" + TestEnv.OwnerUserid + "/svc-unwatched.txt";
+            File.WriteAllText(unwatched, "unwatched");
+            await Task.Delay(3000);
+            Assert.Null(new FileDAO().GetFile(unwatched));
         }
 
         [Fact]
@@ -80,11 +91,7 @@ namespace IxdaLin.Tests
                 PCServiceServer.Instance.RestartServerWithPort(newPort);
                 ServicesManager.Instance.StartMDNSService();
 
-                DateTime end = DateTime.UtcNow.AddSeconds(30);
-                while (new CloudpcBusiness().GetCloudpc().port != newPort && DateTime.UtcNow < end)
-                {
-                    await Task.Delay(200);
-                }
+                Assert.True(await WaitForAsync(() => new CloudpcBusiness().GetCloudpc().port == newPort, 30));
                 Assert.Equal(200, (int)(await GetVersionAsync(TimeSpan.FromSeconds(10)))["rcode"]);
                 Assert.Equal(newPort, await FindAdvertisedPortAsync(cloudpc.cloudpcid, TimeSpan.FromSeconds(10)));
             }
@@ -227,6 +234,17 @@ namespace IxdaLin.Tests
                 Assert.Equal(200, business.RestUpdateInfo(new ApiInRestUserUpdateInfo { did = did, token = login.token, column = "reg_voip", value = regVoip }).rcode);
             }
             return login.token;
+        }
+
+        private static async Task<bool> WaitForAsync(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                await Task.Delay(100);
+            }
+            return true;
         }
 
         private static async Task<JObject> GetVersionAsync(TimeSpan timeout)
