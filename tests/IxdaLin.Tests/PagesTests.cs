@@ -181,7 +181,7 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
-        public void SettingsChangeSysfolderMovesTheFolder()
+        public void SettingsChangeSysfolderMovesTheFolderButNotWhileIndexing()
         {
             string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-move.txt";
             File.WriteAllText(file, "moved");
@@ -189,6 +189,20 @@ namespace IxdaLin.Tests
             Control settings = Ui.ShowSettings();
             try
             {
+                string many = Directory.CreateDirectory(TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-many").FullName;
+                for (int i = 0; i < 300; i++)
+                {
+                    File.WriteAllText(many + "/f" + i + ".txt", "x");
+                }
+                FileIndexHelper.Instance.CreateFileIndex(many);
+                using (new Press(settings, "label_ChangeSysfolderButton"))
+                {
+                    Assert.Contains(strings.ErrorMsgFileBusyIndexing, Ui.Answer<AlertFormDialog>(Ui.Close));
+                }
+                Directory.Delete(many, true);
+                Assert.True(Ui.WaitFor(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60000), "indexing did not finish");
+                Assert.Equal(TestEnv.Sysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
+
                 using (new Press(settings, "label_ChangeSysfolderButton"))
                 {
                     Ui.ChooseFolder(Ui.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Root + "/pages-move");
@@ -379,6 +393,8 @@ namespace IxdaLin.Tests
         {
             string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-usage.txt";
             File.WriteAllText(file, "usage");
+            FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
+            Assert.True(Ui.WaitFor(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60000), "indexing did not finish");
             Ui.Click(Ui.Main, "label_UsageButton");
             Control usage = Ui.Page("diskUsageUserControl");
             Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
