@@ -153,6 +153,8 @@ namespace IxdaLin.Tests
 
                 Assert.Equal("zh-TW", new CloudpcBusiness().GetCloudpc().locale);
                 Assert.Equal(zhText("Setting_LocaleLabel"), Ui.Get(() => Ui.Field<Label>(settings, "label_LocaleSetting").Text));
+                Assert.Equal(new System.ComponentModel.ComponentResourceManager(typeof(SettingsUserControl)).GetString("label1.Text", zh),
+                    Ui.Get(() => Ui.Field<Label>(settings, "label1").Text));
                 Assert.Equal(zhText("SystemTray_Item_Open"), Ui.Get(() => Ui.Field<MenuItem>(Ui.Form, "menuItem_Main").Text));
                 string[][] pages =
                 {

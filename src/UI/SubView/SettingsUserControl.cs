@@ -63,6 +63,10 @@ namespace IxdaLin.UI.SubView
             label_SaveCloudpcNameButton.Text = strings.Account_SaveButton;
             label_ChangeSysfolderButton.Text = strings.Setting_ChangeButton;
             label_SaveCloudpcPortButton.Text = strings.Account_SaveButton;
+            // These two texts exist only in the page's own resources.
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(SettingsUserControl));
+            label_CloudpcPort.Text = resources.GetString("label_CloudpcPort.Text");
+            label1.Text = resources.GetString("label1.Text");
         }
 
         public override void RenderUITheme()
