@@ -1,11 +1,16 @@
 using System;
-using System.Windows.Forms;
+using IxdaLin.Properties;
 
 namespace IxdaLin.UI.SubView.FormDialog
 {
-    public class UnsupportedDeviceFormDialog : BasicForm
+    /// <summary>
+    /// Shown by MainForm when the device check fails; the program ends when it is closed.
+    /// </summary>
+    public class UnsupportedDeviceFormDialog : AlertFormDialog
     {
         public UnsupportedDeviceFormDialog(BasicForm parent)
+            : base(parent, strings.Dialog_ErrorTitle,
+                  String.Format("This device is not supported. {0} runs only on PELRAVEL devices.", Resources.AppName))
         {
         }
     }
