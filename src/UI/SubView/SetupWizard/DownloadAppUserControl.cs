@@ -49,5 +49,9 @@ namespace IxdaLin.UI.SubView.SetupWizard
         {
             parentView.switchToTutorial(uservo);
         }
+
+        public void SetUser(Uservo uservo)
+        {
+        }
     }
 }

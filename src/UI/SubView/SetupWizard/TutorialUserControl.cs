@@ -50,5 +50,9 @@ namespace IxdaLin.UI.SubView.SetupWizard
         {
             parentView.showMainForm();
         }
+
+        public void SetUser(Uservo uservo)
+        {
+        }
     }
 }
