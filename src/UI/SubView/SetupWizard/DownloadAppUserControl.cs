@@ -49,9 +49,5 @@ namespace IxdaLin.UI.SubView.SetupWizard
         {
             parentView.switchToTutorial(uservo);
         }
-
-        public void SetUser(Uservo uservo)
-        {
-        }
     }
 }

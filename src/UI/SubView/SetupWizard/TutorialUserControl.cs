@@ -50,9 +50,5 @@ namespace IxdaLin.UI.SubView.SetupWizard
         {
             parentView.showMainForm();
         }
-
-        public void SetUser(Uservo uservo)
-        {
-        }
     }
 }
