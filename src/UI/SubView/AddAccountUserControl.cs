@@ -511,7 +511,7 @@ namespace IxdaLin.UI.SubView
             this.label_Account.ForeColor = SystemColors.Window;
             this.label_Account.Location = new Point(-2, 2);
             this.label_Account.Name = "label_Account";
-            this.label_Account.Size = new Size(80, 17);
+            this.label_Account.Size = new Size(80, 20);
             this.label_Account.TabIndex = 2;
             this.label_Account.Text = "Account :";
             this.label_Account.TextAlign = ContentAlignment.MiddleRight;
@@ -524,7 +524,7 @@ namespace IxdaLin.UI.SubView
             this.label_Pd.ForeColor = SystemColors.Window;
             this.label_Pd.Location = new Point(-2, 36);
             this.label_Pd.Name = "label_Pd";
-            this.label_Pd.Size = new Size(80, 17);
+            this.label_Pd.Size = new Size(80, 20);
             this.label_Pd.TabIndex = 3;
             this.label_Pd.Text = "Password :";
             this.label_Pd.TextAlign = ContentAlignment.MiddleRight;
@@ -560,7 +560,7 @@ namespace IxdaLin.UI.SubView
             this.label_Note.ForeColor = SystemColors.Window;
             this.label_Note.Location = new Point(-2, 142);
             this.label_Note.Name = "label_Note";
-            this.label_Note.Size = new Size(80, 17);
+            this.label_Note.Size = new Size(80, 20);
             this.label_Note.TabIndex = 7;
             this.label_Note.Text = "Note :";
             this.label_Note.TextAlign = ContentAlignment.MiddleRight;

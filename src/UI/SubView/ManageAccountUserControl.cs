@@ -990,7 +990,7 @@ namespace IxdaLin.UI.SubView
             this.label_Devices.ForeColor = System.Drawing.SystemColors.Window;
             this.label_Devices.Location = new System.Drawing.Point(0, 208);
             this.label_Devices.Name = "label_Devices";
-            this.label_Devices.Size = new System.Drawing.Size(93, 17);
+            this.label_Devices.Size = new System.Drawing.Size(93, 20);
             this.label_Devices.TabIndex = 31;
             this.label_Devices.Text = "Devices :";
             this.label_Devices.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1002,7 +1002,7 @@ namespace IxdaLin.UI.SubView
             this.label_State.ForeColor = System.Drawing.SystemColors.Window;
             this.label_State.Location = new System.Drawing.Point(0, 176);
             this.label_State.Name = "label_State";
-            this.label_State.Size = new System.Drawing.Size(93, 17);
+            this.label_State.Size = new System.Drawing.Size(93, 20);
             this.label_State.TabIndex = 30;
             this.label_State.Text = "State :";
             this.label_State.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1014,7 +1014,7 @@ namespace IxdaLin.UI.SubView
             this.label_Account.ForeColor = System.Drawing.SystemColors.Window;
             this.label_Account.Location = new System.Drawing.Point(0, 2);
             this.label_Account.Name = "label_Account";
-            this.label_Account.Size = new System.Drawing.Size(93, 17);
+            this.label_Account.Size = new System.Drawing.Size(93, 20);
             this.label_Account.TabIndex = 17;
             this.label_Account.Text = "Account :";
             this.label_Account.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1026,7 +1026,7 @@ namespace IxdaLin.UI.SubView
             this.label_Pd.ForeColor = System.Drawing.SystemColors.Window;
             this.label_Pd.Location = new System.Drawing.Point(0, 36);
             this.label_Pd.Name = "label_Pd";
-            this.label_Pd.Size = new System.Drawing.Size(93, 17);
+            this.label_Pd.Size = new System.Drawing.Size(93, 20);
             this.label_Pd.TabIndex = 18;
             this.label_Pd.Text = "Password :";
             this.label_Pd.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1050,7 +1050,7 @@ namespace IxdaLin.UI.SubView
             this.label_UsageTitle.ForeColor = System.Drawing.SystemColors.Window;
             this.label_UsageTitle.Location = new System.Drawing.Point(0, 144);
             this.label_UsageTitle.Name = "label_UsageTitle";
-            this.label_UsageTitle.Size = new System.Drawing.Size(93, 17);
+            this.label_UsageTitle.Size = new System.Drawing.Size(93, 20);
             this.label_UsageTitle.TabIndex = 29;
             this.label_UsageTitle.Text = "Usage :";
             this.label_UsageTitle.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -1062,7 +1062,7 @@ namespace IxdaLin.UI.SubView
             this.label_Note.ForeColor = System.Drawing.SystemColors.Window;
             this.label_Note.Location = new System.Drawing.Point(0, 108);
             this.label_Note.Name = "label_Note";
-            this.label_Note.Size = new System.Drawing.Size(93, 17);
+            this.label_Note.Size = new System.Drawing.Size(93, 20);
             this.label_Note.TabIndex = 20;
             this.label_Note.Text = "Note :";
             this.label_Note.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
