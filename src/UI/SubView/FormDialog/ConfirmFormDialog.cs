@@ -66,10 +66,9 @@ namespace IxdaLin.UI.SubView.FormDialog
             // 
             this.label_Title.BackColor = Color.Transparent;
             this.label_Title.Font = new Font(strings.UIDefaultFont, 12F, FontStyle.Bold);
-            this.label_Title.Location = new Point(0, 0);
+            this.label_Title.Location = new Point(20, 12);
             this.label_Title.Name = "label_Title";
-            this.label_Title.Padding = new Padding(16, 0, 0, 0);
-            this.label_Title.Size = new Size(400, 44);
+            this.label_Title.Size = new Size(340, 28);
             this.label_Title.TextAlign = ContentAlignment.MiddleLeft;
             this.label_Title.MouseDown += new MouseEventHandler(this.label_Title_MouseDown);
             // 
@@ -78,7 +77,7 @@ namespace IxdaLin.UI.SubView.FormDialog
             this.pictureBox_Close.BackColor = Color.Transparent;
             this.pictureBox_Close.Cursor = Cursors.Hand;
             this.pictureBox_Close.Image = Resources.window_btn__close_nor;
-            this.pictureBox_Close.Location = new Point(376, 12);
+            this.pictureBox_Close.Location = new Point(376, 4);
             this.pictureBox_Close.Name = "pictureBox_Close";
             this.pictureBox_Close.Size = new Size(12, 12);
             this.pictureBox_Close.TabStop = false;
@@ -90,8 +89,8 @@ namespace IxdaLin.UI.SubView.FormDialog
             this.label_Message.Font = new Font(strings.UIDefaultFont, 10F);
             this.label_Message.Location = new Point(20, 50);
             this.label_Message.Name = "label_Message";
-            this.label_Message.Size = new Size(360, 80);
-            this.label_Message.TextAlign = ContentAlignment.MiddleCenter;
+            this.label_Message.Size = new Size(360, 90);
+            this.label_Message.TextAlign = ContentAlignment.MiddleLeft;
             // 
             // label_ConfirmButton
             // 
@@ -99,7 +98,7 @@ namespace IxdaLin.UI.SubView.FormDialog
             this.label_ConfirmButton.Cursor = Cursors.Hand;
             this.label_ConfirmButton.Font = new Font(strings.UIDefaultFont, 11F);
             this.label_ConfirmButton.Image = Resources.btn_b4_normal;
-            this.label_ConfirmButton.Location = new Point(140, 140);
+            this.label_ConfirmButton.Location = new Point(260, 152);
             this.label_ConfirmButton.Name = "label_ConfirmButton";
             this.label_ConfirmButton.Size = new Size(120, 30);
             this.label_ConfirmButton.TextAlign = ContentAlignment.MiddleCenter;
@@ -111,7 +110,7 @@ namespace IxdaLin.UI.SubView.FormDialog
             this.BackColor = SystemColors.WindowText;
             this.BackgroundImage = Resources.panel_bg;
             this.BackgroundImageLayout = ImageLayout.Stretch;
-            this.ClientSize = new Size(400, 190);
+            this.ClientSize = new Size(400, 200);
             this.Controls.Add(this.pictureBox_Close);
             this.Controls.Add(this.label_ConfirmButton);
             this.Controls.Add(this.label_Message);

@@ -98,10 +98,9 @@ namespace IxdaLin.UI.SubView.FormDialog
             // 
             this.label_Title.BackColor = Color.Transparent;
             this.label_Title.Font = new Font(strings.UIDefaultFont, 12F, FontStyle.Bold);
-            this.label_Title.Location = new Point(0, 0);
+            this.label_Title.Location = new Point(20, 12);
             this.label_Title.Name = "label_Title";
-            this.label_Title.Padding = new Padding(16, 0, 0, 0);
-            this.label_Title.Size = new Size(460, 44);
+            this.label_Title.Size = new Size(400, 28);
             this.label_Title.TextAlign = ContentAlignment.MiddleLeft;
             this.label_Title.MouseDown += new MouseEventHandler(this.label_Title_MouseDown);
             // 
@@ -110,7 +109,7 @@ namespace IxdaLin.UI.SubView.FormDialog
             this.pictureBox_Close.BackColor = Color.Transparent;
             this.pictureBox_Close.Cursor = Cursors.Hand;
             this.pictureBox_Close.Image = Resources.window_btn__close_nor;
-            this.pictureBox_Close.Location = new Point(436, 12);
+            this.pictureBox_Close.Location = new Point(436, 4);
             this.pictureBox_Close.Name = "pictureBox_Close";
             this.pictureBox_Close.Size = new Size(12, 12);
             this.pictureBox_Close.TabStop = false;
