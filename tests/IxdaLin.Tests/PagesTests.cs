@@ -227,6 +227,29 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
+        public void MovingTheSystemFolderIntoItselfIsRefusedAndKeepsIt()
+        {
+            string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-keep.txt";
+            File.WriteAllText(file, "kept");
+            Control settings = Ui.ShowSettings();
+            using (new Press(settings, "label_ChangeSysfolderButton"))
+            {
+                Ui.ChooseFolder(Ui.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Sysfolder);
+                Ui.Answer<FileProcessingDialog>(dialog =>
+                {
+                    Assert.True(Ui.WaitFor(() => Ui.Field<PictureBox>(dialog, "pictureBox_Close").Visible), "no error shown");
+                    Assert.Equal(string.Format(strings.ErrorMsgInvalidPELRAVELCloudDirectory, TestEnv.Sysfolder + "/" + Resources.SysFolderName),
+                        Ui.Get(() => Ui.Field<Label>(dialog, "label_Info").Text));
+                    Ui.Click(dialog, "pictureBox_Close");
+                });
+            }
+            Assert.Equal(TestEnv.Sysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
+            Assert.Equal("kept", File.ReadAllText(file));
+            Assert.False(Directory.Exists(TestEnv.Sysfolder + "/" + Resources.SysFolderName));
+            File.Delete(file);
+        }
+
+        [Fact]
         public void AccountsListShowsEveryUserWithItsDevicesInTheHeadersColumns()
         {
             string userid = ServerFixture.User("pages-list");

@@ -54,13 +54,13 @@ namespace IxdaLin.UI.SubView.FormDialog
 
         private void MoveSysfolder()
         {
-            SysfolderSettingHelper.Instance.TestSysFolderPath(newSysfolder);
             // A folder cannot be moved into itself: the copy would include its own target, and
             // removing the old folder would remove the new one with it.
             if ((newSysfolder + Resources.PathSeparatorChar).StartsWith(oldSysfolder + Resources.PathSeparatorChar))
             {
                 throw new ArgumentException(string.Format(strings.ErrorMsgInvalidPELRAVELCloudDirectory, newSysfolder));
             }
+            SysfolderSettingHelper.Instance.TestSysFolderPath(newSysfolder);
 
             SysfolderSettingHelper.Instance.SetSysFolderPath(newSysfolder);
             bool oldExists = Directory.Exists(oldSysfolder);
