@@ -202,7 +202,7 @@ namespace IxdaLin.Tests
                     Assert.Contains(strings.ErrorMsgFileBusyIndexing, Ui.Answer<AlertFormDialog>(Ui.Close));
                 }
                 Directory.Delete(many, true);
-                Assert.True(Ui.WaitFor(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60000), "indexing did not finish");
+                WaitIndexed();
                 Assert.Equal(TestEnv.Sysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
 
                 using (new Press(settings, "label_ChangeSysfolderButton"))
@@ -223,6 +223,7 @@ namespace IxdaLin.Tests
                 }
                 new CloudpcBusiness().UpdateSysFolder(TestEnv.Sysfolder);
                 File.Delete(file);
+                WaitIndexed();
             }
         }
 
@@ -231,6 +232,7 @@ namespace IxdaLin.Tests
         {
             string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-keep.txt";
             File.WriteAllText(file, "kept");
+            WaitIndexed();
             Control settings = Ui.ShowSettings();
             using (new Press(settings, "label_ChangeSysfolderButton"))
             {
@@ -419,7 +421,7 @@ namespace IxdaLin.Tests
             string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-usage.txt";
             File.WriteAllText(file, "usage");
             FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
-            Assert.True(Ui.WaitFor(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60000), "indexing did not finish");
+            WaitIndexed();
             Ui.Click(Ui.Main, "label_UsageButton");
             Control usage = Ui.Page("diskUsageUserControl");
             Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
@@ -442,6 +444,20 @@ namespace IxdaLin.Tests
             }
             Assert.False(File.Exists(file));
             Assert.True(Directory.Exists(Path.GetDirectoryName(file)));
+        }
+
+        /// <summary>Waits until the index is idle for a second (the folder watch may still bring the last changes).</summary>
+        private static void WaitIndexed()
+        {
+            DateTime idleSince = DateTime.UtcNow;
+            Assert.True(Ui.WaitFor(() =>
+            {
+                if (!FileIndexHelper.Instance.IsFileIndexFinished())
+                {
+                    idleSince = DateTime.UtcNow;
+                }
+                return DateTime.UtcNow - idleSince > TimeSpan.FromSeconds(1);
+            }, 60000), "indexing did not finish");
         }
 
         private static Control OpenManageAccount(string userid)
