@@ -575,6 +575,13 @@ namespace IxdaLin.Tests
                         // What MainForm_Load does after the device check: the tray menu, MainUserControl in panel_Main.
                         Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, "MainForm_Load");
                         Call(Form, "addContextMenu");
+                        // A main window made earlier in this process (by another test class) still holds the names its
+                        // pages registered under with the servers, which refuse a name twice; a fresh start has none.
+                        foreach (string name in new[] { "StateUserControl", "AccountUserControl", "ManageAccountUserControl" })
+                        {
+                            WebSocketServer.Instance.RemoveWebsocketClientChangedObserver(name);
+                        }
+                        PCServiceServer.Instance.RemoveWebserverChangedObserver("SettingsUserControl");
                         Main = new MainUserControl(Form);
                         typeof(IxdaLin.MainForm).GetField("mainUserControl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Form, Main);
                         Field<Panel>(Form, "panel_Main").Controls.Add(Main);
