@@ -47,7 +47,7 @@ namespace IxdaLin.Utils
             var productName = ReadSysFS("/sys/class/dmi/id/product_name");
             logger.Debug("productName:" + productName);
         }
-        private static string ReadSysFS(string path)
+        internal static string ReadSysFS(string path)
         {
             try
             {

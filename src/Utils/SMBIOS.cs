@@ -22,8 +22,8 @@ namespace IxdaLin.Utils
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
-                manufacturerName = ReadSysFS("/sys/class/dmi/id/sys_vendor");
-                productName = ReadSysFS("/sys/class/dmi/id/product_name");
+                manufacturerName = BIOSUtil.ReadSysFS("/sys/class/dmi/id/sys_vendor");
+                productName = BIOSUtil.ReadSysFS("/sys/class/dmi/id/product_name");
             }
             else
             {
@@ -69,22 +69,6 @@ namespace IxdaLin.Utils
             {
                 logger.Error(ex);
             }
-        }
-
-        private static string ReadSysFS(string path)
-        {
-            try
-            {
-                if (File.Exists(path))
-                {
-                    using (StreamReader sr = new StreamReader(path))
-                    {
-                        return sr.ReadLine();
-                    }
-                }
-                else return null;
-            }
-            catch { return null; }
         }
     }
 }
