@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using IxdaLin.Business;
 using IxdaLin.Dao;
@@ -44,6 +45,11 @@ namespace IxdaLin.Tests
                 "INSERT INTO eventlog (logcate, logkey1, cdate) WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < @n) "
                 + "SELECT 'test', 'fill', @d FROM c", new { n = 10005, d = DateTime.UtcNow });
 
+            // Another test class may have run the loops already: their first pass is due at once only after a long pause.
+            foreach (object manager in new object[] { FileChangedAppNotifyManager.Instance, EventlogCheckManager.Instance })
+            {
+                manager.GetType().GetField("lastCheckTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, DateTime.MinValue);
+            }
             int port;
             ServicesManager.Instance.InitServices();
             try
