@@ -63,6 +63,10 @@ namespace IxdaLin.UI.SubView
             label_SaveCloudpcNameButton.Text = strings.Account_SaveButton;
             label_ChangeSysfolderButton.Text = strings.Setting_ChangeButton;
             label_SaveCloudpcPortButton.Text = strings.Account_SaveButton;
+            // These two texts exist only in the page's own resources.
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(SettingsUserControl));
+            label_CloudpcPort.Text = resources.GetString("label_CloudpcPort.Text");
+            label1.Text = resources.GetString("label1.Text");
         }
 
         public override void RenderUITheme()
@@ -113,7 +117,7 @@ namespace IxdaLin.UI.SubView
             currentCloudpcPort = textBox_CloudpcPort.Text;
             label_SysfolderVal.Text = cloudpc.sysfolder;
             // Any value under AppName counts as enabled, whatever path it holds.
-            var rkApp = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            var rkApp = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             var curValue = rkApp.GetValue(Properties.Resources.AppName);
             logger.Info($"RegistryKey :{curValue}");
             if (curValue == null)
@@ -286,7 +290,7 @@ namespace IxdaLin.UI.SubView
             {
                 new Tuple<int, string>(60, strings.Setting_NotifyIntervalSetting_1min) ,
                 new Tuple<int, string>(300, strings.Setting_NotifyIntervalSetting_5min) ,
-                new Tuple<int, string>(900, strings.Setting_NotifyIntervalSetting_30min) ,
+                new Tuple<int, string>(1800, strings.Setting_NotifyIntervalSetting_30min) ,
                 new Tuple<int, string>(3600, strings.Setting_NotifyIntervalSetting_1hour) ,
                 new Tuple<int, string>(43200, strings.Setting_NotifyIntervalSetting_12hour) ,
                 new Tuple<int, string>(86400, strings.Setting_NotifyIntervalSetting_24hour) ,
@@ -453,7 +457,7 @@ namespace IxdaLin.UI.SubView
         {
             // Uses the per-user Run key. The value name is AppName and the data is the executable
             // path.
-            var rkApp = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            var rkApp = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             // The flag flips first, and the registry write follows the new state.
             pictureBoxStartOnBootChecked = !pictureBoxStartOnBootChecked;
 
