@@ -30,7 +30,7 @@ namespace IxdaLin.UI.SubView.SetupWizard
             label_Title.ForeColor = System.Drawing.SystemColors.Window;
             label_Title.Location = new System.Drawing.Point(130, 107);
             label_Title.Name = "label_Title";
-            label_Title.Size = new System.Drawing.Size(543, 32);
+            label_Title.Size = new System.Drawing.Size(543, 40);
             label_Title.TabIndex = 1;
             label_Title.Text = "Language";
             label_Title.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;

@@ -55,9 +55,9 @@ namespace IxdaLin.UI.SubView.SetupWizard
             // 
             label_Title.Font = new System.Drawing.Font("微軟正黑體", 20F);
             label_Title.ForeColor = System.Drawing.SystemColors.Window;
-            label_Title.Location = new System.Drawing.Point(130, 107);
+            label_Title.Location = new System.Drawing.Point(130, 90);
             label_Title.Name = "label_Title";
-            label_Title.Size = new System.Drawing.Size(543, 32);
+            label_Title.Size = new System.Drawing.Size(620, 66);
             label_Title.TabIndex = 1;
             label_Title.Text = "Please select the folder for PELRAVEL Cloud Center";
             label_Title.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
