@@ -59,9 +59,10 @@ namespace IxdaLin.Tests
         {
             EventlogBusiness business = new EventlogBusiness();
             long first = business.addWsConnectedLog("ctx-first");
+            long last = 0;
             for (int i = 0; i < 4; i++)
             {
-                business.addWsDisconnectedLog("ctx-" + i);
+                last = business.addWsDisconnectedLog("ctx-" + i);
             }
 
             Eventlog row = SQLiteManager.Instance.QueryOne<Eventlog>("SELECT * FROM eventlog WHERE id=@id", new { id = first });
@@ -69,7 +70,8 @@ namespace IxdaLin.Tests
             Assert.Equal(EventlogBusiness.LOG_CATE_WEBSOCKET, row.logcate);
 
             long deleted = new EventlogDAO().DeleteOldLogs(3);
-            List<string> kept = SQLiteManager.Instance.Query<string>("SELECT logkey2 FROM eventlog ORDER BY id");
+            // A server still running from another test may log meanwhile: only the rows up to ours are compared.
+            List<string> kept = SQLiteManager.Instance.Query<string>("SELECT logkey2 FROM eventlog WHERE id <= @last ORDER BY id", new { last });
             Assert.True(deleted >= 2);
             Assert.Equal(new[] { "ctx-1", "ctx-2", "ctx-3" }, kept.ToArray());
         }

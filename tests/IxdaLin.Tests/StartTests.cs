@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -43,29 +45,41 @@ namespace IxdaLin.Tests
         [Fact]
         public void BehindTheCheckTheMainFormShowsMainUserControlHidesToTheTrayAndComesBackOnOpenOrActivate()
         {
-            TestEnv.InitiatedCloudpc();
-            using (UiThread ui = UiThread.Run(() => new MainFormBehindCheck()))
+            int cloudpcPort = TestEnv.InitiatedCloudpc().port;
+            int port = ServerFixture.FreePort();
+            new CloudpcBusiness().UpdateCloudpcPort(port);
+            try
             {
-                MainForm form = (MainForm)ui.Form;
-                NotifyIcon notifyIcon = (NotifyIcon)UiThread.Field(form, "notifyIcon_Main");
-                ContextMenu tray = ui.WaitFor(() => notifyIcon.ContextMenu);
-                ui.WaitFor(() => form.Visible && ui.Find<Panel>(form, "panel_Main").Controls.OfType<MainUserControl>().Any());
-                PictureBox closeButton = ui.Find<PictureBox>(form, "pictureBox_Close");
+                using (UiThread ui = UiThread.Run(() => new MainFormBehindCheck()))
+                {
+                    MainForm form = (MainForm)ui.Form;
+                    NotifyIcon notifyIcon = (NotifyIcon)UiThread.Field(form, "notifyIcon_Main");
+                    ContextMenu tray = ui.WaitFor(() => notifyIcon.ContextMenu);
+                    ui.WaitFor(() => form.Visible && ui.Find<Panel>(form, "panel_Main").Controls.OfType<MainUserControl>().Any());
+                    PictureBox closeButton = ui.Find<PictureBox>(form, "pictureBox_Close");
 
-                ui.Click(closeButton);
-                ui.WaitFor(() => !form.Visible);
-                ui.On(() => tray.MenuItems[0].PerformClick());
-                ui.WaitFor(() => form.Visible);
+                    ui.Click(closeButton);
+                    ui.WaitFor(() => !form.Visible);
+                    ui.On(() => tray.MenuItems[0].PerformClick());
+                    ui.WaitFor(() => form.Visible);
 
-                ui.Click(closeButton);
-                ui.WaitFor(() => !form.Visible);
-                int port = new CloudpcBusiness().GetCloudpc().port;
-                UiThread.Until(() => Answers(port), "the web server's answer");
-                ui.WaitFor(() => form.Visible);
+                    ui.Click(closeButton);
+                    ui.WaitFor(() => !form.Visible);
+                    UiThread.Until(() => Answers(port), "the web server's answer");
+                    ui.WaitFor(() => form.Visible);
 
-                ui.On(() => tray.MenuItems[1].PerformClick());
-                Assert.True(ui.Ended(), "the program did not end on the tray's Close");
-                UiThread.Until(() => !Answers(port), "the web server to stop");
+                    ui.On(() => tray.MenuItems[1].PerformClick());
+                    Assert.True(ui.Ended(), "the program did not end on the tray's Close");
+                    UiThread.Until(() => !Answers(port), "the web server to stop");
+                }
+            }
+            finally
+            {
+                new CloudpcBusiness().UpdateCloudpcPort(cloudpcPort);
+                // The event log is trimmed at most every 6 hours of a process: the next start in this run
+                // trims at once, as a program's first start does.
+                typeof(EventlogCheckManager).GetField("lastCheckTime", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(EventlogCheckManager.Instance, DateTime.MinValue);
             }
         }
 
@@ -112,6 +126,13 @@ namespace IxdaLin.Tests
             {
                 ServicesManager.Instance.InitServices();
             }
+            // A main window made earlier in this process left its pages registered under these names, which
+            // the servers take once; a fresh start has none.
+            foreach (string name in new[] { "StateUserControl", "AccountUserControl", "ManageAccountUserControl" })
+            {
+                WebSocketServer.Instance.RemoveWebsocketClientChangedObserver(name);
+            }
+            PCServiceServer.Instance.RemoveWebserverChangedObserver("SettingsUserControl");
             MainUserControl mainUserControl = new MainUserControl(this);
             typeof(MainForm).GetField("mainUserControl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, mainUserControl);
             Panel panel = (Panel)Controls.Find("panel_Main", true)[0];
@@ -129,45 +150,85 @@ namespace IxdaLin.Tests
     }
 
     /// <summary>
-    /// Runs a form with Application.Run on its own thread, as the program's main thread does, and
-    /// lets a test act on it from outside; every wait is bounded.
+    /// Shows a form as the program's main form and lets a test act on it from outside; every wait is bounded.
+    /// Mono sends the await continuations of every UI thread to the one thread that first made its
+    /// WindowsFormsSynchronizationContext, so the forms live on that thread (whose loop runs for the whole run:
+    /// made here, unless another test's UI thread came first), and a form's closing stands for the end of
+    /// Application.Run(form).
     /// </summary>
     internal sealed class UiThread : IDisposable
     {
         public const int Timeout = 20000;
+        private static readonly SynchronizationContext Loop;
+        private static UiThread current;
         public Form Form { get; private set; }
         private Thread thread;
         private Exception error;
-        private System.Collections.Generic.List<Form> formsBefore;
+        private readonly ManualResetEventSlim closed = new ManualResetEventSlim();
+        private List<Form> formsBefore;
+        private List<KeyValuePair<IDictionary, Hashtable>> observersBefore;
 
-        /// <summary>Mono keeps the forms of ended threads in OpenForms: a form of this run is one that was not there before.</summary>
-        public bool Own(Form form)
+        static UiThread()
         {
-            return !formsBefore.Contains(form);
+            ManualResetEventSlim made = new ManualResetEventSlim();
+            Thread loop = new Thread(() =>
+            {
+                new WindowsFormsSynchronizationContext();
+                made.Set();
+                Application.Run();
+            }) { IsBackground = true, Name = "UiThread" };
+            loop.SetApartmentState(ApartmentState.STA);
+            loop.Start();
+            made.Wait(Timeout);
+            Loop = new WindowsFormsSynchronizationContext();
+
+            // An exception a handler lets out is kept for the test (without a handler Mono ends the loop).
+            // Mono's own painting of a transparent control whose parent a step switch has just taken away
+            // throws in Control.PaintControlBackground; it loses nothing but that paint.
+            Application.ThreadException += (sender, e) =>
+            {
+                UiThread ui = current;
+                bool monoPaint = e.Exception is NullReferenceException
+                    && e.Exception.StackTrace.TrimStart().StartsWith("at System.Windows.Forms.Control.PaintControlBackground");
+                if (ui != null && Thread.CurrentThread == ui.thread && !monoPaint)
+                {
+                    ui.error = e.Exception;
+                }
+            };
         }
 
         public static UiThread Run(Func<Form> create)
         {
             UiThread ui = new UiThread();
             ui.formsBefore = Application.OpenForms.Cast<Form>().ToList();
-            ui.thread = new Thread(() =>
+            ui.observersBefore = ObserverRegistries().Select(d => new KeyValuePair<IDictionary, Hashtable>(d, new Hashtable(d))).ToList();
+            current = ui;
+            using (ExecutionContext.SuppressFlow())
             {
-                try
+                Loop.Post(state =>
                 {
-                    Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException, true);
-                    ui.Form = create();
-                    Application.Run(ui.Form);
-                }
-                catch (Exception ex)
-                {
-                    ui.error = ex;
-                }
-            });
-            ui.thread.SetApartmentState(ApartmentState.STA);
-            ui.thread.IsBackground = true;
-            ui.thread.Start();
+                    try
+                    {
+                        ui.thread = Thread.CurrentThread;
+                        Form form = create();
+                        form.FormClosed += (sender, e) => ui.closed.Set();
+                        ui.Form = form;
+                        form.Show();
+                    }
+                    catch (Exception ex)
+                    {
+                        ui.error = ex;
+                    }
+                }, null);
+            }
             ui.WaitUntil(() => ui.error != null || (ui.Form != null && ui.Form.IsHandleCreated), "the form's handle");
             return ui;
+        }
+
+        /// <summary>Mono keeps the forms of ended threads in OpenForms: a form of this run is one that was not there before.</summary>
+        public bool Own(Form form)
+        {
+            return !formsBefore.Contains(form);
         }
 
         /// <summary>A private field of the program's classes, as declared in target's type or a base.</summary>
@@ -187,12 +248,12 @@ namespace IxdaLin.Tests
         /// <summary>Runs f on the UI thread (also while a modal dialog of it is open).</summary>
         public T On<T>(Func<T> f)
         {
-            Assert.Null(error);
+            ThrowError();
             if (!Form.InvokeRequired)
             {
                 return f();
             }
-            IAsyncResult result = Form.BeginInvoke(f);
+            IAsyncResult result = Post(f);
             Assert.True(result.AsyncWaitHandle.WaitOne(Timeout), "the UI thread did not answer");
             return (T)Form.EndInvoke(result);
         }
@@ -211,10 +272,22 @@ namespace IxdaLin.Tests
         /// <summary>Clicks a control that opens a modal dialog, without waiting for the dialog to close.</summary>
         public void ClickOpeningDialog(Control control)
         {
-            Form.BeginInvoke((MethodInvoker)(() => OnClick.Invoke(control, new object[] { EventArgs.Empty })));
+            Post((MethodInvoker)(() => OnClick.Invoke(control, new object[] { EventArgs.Empty })));
         }
 
         private static readonly MethodInfo OnClick = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// Queues d on the UI thread as its message loop runs it, without this thread's execution context (whose
+        /// culture would replace, for that call, the culture the program set on its UI thread).
+        /// </summary>
+        private IAsyncResult Post(Delegate d)
+        {
+            using (ExecutionContext.SuppressFlow())
+            {
+                return Form.BeginInvoke(d);
+            }
+        }
 
         public T Find<T>(Control root, string name) where T : Control
         {
@@ -246,7 +319,15 @@ namespace IxdaLin.Tests
         private void WaitUntil(Func<bool> condition, string what)
         {
             Until(condition, what);
-            Assert.Null(error);
+            ThrowError();
+        }
+
+        private void ThrowError()
+        {
+            if (error != null)
+            {
+                throw new TargetInvocationException("the UI thread failed", error);
+            }
         }
 
         public static void Until(Func<bool> condition, string what)
@@ -259,21 +340,36 @@ namespace IxdaLin.Tests
             }
         }
 
-        /// <summary>True when Application.Run has returned without an exception.</summary>
+        /// <summary>True when the form has closed (the end of Application.Run(form)) without an exception.</summary>
         public bool Ended(int milliseconds = Timeout)
         {
-            return thread.Join(milliseconds) && error == null;
+            return closed.Wait(milliseconds) && error == null;
         }
 
-        /// <summary>Closes the open dialogs one by one, then ends the thread's message loop.</summary>
+        /// <summary>
+        /// Where the program's servers and helpers keep the observers its pages register by name on Load.
+        /// </summary>
+        private static IEnumerable<IDictionary> ObserverRegistries()
+        {
+            yield return (IDictionary)Field(FileIndexHelper.Instance, "observers");
+            yield return (IDictionary)Field(ServicesManager.Instance, "networkChangedObservers");
+            yield return (IDictionary)Field(ClientStatusManager.Instance, "observers");
+            yield return (IDictionary)Field(WebSocketServer.Instance, "websocketClientChangedObserver");
+            yield return (IDictionary)Field(PCServiceServer.Instance, "webserverChangedObserver");
+        }
+
+        /// <summary>
+        /// Closes the open dialogs one by one, then the form; and puts back the observers registered before,
+        /// so the pages of this closed window do not stay registered in place of those of another test's.
+        /// </summary>
         public void Dispose()
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(Timeout);
-            while (thread.IsAlive && DateTime.UtcNow < end)
+            while (Form != null && !Form.IsDisposed && DateTime.UtcNow < end)
             {
                 try
                 {
-                    Form.BeginInvoke((MethodInvoker)(() =>
+                    Post((MethodInvoker)(() =>
                     {
                         Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != Form && f.Visible && Own(f));
                         if (top != null)
@@ -282,14 +378,29 @@ namespace IxdaLin.Tests
                         }
                         else
                         {
-                            Application.ExitThread();
+                            Form.Dispose();
                         }
                     }));
                 }
                 catch (InvalidOperationException)
                 {
                 }
-                thread.Join(500);
+                Thread.Sleep(200);
+            }
+            current = null;
+            foreach (KeyValuePair<IDictionary, Hashtable> registry in observersBefore)
+            {
+                lock (registry.Key)
+                {
+                    foreach (object name in registry.Key.Keys.Cast<object>().ToList())
+                    {
+                        registry.Key.Remove(name);
+                    }
+                    foreach (DictionaryEntry entry in registry.Value)
+                    {
+                        registry.Key[entry.Key] = entry.Value;
+                    }
+                }
             }
         }
     }

@@ -137,10 +137,7 @@ namespace IxdaLin.Tests
         {
             ui.On(() => ((FolderBrowserDialog)UiThread.Field(folderStep, "folderBrowserDialog1")).SelectedPath = parent);
             ui.ClickOpeningDialog(ui.Find<Label>(folderStep, "label_ChangeSysfolderButton"));
-            Form dialog = ui.WaitFor(() =>
-            {
-                return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && ui.Own(f) && f.Text == "Browse For Folder");
-            });
+            Form dialog = ui.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && ui.Own(f) && f.Text == "Browse For Folder"));
             // Until its modal loop runs, the dialog forgets a click; click OK until it closes.
             ui.WaitFor(() =>
             {
