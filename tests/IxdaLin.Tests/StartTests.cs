@@ -122,17 +122,17 @@ namespace IxdaLin.Tests
                 return;
             }
             typeof(MainForm).GetMethod("addContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
-            if (!wizardShown)
-            {
-                ServicesManager.Instance.InitServices();
-            }
             // A main window made earlier in this process left its pages registered under these names, which
-            // the servers take once; a fresh start has none.
+            // the servers take once and call when the server starts; a fresh start has none.
             foreach (string name in new[] { "StateUserControl", "AccountUserControl", "ManageAccountUserControl" })
             {
                 WebSocketServer.Instance.RemoveWebsocketClientChangedObserver(name);
             }
             PCServiceServer.Instance.RemoveWebserverChangedObserver("SettingsUserControl");
+            if (!wizardShown)
+            {
+                ServicesManager.Instance.InitServices();
+            }
             MainUserControl mainUserControl = new MainUserControl(this);
             typeof(MainForm).GetField("mainUserControl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, mainUserControl);
             Panel panel = (Panel)Controls.Find("panel_Main", true)[0];
