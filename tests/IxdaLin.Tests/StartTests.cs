@@ -36,7 +36,7 @@ namespace IxdaLin.Tests
             using (UiThread ui = UiThread.Run(() => new MainForm()))
             {
                 UnsupportedDeviceFormDialog dialog = ui.WaitForForm<UnsupportedDeviceFormDialog>();
-                Assert.Contains("not supported", ui.Text(dialog, "label_Message"));
+                Assert.Equal(string.Format(Properties.strings.ErrorMsgUnsupportedDevice, Properties.Resources.AppName), ui.Text(dialog, "label_Message"));
                 ui.Click(ui.Find<Label>(dialog, "label_OKButton"));
                 Assert.True(ui.Ended(), "the program did not end after the dialog");
             }
@@ -167,6 +167,7 @@ namespace IxdaLin.Tests
         private readonly ManualResetEventSlim closed = new ManualResetEventSlim();
         private List<Form> formsBefore;
         private List<KeyValuePair<IDictionary, Hashtable>> observersBefore;
+        private System.Globalization.CultureInfo cultureBefore;
 
         static UiThread()
         {
@@ -210,6 +211,7 @@ namespace IxdaLin.Tests
                     try
                     {
                         ui.thread = Thread.CurrentThread;
+                        ui.cultureBefore = Thread.CurrentThread.CurrentUICulture;
                         Form form = create();
                         form.FormClosed += (sender, e) => ui.closed.Set();
                         ui.Form = form;
@@ -386,6 +388,11 @@ namespace IxdaLin.Tests
                 {
                 }
                 Thread.Sleep(200);
+            }
+            // The next start begins in the culture the program found, not in the one this run chose.
+            using (ExecutionContext.SuppressFlow())
+            {
+                Loop.Post(state => Thread.CurrentThread.CurrentUICulture = cultureBefore, null);
             }
             current = null;
             foreach (KeyValuePair<IDictionary, Hashtable> registry in observersBefore)

@@ -38,6 +38,15 @@ namespace IxdaLin.Tests
                 Assert.Equal(strings.ResourceManager.GetString("SysfolderSelectPathLabel", zhTW), ui.Text(folder, "label_Title"));
                 Assert.Equal(strings.ResourceManager.GetString("NextButton", zhTW), ui.Text(folder, "label_NextButton"));
                 Assert.Equal("zh-TW", ui.On(() => ((SetupWizardUserControl)UiThread.Field(wizard, "setupWizardUserControl")).GetCloudpc().locale));
+
+                EnterAccount(ui, ToAccountStep(ui, wizard, root, folder), "ann", "Ann", "pd", "pd", null);
+                Control download = Step<DownloadAppUserControl>(ui, wizard);
+                Assert.Equal(strings.ResourceManager.GetString("DownloadAppTitleLabel", zhTW), ui.Text(download, "label_Title"));
+                Assert.Equal(string.Format(strings.ResourceManager.GetString("DownloadAppInfoLabel", zhTW), Resources.AppName, "ann"), ui.Text(download, "label_Info"));
+                ui.Click(ui.Find<Label>(download, "label_NextButton"));
+                Control tutorial = Step<TutorialUserControl>(ui, wizard);
+                Assert.Equal(string.Format(strings.ResourceManager.GetString("TutorialTitleLabel", zhTW), Resources.AppName), ui.Text(tutorial, "label_Title"));
+                Assert.Equal(strings.ResourceManager.GetString("FinishButton", zhTW), ui.Text(tutorial, "label_FinishButton"));
             }));
         }
 
@@ -94,8 +103,12 @@ namespace IxdaLin.Tests
             {
                 Control account = ToAccountStep(ui, wizard, root);
                 EnterAccount(ui, account, "ann", "Ann", "pd", "pd", null);
-                ui.Click(ui.Find<Label>(Step<DownloadAppUserControl>(ui, wizard), "label_NextButton"));
-                ui.Click(ui.Find<Label>(Step<TutorialUserControl>(ui, wizard), "label_FinishButton"));
+                Control download = Step<DownloadAppUserControl>(ui, wizard);
+                Assert.Equal(strings.DownloadAppTitleLabel, ui.Text(download, "label_Title"));
+                ui.Click(ui.Find<Label>(download, "label_NextButton"));
+                Control tutorial = Step<TutorialUserControl>(ui, wizard);
+                Assert.Equal(strings.FinishButton, ui.Text(tutorial, "label_FinishButton"));
+                ui.Click(ui.Find<Label>(tutorial, "label_FinishButton"));
 
                 ui.WaitFor(() => !wizard.Visible);
                 ui.WaitFor(() => ui.Find<Panel>(ui.Form, "panel_Main").Controls.OfType<MainUserControl>().Any());
@@ -123,9 +136,9 @@ namespace IxdaLin.Tests
             return Step<SysfolderSettingUserControl>(ui, wizard);
         }
 
-        private static Control ToAccountStep(UiThread ui, SetupWizardForm wizard, string root)
+        private static Control ToAccountStep(UiThread ui, SetupWizardForm wizard, string root, Control folder = null)
         {
-            Control folder = ToFolderStep(ui, wizard);
+            folder = folder ?? ToFolderStep(ui, wizard);
             ChooseFolder(ui, folder, root);
             ui.WaitFor(() => ui.Text(folder, "label_SysfolderPath") != "");
             ui.Click(ui.Find<Label>(folder, "label_NextButton"));

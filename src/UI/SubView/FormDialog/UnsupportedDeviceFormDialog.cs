@@ -10,7 +10,7 @@ namespace IxdaLin.UI.SubView.FormDialog
     {
         public UnsupportedDeviceFormDialog(BasicForm parent)
             : base(parent, strings.Dialog_ErrorTitle,
-                  String.Format("This device is not supported. {0} runs only on PELRAVEL devices.", Resources.AppName))
+                  String.Format(strings.ErrorMsgUnsupportedDevice, Resources.AppName))
         {
         }
     }

@@ -30,8 +30,8 @@ namespace IxdaLin.UI.SubView.SetupWizard
 
         public override void PerformLocalization()
         {
-            label_Title.Text = "Download the app";
-            label_Info.Text = String.Format("Install the {0} app on your phone.\n\nThen sign in with your account \"{1}\" and its password.",
+            label_Title.Text = strings.DownloadAppTitleLabel;
+            label_Info.Text = String.Format(strings.DownloadAppInfoLabel,
                 Resources.AppName, uservo == null ? "" : uservo.userid);
             label_NextButton.Text = strings.NextButton;
         }

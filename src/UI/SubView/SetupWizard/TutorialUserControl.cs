@@ -31,10 +31,10 @@ namespace IxdaLin.UI.SubView.SetupWizard
         public override void PerformLocalization()
         {
             string sysfolder = parentView == null ? "" : parentView.GetCloudpc().sysfolder;
-            label_Title.Text = String.Format("How to use {0}", Resources.AppName);
-            label_Info.Text = String.Format("1. Put the files you want on your phone in {0}.\n\n2. Open the app on your phone and sign in as \"{1}\".\n\n3. {2} keeps running in the system tray: open this window from its menu.",
+            label_Title.Text = String.Format(strings.TutorialTitleLabel, Resources.AppName);
+            label_Info.Text = String.Format(strings.TutorialInfoLabel,
                 sysfolder, uservo == null ? "" : uservo.userid, Resources.AppName);
-            label_FinishButton.Text = "Finish";
+            label_FinishButton.Text = strings.FinishButton;
         }
 
         public override void RenderUITheme()
