@@ -351,6 +351,7 @@ namespace IxdaLin
                 wsClients.Remove(context.HttpContextId);
             }
             wsClients.Add(context.HttpContextId, client);
+            ebiz.addWsConnectedLog(context.HttpContextId);
         }
 
         protected override Task OnClientDisconnectedAsync(IWebSocketContext context)

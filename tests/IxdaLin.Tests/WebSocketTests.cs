@@ -63,6 +63,12 @@ namespace IxdaLin.Tests
                 Assert.Equal("127.0.0.1", WebSocketServer.Instance.GetClientIP(TestEnv.OwnerUserid, "ws-login-d1"));
             }
             Assert.True(Eventually(() => !WebSocketServer.Instance.IsOnline(TestEnv.OwnerUserid, "ws-login-d1")));
+
+            // The event log holds the connection's Connected row, then its Disconnected row.
+            string context = SQLiteManager.Instance.Query<string>("SELECT logkey2 FROM eventlog WHERE logkey1 = @msgid AND logdata = @did ORDER BY id DESC",
+                new { msgid = "1001", did = "ws-login-d1" }).First();
+            Assert.True(Eventually(() => SQLiteManager.Instance.Query<string>("SELECT logkey1 FROM eventlog WHERE logsubcate = @status AND logkey2 = @context ORDER BY id",
+                new { status = EventlogBusiness.LOG_SUBCATE_API_WS_STATUS, context }).SequenceEqual(new[] { "Connected", "Disconnected" })));
         }
 
         [Fact]
