@@ -25,13 +25,11 @@ namespace EmbedIO
 
     public class WebServerStateChangedEventArgs : EventArgs
     {
-        public WebServerStateChangedEventArgs(WebServerState oldState, WebServerState newState)
+        public WebServerStateChangedEventArgs(WebServerState newState)
         {
-            OldState = oldState;
             NewState = newState;
         }
 
-        public WebServerState OldState { get; }
         public WebServerState NewState { get; }
     }
 
@@ -189,11 +187,10 @@ namespace EmbedIO
 
         private void SetState(WebServerState newState)
         {
-            var old = State;
             State = newState;
             try
             {
-                StateChanged?.Invoke(this, new WebServerStateChangedEventArgs(old, newState));
+                StateChanged?.Invoke(this, new WebServerStateChangedEventArgs(newState));
             }
             catch (Exception e)
             {
