@@ -40,19 +40,14 @@ namespace EmbedIO
         internal readonly List<string> Prefixes = new List<string>();
         internal X509Certificate2 Certificate;
 
-        public HttpListenerMode Mode { get; private set; } = HttpListenerMode.EmbedIO;
-
         public WebServerOptions WithUrlPrefixes(params string[] urlPrefixes)
         {
             Prefixes.AddRange(urlPrefixes ?? new string[0]);
             return this;
         }
 
-        public WebServerOptions WithMode(HttpListenerMode mode)
-        {
-            Mode = mode;
-            return this;
-        }
+        /// <summary>The program asks for HttpListenerMode.EmbedIO; this server has one mode only, so nothing is stored.</summary>
+        public WebServerOptions WithMode(HttpListenerMode mode) => this;
 
         public WebServerOptions WithCertificate(X509Certificate2 certificate)
         {
