@@ -18,13 +18,9 @@ namespace EmbedIO.WebSockets
         IPEndPoint RemoteEndPoint { get; }
     }
 
+    /// <summary>Only in OnMessageReceivedAsync's signature: the program reads none of its members, so it has none.</summary>
     public interface IWebSocketReceiveResult
     {
-        /// <summary>Length of the whole (reassembled) message.</summary>
-        int Count { get; }
-        bool EndOfMessage { get; }
-        /// <summary>0 = text, 1 = binary (System.Net.WebSockets.WebSocketMessageType values).</summary>
-        int MessageType { get; }
     }
 
     /// <summary>
@@ -117,7 +113,7 @@ namespace EmbedIO.WebSockets
                     message.SetLength(0);
                     try
                     {
-                        await OnMessageReceivedAsync(connection, data, new ReceiveResult(data.Length, (int)received.MessageType)).ConfigureAwait(false);
+                        await OnMessageReceivedAsync(connection, data, new ReceiveResult()).ConfigureAwait(false);
                     }
                     catch (Exception e)
                     {
@@ -145,10 +141,6 @@ namespace EmbedIO.WebSockets
 
         private sealed class ReceiveResult : IWebSocketReceiveResult
         {
-            public ReceiveResult(int count, int type) { Count = count; MessageType = type; }
-            public int Count { get; }
-            public bool EndOfMessage => true;
-            public int MessageType { get; }
         }
 
         private sealed class Connection : IWebSocketContext
