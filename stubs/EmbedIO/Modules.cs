@@ -81,15 +81,8 @@ namespace EmbedIO.Files
     {
         private static readonly Dictionary<string, string> MimeTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            [".html"] = "text/html; charset=utf-8", [".htm"] = "text/html; charset=utf-8",
-            [".css"] = "text/css; charset=utf-8", [".js"] = "application/javascript; charset=utf-8",
-            [".json"] = "application/json; charset=utf-8", [".map"] = "application/json; charset=utf-8",
-            [".txt"] = "text/plain; charset=utf-8", [".xml"] = "application/xml",
-            [".png"] = "image/png", [".jpg"] = "image/jpeg", [".jpeg"] = "image/jpeg", [".gif"] = "image/gif",
-            [".svg"] = "image/svg+xml", [".ico"] = "image/x-icon", [".webp"] = "image/webp", [".bmp"] = "image/bmp",
-            [".woff"] = "font/woff", [".woff2"] = "font/woff2", [".ttf"] = "font/ttf", [".otf"] = "font/otf",
-            [".eot"] = "application/vnd.ms-fontobject", [".pdf"] = "application/pdf",
-            [".mp4"] = "video/mp4", [".mp3"] = "audio/mpeg", [".zip"] = "application/zip",
+            // web_folder holds .html files only; any other file goes out as application/octet-stream.
+            [".html"] = "text/html; charset=utf-8",
         };
 
         private readonly string root;
