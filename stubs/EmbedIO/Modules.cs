@@ -146,8 +146,7 @@ namespace EmbedIO.Security
         {
             var request = context.Request;
             var response = context.Response;
-            var origin = request.Headers["Origin"];
-            response.Headers["Access-Control-Allow-Origin"] = origins == "*" || string.IsNullOrEmpty(origin) ? origins : Allowed(origins, origin);
+            response.Headers["Access-Control-Allow-Origin"] = origins;
             if (request.HttpVerb != HttpVerbs.Options)
                 return Task.FromResult(false);
 
@@ -158,14 +157,6 @@ namespace EmbedIO.Security
             response.Headers["Access-Control-Max-Age"] = "3600";
             response.StatusCode = 200;
             return Task.FromResult(true);
-        }
-
-        private static string Allowed(string list, string origin)
-        {
-            foreach (var item in list.Split(','))
-                if (string.Equals(item.Trim(), origin, StringComparison.OrdinalIgnoreCase))
-                    return origin;
-            return "null";
         }
     }
 }
