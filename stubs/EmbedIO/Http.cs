@@ -325,28 +325,16 @@ namespace EmbedIO
             context.Connection.Flush();
         }
 
+        /// <summary>The codes a response is sent with here; 100 and 101 are written out where they are sent.</summary>
         internal static string Reason(int code)
         {
             switch (code)
             {
-                case 100: return "Continue";
-                case 101: return "Switching Protocols";
                 case 200: return "OK";
-                case 201: return "Created";
-                case 204: return "No Content";
-                case 206: return "Partial Content";
-                case 301: return "Moved Permanently";
-                case 302: return "Found";
-                case 304: return "Not Modified";
                 case 400: return "Bad Request";
                 case 401: return "Unauthorized";
-                case 403: return "Forbidden";
                 case 404: return "Not Found";
-                case 405: return "Method Not Allowed";
-                case 413: return "Payload Too Large";
                 case 500: return "Internal Server Error";
-                case 501: return "Not Implemented";
-                case 503: return "Service Unavailable";
                 default: return code < 400 ? "OK" : "Error";
             }
         }
