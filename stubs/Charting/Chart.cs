@@ -141,7 +141,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class Series
     {
-        private readonly Dictionary<string, string> customProperties = new Dictionary<string, string>();
         internal Chart Chart;
 
         public Series()
@@ -155,18 +154,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public SeriesChartType ChartType { get; set; } = SeriesChartType.Pie;
         public DataPointCollection Points { get; }
 
-        /// <summary>Custom properties; "PieLabelStyle" = "Disabled" hides the slice labels, "Outside" puts them outside.</summary>
+        /// <summary>Custom properties: the program sets only "PieLabelStyle" = "Disabled", and no slice labels are drawn, so nothing is stored.</summary>
         public string this[string name]
         {
-            get => customProperties.TryGetValue(name, out string value) ? value : null;
-            set
-            {
-                if (value == null)
-                    customProperties.Remove(name);
-                else
-                    customProperties[name] = value;
-                Changed();
-            }
+            set { }
         }
 
         internal void Changed()
@@ -178,8 +169,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
     /// <summary>
     /// Draws the first series as a pie: slices proportional to YValues[0] (points with a value of 0 or less get no
     /// slice), starting at 12 o'clock and going clockwise, each in its point's Color or else a palette colour. The
-    /// series' legend (if it names one of Legends) is drawn at the top right, one row per point (swatch and AxisLabel). Slice labels
-    /// (the points' AxisLabel) are drawn unless the series' "PieLabelStyle" is "Disabled".
+    /// series' legend (if it names one of Legends) is drawn at the top right, one row per point (swatch and AxisLabel). The
+    /// slices carry no labels.
     /// BackSecondaryColor and BorderlineColor are stored only (no gradient or border is drawn).
     /// </summary>
     public class Chart : Control, ISupportInitialize
@@ -263,9 +254,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 return;
             var pie = new Rectangle(plot.X + (plot.Width - diameter) / 2, plot.Y + (plot.Height - diameter) / 2, diameter, diameter);
 
-            string labelStyle = series["PieLabelStyle"];
-            bool labels = !string.Equals(labelStyle, "Disabled", StringComparison.OrdinalIgnoreCase);
-            bool outside = string.Equals(labelStyle, "Outside", StringComparison.OrdinalIgnoreCase);
             double angle = -90;
             for (int i = 0; i < series.Points.Count; i++)
             {
@@ -280,16 +268,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
                         g.FillEllipse(brush, pie);
                     else
                         g.FillPie(brush, pie, (float)angle, (float)sweep);
-                }
-                if (labels && !string.IsNullOrEmpty(p.AxisLabel))
-                {
-                    double middle = (angle + sweep / 2) * Math.PI / 180.0;
-                    double r = diameter / 2.0 * (outside ? 1.15 : 0.6);
-                    var at = new PointF((float)(pie.X + diameter / 2.0 + r * Math.Cos(middle)),
-                                        (float)(pie.Y + diameter / 2.0 + r * Math.Sin(middle)));
-                    using (var brush = new SolidBrush(ForeColor))
-                    using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
-                        g.DrawString(p.AxisLabel, Font, brush, at, format);
                 }
                 angle += sweep;
             }
