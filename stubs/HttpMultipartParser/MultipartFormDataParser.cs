@@ -30,7 +30,6 @@ namespace HttpMultipartParser
         }
 
         public List<FilePart> Files { get; } = new List<FilePart>();
-        public List<ParameterPart> Parameters { get; } = new List<ParameterPart>();
 
         public static Task<MultipartFormDataParser> ParseAsync(Stream stream)
         {
@@ -39,7 +38,6 @@ namespace HttpMultipartParser
                 var result = new MultipartFormDataParser();
                 var parser = new StreamingMultipartFormDataParser(stream);
                 MemoryStream current = null;
-                parser.ParameterHandler += part => result.Parameters.Add(part);
                 parser.FileHandler += (name, fileName, contentType, disposition, buffer, bytes, partNumber, properties) =>
                 {
                     if (partNumber == 0)

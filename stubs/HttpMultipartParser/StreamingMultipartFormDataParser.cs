@@ -39,6 +39,7 @@ namespace HttpMultipartParser
     {
         private const int MaxLineLength = 16 * 1024;
         private const int MaxParameterLength = 1024 * 1024;
+        private const int BinaryBufferSize = 8192;
 
         private readonly Stream stream;
         private byte[] buf;
@@ -51,15 +52,13 @@ namespace HttpMultipartParser
             this.stream = stream ?? throw new ArgumentNullException(nameof(stream));
         }
 
-        public int BinaryBufferSize { get; set; } = 8192;
-
         public ParameterDelegate ParameterHandler { get; set; }
         public FileStreamDelegate FileHandler { get; set; }
         public StreamClosedDelegate StreamClosedHandler { get; set; }
 
         public void Run()
         {
-            int chunkSize = Math.Max(BinaryBufferSize, 1);
+            int chunkSize = BinaryBufferSize;
             buf = new byte[chunkSize * 2 + 1024];
             start = end = 0;
             eof = false;
