@@ -32,10 +32,6 @@ namespace IxdaLin.Manager
                 string error = null;
                 try
                 {
-                    if (!Directory.Exists(sourcePath))
-                    {
-                        throw new DirectoryNotFoundException(sourcePath);
-                    }
                     Directory.CreateDirectory(targetPath);
                     new FileBusiness().CopyFilesRecursively(sourcePath, targetPath);
                 }
