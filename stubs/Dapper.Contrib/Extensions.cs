@@ -1,4 +1,4 @@
-// Stand-in for the Dapper.Contrib package, which the package registry here does not serve.
+// Stand-in for Dapper.Contrib, which is not available to this build.
 // It holds only the members this program calls: [Table], [ExplicitKey] and Insert<T>, built on Dapper.
 using System;
 using System.Collections.Concurrent;

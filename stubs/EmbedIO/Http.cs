@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: HTTP context, request, response and the context extension methods, written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: HTTP context, request, response and the context extension methods, written from the program's calls.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: modules (base, action, static files, CORS) and small option holders, written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: modules (base, action, static files, CORS) and small option holders, written from the program's calls.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: Web API controllers and routes, written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: Web API controllers and routes, written from the program's calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: the web server (listening, TLS, HTTP/1.1 parsing, module dispatch), written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: the web server (listening, TLS, HTTP/1.1 parsing, module dispatch), written from the program's calls.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

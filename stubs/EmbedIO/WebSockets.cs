@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: the WebSocket module (upgrade on the server's own port, framing by System.Net.WebSockets.WebSocketProtocol).
+// Stand-in for EmbedIO, which is not available to this build: the WebSocket module (upgrade on the server's own port, framing by System.Net.WebSockets.WebSocketProtocol).
 using System;
 using System.Net;
 using System.Net.Sockets;

@@ -1,4 +1,4 @@
-// Stand-in for the HttpMultipartParser package: the package registry here does not serve it, so this is a small own parser with only the members IxdaLin calls.
+// Stand-in for HttpMultipartParser, which is not available to this build: a small own parser with only the members IxdaLin calls.
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
