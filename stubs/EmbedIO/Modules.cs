@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: modules (base, action, static files, CORS) and small option holders, written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: modules (base, action, static files, CORS) and small option holders, written from the program's calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,15 +81,8 @@ namespace EmbedIO.Files
     {
         private static readonly Dictionary<string, string> MimeTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            [".html"] = "text/html; charset=utf-8", [".htm"] = "text/html; charset=utf-8",
-            [".css"] = "text/css; charset=utf-8", [".js"] = "application/javascript; charset=utf-8",
-            [".json"] = "application/json; charset=utf-8", [".map"] = "application/json; charset=utf-8",
-            [".txt"] = "text/plain; charset=utf-8", [".xml"] = "application/xml",
-            [".png"] = "image/png", [".jpg"] = "image/jpeg", [".jpeg"] = "image/jpeg", [".gif"] = "image/gif",
-            [".svg"] = "image/svg+xml", [".ico"] = "image/x-icon", [".webp"] = "image/webp", [".bmp"] = "image/bmp",
-            [".woff"] = "font/woff", [".woff2"] = "font/woff2", [".ttf"] = "font/ttf", [".otf"] = "font/otf",
-            [".eot"] = "application/vnd.ms-fontobject", [".pdf"] = "application/pdf",
-            [".mp4"] = "video/mp4", [".mp3"] = "audio/mpeg", [".zip"] = "application/zip",
+            // web_folder holds .html files only; any other file goes out as application/octet-stream.
+            [".html"] = "text/html; charset=utf-8",
         };
 
         private readonly string root;
@@ -153,8 +146,7 @@ namespace EmbedIO.Security
         {
             var request = context.Request;
             var response = context.Response;
-            var origin = request.Headers["Origin"];
-            response.Headers["Access-Control-Allow-Origin"] = origins == "*" || string.IsNullOrEmpty(origin) ? origins : Allowed(origins, origin);
+            response.Headers["Access-Control-Allow-Origin"] = origins;
             if (request.HttpVerb != HttpVerbs.Options)
                 return Task.FromResult(false);
 
@@ -165,14 +157,6 @@ namespace EmbedIO.Security
             response.Headers["Access-Control-Max-Age"] = "3600";
             response.StatusCode = 200;
             return Task.FromResult(true);
-        }
-
-        private static string Allowed(string list, string origin)
-        {
-            foreach (var item in list.Split(','))
-                if (string.Equals(item.Trim(), origin, StringComparison.OrdinalIgnoreCase))
-                    return origin;
-            return "null";
         }
     }
 }

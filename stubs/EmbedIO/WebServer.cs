@@ -1,4 +1,4 @@
-// Stand-in for EmbedIO: the web server (listening, TLS, HTTP/1.1 parsing, module dispatch), written from the program's calls.
+// Stand-in for EmbedIO, which is not available to this build: the web server (listening, TLS, HTTP/1.1 parsing, module dispatch), written from the program's calls.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,13 +25,11 @@ namespace EmbedIO
 
     public class WebServerStateChangedEventArgs : EventArgs
     {
-        public WebServerStateChangedEventArgs(WebServerState oldState, WebServerState newState)
+        public WebServerStateChangedEventArgs(WebServerState newState)
         {
-            OldState = oldState;
             NewState = newState;
         }
 
-        public WebServerState OldState { get; }
         public WebServerState NewState { get; }
     }
 
@@ -42,19 +40,14 @@ namespace EmbedIO
         internal readonly List<string> Prefixes = new List<string>();
         internal X509Certificate2 Certificate;
 
-        public HttpListenerMode Mode { get; private set; } = HttpListenerMode.EmbedIO;
-
         public WebServerOptions WithUrlPrefixes(params string[] urlPrefixes)
         {
             Prefixes.AddRange(urlPrefixes ?? new string[0]);
             return this;
         }
 
-        public WebServerOptions WithMode(HttpListenerMode mode)
-        {
-            Mode = mode;
-            return this;
-        }
+        /// <summary>The program asks for HttpListenerMode.EmbedIO; this server has one mode only, so nothing is stored.</summary>
+        public WebServerOptions WithMode(HttpListenerMode mode) => this;
 
         public WebServerOptions WithCertificate(X509Certificate2 certificate)
         {
@@ -189,11 +182,10 @@ namespace EmbedIO
 
         private void SetState(WebServerState newState)
         {
-            var old = State;
             State = newState;
             try
             {
-                StateChanged?.Invoke(this, new WebServerStateChangedEventArgs(old, newState));
+                StateChanged?.Invoke(this, new WebServerStateChangedEventArgs(newState));
             }
             catch (Exception e)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the HttpMultipartParser package: the package registry here does not serve it, so this is a small own parser with only the members IxdaLin calls.
+// Stand-in for HttpMultipartParser, which is not available to this build: a small own parser with only the members IxdaLin calls.
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -30,7 +30,6 @@ namespace HttpMultipartParser
         }
 
         public List<FilePart> Files { get; } = new List<FilePart>();
-        public List<ParameterPart> Parameters { get; } = new List<ParameterPart>();
 
         public static Task<MultipartFormDataParser> ParseAsync(Stream stream)
         {
@@ -39,7 +38,6 @@ namespace HttpMultipartParser
                 var result = new MultipartFormDataParser();
                 var parser = new StreamingMultipartFormDataParser(stream);
                 MemoryStream current = null;
-                parser.ParameterHandler += part => result.Parameters.Add(part);
                 parser.FileHandler += (name, fileName, contentType, disposition, buffer, bytes, partNumber, properties) =>
                 {
                     if (partNumber == 0)
