@@ -21,10 +21,6 @@ namespace IxdaLin.Tests
     public class FilesTests : IClassFixture<ServerFixture>, ClientStatusObserver
     {
         private readonly ServerFixture server;
-        private readonly HttpClient http = new HttpClient(new HttpClientHandler
-        {
-            ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => true
-        }) { Timeout = TimeSpan.FromSeconds(60) };
         private readonly List<string> transfers = new List<string>();
 
         public FilesTests(ServerFixture server)
@@ -32,22 +28,6 @@ namespace IxdaLin.Tests
             TestEnv.InitiatedCloudpc();
             FileIndexHelper.Instance.UpdateSysfolder(); // the system folder is watched from program start
             this.server = server;
-        }
-
-        private static bool WaitFor(Func<bool> condition, int seconds = 30)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
-        private static string Home(string userid)
-        {
-            return TestEnv.Sysfolder + "/Home/" + ServerFixture.User(userid);
         }
 
         private static byte[] Png(int width, int height)
@@ -95,7 +75,7 @@ namespace IxdaLin.Tests
 
         private int Upload(string did, string token, string filetype, string filenamefull, byte[] raw)
         {
-            HttpResponseMessage response = http.PostAsync($"https://127.0.0.1:{server.Port}/rest/file/upload_file",
+            HttpResponseMessage response = ServerFixture.Http.PostAsync($"https://127.0.0.1:{server.Port}/rest/file/upload_file",
                 UploadForm(did, token, filetype, filenamefull, new ByteArrayContent(raw))).Result;
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return (int)JObject.Parse(response.Content.ReadAsStringAsync().Result)["rcode"];
@@ -103,7 +83,7 @@ namespace IxdaLin.Tests
 
         private HttpResponseMessage Download(string did, string token, string userid, string filetype, string rawfile, string filenamefull = "")
         {
-            return http.GetAsync($"https://127.0.0.1:{server.Port}/rest/file/download_file/?did={did}&token={Uri.EscapeDataString(token)}" +
+            return ServerFixture.Http.GetAsync($"https://127.0.0.1:{server.Port}/rest/file/download_file/?did={did}&token={Uri.EscapeDataString(token)}" +
                 $"&userid={userid}&filetype={filetype}&rawfile={rawfile}&filenamefull={Uri.EscapeDataString(filenamefull)}").Result;
         }
 
@@ -129,13 +109,13 @@ namespace IxdaLin.Tests
 
             FileIndexHelper.Instance.StartIndexing(); // as the services do at program start
             Assert.False(FileIndexHelper.Instance.IsFileIndexFinished());
-            Assert.True(WaitFor(FileIndexHelper.Instance.IsFileIndexFinished));
+            Assert.True(TestEnv.WaitFor(FileIndexHelper.Instance.IsFileIndexFinished));
 
             string token = server.Login(TestEnv.OwnerUserid, "files-index-d1");
             Assert.Equal(new[] { "notes.txt", "notes.txt.bak", "photos", "pic.png", "todo.txt" },
                 Index("files-index-d1", token, folder).Select(r => (string)r["filename"]).OrderBy(n => n));
             Assert.Equal(5, (long)Row(Index("files-index-d1", token, folder), "notes.txt")["filesize"]);
-            Assert.True(WaitFor(() => new FileBusiness().GetFileimg(folder + "/photos/pic.png")?.thumb != null));
+            Assert.True(TestEnv.WaitFor(() => new FileBusiness().GetFileimg(folder + "/photos/pic.png")?.thumb != null));
 
             using (WsClient client = server.LoggedIn("files-index-u", "files-index-d2"))
             {
@@ -143,7 +123,7 @@ namespace IxdaLin.Tests
                 File.AppendAllText(folder + "/todo.txt", "bc");
                 File.Delete(folder + "/notes.txt");
                 Assert.NotNull(client.Next(7004, 30000));
-                Assert.True(WaitFor(() =>
+                Assert.True(TestEnv.WaitFor(() =>
                 {
                     JArray rows = Index("files-index-d1", token, folder);
                     return Row(rows, "added.txt") != null && Row(rows, "notes.txt") == null && Row(rows, "notes.txt.bak") != null
@@ -155,17 +135,17 @@ namespace IxdaLin.Tests
         [Fact]
         public void UploadWritesTheFileUnderTheUsersFolderAndIndexesIt()
         {
-            string home = Home("files-up");
+            string home = ServerFixture.Home("files-up");
             string token = server.Login("files-up", "files-up-d1");
             byte[] content = Enumerable.Range(0, 100000).Select(i => (byte)(i % 251)).ToArray();
 
             Assert.Equal(200, Upload("files-up-d1", token, "2", home + "/docs/data.bin", content));
 
             Assert.Equal(content, File.ReadAllBytes(home + "/docs/data.bin"));
-            Assert.True(WaitFor(() => (long?)Row(Index("files-up-d1", token, home), "data.bin")?["filesize"] == content.Length));
+            Assert.True(TestEnv.WaitFor(() => (long?)Row(Index("files-up-d1", token, home), "data.bin")?["filesize"] == content.Length));
             Assert.Equal(403, Upload("files-up-d1", token + "x", "2", home + "/bad.bin", content));
-            Assert.Equal(403, Upload("files-up-d1", token, "2", Home("files-up-other") + "/stolen.bin", content));
-            Assert.False(File.Exists(home + "/bad.bin") || File.Exists(Home("files-up-other") + "/stolen.bin"));
+            Assert.Equal(403, Upload("files-up-d1", token, "2", ServerFixture.Home("files-up-other") + "/stolen.bin", content));
+            Assert.False(File.Exists(home + "/bad.bin") || File.Exists(ServerFixture.Home("files-up-other") + "/stolen.bin"));
         }
 
         [Fact]
@@ -184,11 +164,11 @@ namespace IxdaLin.Tests
         [Fact]
         public void DownloadReturnsTheFileOrItsThumbnailAndRefusesABadToken()
         {
-            string home = Home("files-down");
+            string home = ServerFixture.Home("files-down");
             File.WriteAllText(home + "/letter.txt", "dear phone");
             File.WriteAllBytes(home + "/shot.png", Png(90, 90));
             FileIndexHelper.Instance.CreateFileIndex(home);
-            Assert.True(WaitFor(() => new FileBusiness().GetFileimg(home + "/shot.png")?.thumb != null));
+            Assert.True(TestEnv.WaitFor(() => new FileBusiness().GetFileimg(home + "/shot.png")?.thumb != null));
             string token = server.Login("files-down", "files-down-d1");
 
             HttpResponseMessage file = Download("files-down-d1", token, "files-down", "2", "0", home + "/letter.txt");
@@ -202,15 +182,15 @@ namespace IxdaLin.Tests
         [Fact]
         public void TransferStateShowsTheDeviceUploadingWhileTheBodyArrivesAndDownloading()
         {
-            string home = Home("files-state");
+            string home = ServerFixture.Home("files-state");
             string token = server.Login("files-state", "files-state-d1");
             ClientStatusManager.Instance.AddObserver(GetType().Name, this);
             SemaphoreSlim more = new SemaphoreSlim(0);
             SlowContent raw = new SlowContent(more);
 
-            Task<HttpResponseMessage> upload = http.PostAsync($"https://127.0.0.1:{server.Port}/rest/file/upload_file",
+            Task<HttpResponseMessage> upload = ServerFixture.Http.PostAsync($"https://127.0.0.1:{server.Port}/rest/file/upload_file",
                 UploadForm("files-state-d1", token, "2", home + "/slow.bin", raw));
-            Assert.True(WaitFor(() => ClientStatusManager.Instance.isFileTransfering("files-state", "files-state-d1")));
+            Assert.True(TestEnv.WaitFor(() => ClientStatusManager.Instance.isFileTransfering("files-state", "files-state-d1")));
             more.Release();
             Assert.Equal(200, (int)JObject.Parse(upload.Result.Content.ReadAsStringAsync().Result)["rcode"]);
             Assert.False(ClientStatusManager.Instance.isFileTransfering("files-state", "files-state-d1"));
@@ -221,24 +201,6 @@ namespace IxdaLin.Tests
                 Assert.Equal(new[] { "up files-state files-state-d1 True", "up files-state files-state-d1 False",
                     "down files-state files-state-d1 True", "down files-state files-state-d1 False" }, transfers.Where(t => t.Contains("files-state")));
             }
-        }
-
-        [Fact]
-        public void TestSysFolderPathSaysWhyAFolderCannotBeTheSystemFolder()
-        {
-            string root = TestEnv.Root + "/sysfolder-" + Guid.NewGuid().ToString("N");
-            Directory.CreateDirectory(root + "/used");
-            File.WriteAllText(root + "/used/file.txt", "x");
-            File.WriteAllText(root + "/plainfile", "x");
-            SysfolderSettingHelper helper = SysfolderSettingHelper.Instance;
-
-            helper.TestSysFolderPath(root + "/new/IxdaLinCloud");
-            helper.SetSysFolderPath(root + "/new/IxdaLinCloud");
-            Assert.True(Directory.Exists(root + "/new/IxdaLinCloud/Home"));
-            Assert.Equal(Properties.strings.ErrorMsgPELRAVELCloudDirectoryAlreadyExists,
-                Assert.Throws<ArgumentException>(() => helper.TestSysFolderPath(root + "/used")).Message);
-            Assert.StartsWith(string.Format(Properties.strings.ErrorMsgInvalidPELRAVELCloudDirectory, ""),
-                Assert.Throws<ArgumentException>(() => helper.TestSysFolderPath(root + "/plainfile/IxdaLinCloud")).Message);
         }
 
         /// <summary>A raw part that sends half its bytes, then the rest when released.</summary>

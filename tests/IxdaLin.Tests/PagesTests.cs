@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using IxdaLin.Business;
 using IxdaLin.Data.Database;
@@ -23,48 +22,79 @@ namespace IxdaLin.Tests
 {
     /// <summary>
     /// The main window's pages as a user drives them: one MainForm holding MainUserControl, made as MainForm_Load makes it
-    /// after the device check, lives on its own UI thread for the whole run (its pages stay registered as observers of
-    /// the servers, so that thread keeps pumping). Clicks go through the controls' own Click events; modal dialogs are
-    /// found among the open forms and answered from the test thread while the page waits in ShowDialog.
+    /// after the device check (the fixture serves in place of the services) and opened from the tray, stays open for the
+    /// whole run (its pages stay registered as observers of the servers).
     /// </summary>
     public class PagesTests : IClassFixture<ServerFixture>
     {
+        private static UiThread ui;
+        private static MainUserControl main;
         private readonly ServerFixture server;
 
         public PagesTests(ServerFixture server)
         {
             TestEnv.InitiatedCloudpc();
             this.server = server;
-            Ui.Start();
+            if (ui == null)
+            {
+                ui = UiThread.Run(() => new MainFormBehindCheck(false));
+                main = ui.WaitFor(() => UiThread.Field<MainUserControl>(ui.Form, "mainUserControl"));
+                // The program starts in the tray: the user opens the window from the tray menu.
+                ui.On(() => UiThread.Field<NotifyIcon>(ui.Form, "notifyIcon_Main").ContextMenu.MenuItems[0].PerformClick());
+                // The first page, shown once MainUserControl has loaded.
+                ui.WaitFor(() => Page("stateUserControl")?.IsHandleCreated == true);
+            }
+        }
+
+        private static Control Page(string field)
+        {
+            return UiThread.Field<Control>(main, field);
+        }
+
+        private static Control ShowSettings()
+        {
+            ui.Click(main, "label_SettingButton");
+            return Page("settingsUserControl");
+        }
+
+        /// <summary>
+        /// The page's file dialog, set to open in an empty folder (Mono's dialog deadlocks when it is closed while it
+        /// still makes thumbnails of the pictures in the folder it shows).
+        /// </summary>
+        private static FileDialog FileDialogOf(Control page)
+        {
+            FileDialog fileDialog = UiThread.Field<FileDialog>(page, "openFileDialog_Profileimg");
+            ui.On(() => fileDialog.InitialDirectory = Directory.CreateDirectory(TestEnv.Root + "/pages-empty").FullName);
+            return fileDialog;
         }
 
         [Fact]
         public void StatusShowsAUserOnlineWhileItsWebSocketClientIsLoggedIn()
         {
             string userid = ServerFixture.User("pages-state");
-            Ui.Click(Ui.Main, "label_StateButton");
-            Label state = Ui.Get(() => Ui.Field<Dictionary<string, Label>>(Ui.Page("stateUserControl"), "userStatusLabels")[userid]);
-            Assert.Equal("-", Ui.Get(() => state.Text));
+            ui.Click(main, "label_StateButton");
+            Label state = ui.On(() => UiThread.Field<Dictionary<string, Label>>(Page("stateUserControl"), "userStatusLabels")[userid]);
+            Assert.Equal("-", ui.On(() => state.Text));
 
             using (server.LoggedIn(userid, "pages-state-d1"))
             {
-                Assert.True(Ui.WaitFor(() => state.Text == "On"), "not shown online");
+                ui.WaitFor(() => state.Text == "On");
             }
-            Assert.True(Ui.WaitFor(() => state.Text == "-"), "not shown offline");
+            ui.WaitFor(() => state.Text == "-");
         }
 
         [Fact]
         public void SettingsRenamesThePc()
         {
             string oldName = new CloudpcBusiness().GetCloudpc().cloudpcname;
-            Control settings = Ui.ShowSettings();
+            Control settings = ShowSettings();
             try
             {
-                Ui.Do(() => Ui.Field<TextBox>(settings, "textBox_CloudpcNameSetting").Text = "  Pages PC  ");
-                Ui.Click(settings, "label_SaveCloudpcNameButton");
+                ui.On(() => UiThread.Field<TextBox>(settings, "textBox_CloudpcNameSetting").Text = "  Pages PC  ");
+                ui.Click(settings, "label_SaveCloudpcNameButton");
 
                 Assert.Equal("Pages PC", new CloudpcBusiness().GetCloudpc().cloudpcname);
-                Assert.Equal("Pages PC", Ui.Get(() => Ui.Field<Label>(Ui.Main, "label_CloudpcName").Text));
+                Assert.Equal("Pages PC", ui.On(() => UiThread.Field<Label>(main, "label_CloudpcName").Text));
             }
             finally
             {
@@ -75,15 +105,15 @@ namespace IxdaLin.Tests
         [Fact]
         public void SettingsNotifyIntervalSavesTheChosenInterval()
         {
-            Control settings = Ui.ShowSettings();
-            ComboBox combo = Ui.Field<ComboBox>(settings, "comboBox_NotifySetting");
-            int index = Ui.Get(() => combo.Items.IndexOf(strings.Setting_NotifyIntervalSetting_30min));
+            Control settings = ShowSettings();
+            ComboBox combo = UiThread.Field<ComboBox>(settings, "comboBox_NotifySetting");
+            int index = ui.On(() => combo.Items.IndexOf(strings.Setting_NotifyIntervalSetting_30min));
             try
             {
-                Ui.Do(() => combo.SelectedIndex = index);
+                ui.On(() => combo.SelectedIndex = index);
 
                 Assert.Equal(1800, new CloudpcBusiness().GetCloudpc().filenotify_timeinterval);
-                Assert.Equal(strings.Setting_NotifyIntervalSetting_30min, Ui.Get(() => Ui.Field<Label>(settings, "label_SelectNotifySetting").Text.Trim()));
+                Assert.Equal(strings.Setting_NotifyIntervalSetting_30min, ui.On(() => UiThread.Field<Label>(settings, "label_SelectNotifySetting").Text.Trim()));
             }
             finally
             {
@@ -94,19 +124,19 @@ namespace IxdaLin.Tests
         [Fact]
         public void SettingsStartOnBootTogglesTheRunValue()
         {
-            Control settings = Ui.ShowSettings();
+            Control settings = ShowSettings();
             Func<object> runValue = () => Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run")?.GetValue(Resources.AppName);
             bool wasOn = runValue() != null;
 
-            Ui.Click(settings, "pictureBox_CheckStartOnBoot");
+            ui.Click(settings, "pictureBox_CheckStartOnBoot");
             Assert.Equal(!wasOn, runValue() != null);
-            Ui.Click(settings, "label_CheckStartOnBoot");
+            ui.Click(settings, "label_CheckStartOnBoot");
             Assert.Equal(wasOn, runValue() != null);
             if (!wasOn)
             {
-                Ui.Click(settings, "label_CheckStartOnBoot");
+                ui.Click(settings, "label_CheckStartOnBoot");
                 Assert.Equal(Application.ExecutablePath, runValue());
-                Ui.Click(settings, "label_CheckStartOnBoot");
+                ui.Click(settings, "label_CheckStartOnBoot");
                 Assert.Null(runValue());
             }
         }
@@ -114,23 +144,24 @@ namespace IxdaLin.Tests
         [Fact]
         public void SettingsPortChangeRestartsTheServerAndATakenPortShowsTheHint()
         {
-            Control settings = Ui.ShowSettings();
+            Control settings = ShowSettings();
             TcpListener taken = new TcpListener(IPAddress.Any, ServerFixture.FreePort());
             taken.Start();
             int takenPort = ((IPEndPoint)taken.LocalEndpoint).Port;
             try
             {
-                Ui.Do(() => Ui.Field<TextBox>(settings, "textBox_CloudpcPort").Text = takenPort.ToString());
-                using (new Press(settings, "label_SaveCloudpcPortButton"))
+                ui.On(() => UiThread.Field<TextBox>(settings, "textBox_CloudpcPort").Text = takenPort.ToString());
+                using (ui.Press(settings, "label_SaveCloudpcPortButton"))
                 {
                 }
-                string hint = Ui.Answer<AlertFormDialog>(Ui.Close);
+                // Shown once the server listens: it tries the taken port a few times first.
+                string hint = ui.Answer<AlertFormDialog>(ui.Close, 60000);
                 int port = server.WaitListening();
 
                 Assert.NotEqual(takenPort, port);
                 Assert.Contains(string.Format(strings.Settings_PortAutoChangedHint, takenPort, port), hint);
                 Assert.Equal(port, new CloudpcBusiness().GetCloudpc().port);
-                Assert.Equal(port.ToString(), Ui.Get(() => Ui.Field<TextBox>(settings, "textBox_CloudpcPort").Text));
+                Assert.Equal(port.ToString(), ui.On(() => UiThread.Field<TextBox>(settings, "textBox_CloudpcPort").Text));
                 Assert.Equal(200, (int)server.Post("/rest/info/version", new { })["rcode"]);
             }
             finally
@@ -144,18 +175,18 @@ namespace IxdaLin.Tests
         {
             CultureInfo zh = CultureInfo.GetCultureInfo("zh-TW");
             Func<string, string> zhText = key => strings.ResourceManager.GetString(key, zh);
-            Control settings = Ui.ShowSettings();
-            ComboBox combo = Ui.Field<ComboBox>(settings, "comboBox_LocaleSetting");
+            Control settings = ShowSettings();
+            ComboBox combo = UiThread.Field<ComboBox>(settings, "comboBox_LocaleSetting");
             string[] langs = LocaleHelper.Instance.GetSupportedLangs();
             try
             {
-                Ui.Do(() => combo.SelectedIndex = Array.IndexOf(langs, "zh-TW"));
+                ui.On(() => combo.SelectedIndex = Array.IndexOf(langs, "zh-TW"));
 
                 Assert.Equal("zh-TW", new CloudpcBusiness().GetCloudpc().locale);
-                Assert.Equal(zhText("Setting_LocaleLabel"), Ui.Get(() => Ui.Field<Label>(settings, "label_LocaleSetting").Text));
+                Assert.Equal(zhText("Setting_LocaleLabel"), ui.On(() => UiThread.Field<Label>(settings, "label_LocaleSetting").Text));
                 Assert.Equal(new System.ComponentModel.ComponentResourceManager(typeof(SettingsUserControl)).GetString("label1.Text", zh),
-                    Ui.Get(() => Ui.Field<Label>(settings, "label1").Text));
-                Assert.Equal(zhText("SystemTray_Item_Open"), Ui.Get(() => Ui.Field<MenuItem>(Ui.Form, "menuItem_Main").Text));
+                    ui.On(() => UiThread.Field<Label>(settings, "label1").Text));
+                Assert.Equal(zhText("SystemTray_Item_Open"), ui.On(() => UiThread.Field<MenuItem>(ui.Form, "menuItem_Main").Text));
                 string[][] pages =
                 {
                     new[] { "label_StateButton", "stateUserControl", "Account_NameLabel", "Main_StateButton" },
@@ -166,52 +197,52 @@ namespace IxdaLin.Tests
                 };
                 foreach (string[] page in pages)
                 {
-                    Ui.Click(Ui.Main, page[0]);
-                    Assert.Contains(zhText(page[2]), Ui.Get(() => Ui.Texts(Ui.Page(page[1]))));
-                    Assert.Contains(zhText(page[3]), Ui.Get(() => Ui.Field<Label>(Ui.Main, page[0]).Text));
+                    ui.Click(main, page[0]);
+                    Assert.Contains(zhText(page[2]), ui.On(() => UiThread.Texts(Page(page[1]))));
+                    Assert.Contains(zhText(page[3]), ui.On(() => UiThread.Field<Label>(main, page[0]).Text));
                 }
-                Ui.Do(() => Ui.Main.SwitchToAddAccountView());
-                Assert.Contains(zhText("Account_AddAccountTitleLabel"), Ui.Get(() => Ui.Texts(Ui.Page("addAccountUserControl"))));
+                ui.On(() => main.SwitchToAddAccountView());
+                Assert.Contains(zhText("Account_AddAccountTitleLabel"), ui.On(() => UiThread.Texts(Page("addAccountUserControl"))));
             }
             finally
             {
-                Ui.ShowSettings();
-                Ui.Do(() => combo.SelectedIndex = Array.IndexOf(langs, "en"));
+                ShowSettings();
+                ui.On(() => combo.SelectedIndex = Array.IndexOf(langs, "en"));
             }
             Assert.Equal("en", new CloudpcBusiness().GetCloudpc().locale);
-            Assert.Equal(strings.Main_StateButton, Ui.Get(() => Ui.Field<Label>(Ui.Main, "label_StateButton").Text.Trim()));
+            Assert.Equal(strings.Main_StateButton, ui.On(() => UiThread.Field<Label>(main, "label_StateButton").Text.Trim()));
         }
 
         [Fact]
         public void SettingsChangeSysfolderMovesTheFolderButNotWhileIndexing()
         {
-            string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-move.txt";
+            string file = ServerFixture.Home(TestEnv.OwnerUserid) + "/pages-move.txt";
             File.WriteAllText(file, "moved");
             string newSysfolder = TestEnv.Root + "/pages-move/" + Resources.SysFolderName;
-            Control settings = Ui.ShowSettings();
+            Control settings = ShowSettings();
             try
             {
-                string many = Directory.CreateDirectory(TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-many").FullName;
+                string many = Directory.CreateDirectory(ServerFixture.Home(TestEnv.OwnerUserid) + "/pages-many").FullName;
                 for (int i = 0; i < 300; i++)
                 {
                     File.WriteAllText(many + "/f" + i + ".txt", "x");
                 }
                 FileIndexHelper.Instance.CreateFileIndex(many);
-                using (new Press(settings, "label_ChangeSysfolderButton"))
+                using (ui.Press(settings, "label_ChangeSysfolderButton"))
                 {
-                    Assert.Contains(strings.ErrorMsgFileBusyIndexing, Ui.Answer<AlertFormDialog>(Ui.Close));
+                    Assert.Contains(strings.ErrorMsgFileBusyIndexing, ui.Answer<AlertFormDialog>(ui.Close));
                 }
                 Directory.Delete(many, true);
-                WaitIndexed();
+                TestEnv.WaitIndexed();
                 Assert.Equal(TestEnv.Sysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
 
-                using (new Press(settings, "label_ChangeSysfolderButton"))
+                using (ui.Press(settings, "label_ChangeSysfolderButton"))
                 {
-                    Ui.ChooseFolder(Ui.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Root + "/pages-move");
+                    ui.ChooseFolder(UiThread.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Root + "/pages-move");
                 }
 
                 Assert.Equal(newSysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
-                Assert.Equal(newSysfolder, Ui.Get(() => Ui.Field<Label>(settings, "label_SysfolderVal").Text));
+                Assert.Equal(newSysfolder, ui.On(() => UiThread.Field<Label>(settings, "label_SysfolderVal").Text));
                 Assert.Equal("moved", File.ReadAllText(newSysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-move.txt"));
                 Assert.False(Directory.Exists(TestEnv.Sysfolder));
             }
@@ -223,26 +254,26 @@ namespace IxdaLin.Tests
                 }
                 new CloudpcBusiness().UpdateSysFolder(TestEnv.Sysfolder);
                 File.Delete(file);
-                WaitIndexed();
+                TestEnv.WaitIndexed();
             }
         }
 
         [Fact]
         public void MovingTheSystemFolderIntoItselfIsRefusedAndKeepsIt()
         {
-            string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-keep.txt";
+            string file = ServerFixture.Home(TestEnv.OwnerUserid) + "/pages-keep.txt";
             File.WriteAllText(file, "kept");
-            WaitIndexed();
-            Control settings = Ui.ShowSettings();
-            using (new Press(settings, "label_ChangeSysfolderButton"))
+            TestEnv.WaitIndexed();
+            Control settings = ShowSettings();
+            using (ui.Press(settings, "label_ChangeSysfolderButton"))
             {
-                Ui.ChooseFolder(Ui.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Sysfolder);
-                Ui.Answer<FileProcessingDialog>(dialog =>
+                ui.ChooseFolder(UiThread.Field<FolderBrowserDialog>(settings, "folderBrowserDialog_SysFolder"), TestEnv.Sysfolder);
+                ui.Answer<FileProcessingDialog>(dialog =>
                 {
-                    Assert.True(Ui.WaitFor(() => Ui.Field<PictureBox>(dialog, "pictureBox_Close").Visible), "no error shown");
+                    ui.WaitFor(() => UiThread.Field<PictureBox>(dialog, "pictureBox_Close").Visible);
                     Assert.Equal(string.Format(strings.ErrorMsgInvalidPELRAVELCloudDirectory, TestEnv.Sysfolder + "/" + Resources.SysFolderName),
-                        Ui.Get(() => Ui.Field<Label>(dialog, "label_Info").Text));
-                    Ui.Click(dialog, "pictureBox_Close");
+                        ui.On(() => UiThread.Field<Label>(dialog, "label_Info").Text));
+                    ui.Click(dialog, "pictureBox_Close");
                 });
             }
             Assert.Equal(TestEnv.Sysfolder, new CloudpcBusiness().GetCloudpc().sysfolder);
@@ -256,16 +287,16 @@ namespace IxdaLin.Tests
         {
             string userid = ServerFixture.User("pages-list");
             server.Login(userid, "pages-list-d1");
-            Ui.Click(Ui.Main, "label_AccountButton");
-            Control accounts = Ui.Page("accountUserControl");
-            TableLayoutPanel table = Ui.Field<TableLayoutPanel>(accounts, "accountTablePanel");
+            ui.Click(main, "label_AccountButton");
+            Control accounts = Page("accountUserControl");
+            TableLayoutPanel table = UiThread.Field<TableLayoutPanel>(accounts, "accountTablePanel");
 
-            string[] row = Ui.Get(() => Enumerable.Range(0, table.RowCount)
+            string[] row = ui.On(() => Enumerable.Range(0, table.RowCount)
                 .Select(r => Enumerable.Range(0, 6).Select(c => table.GetControlFromPosition(c, r)?.Text).ToArray())
                 .First(cells => cells[1] == "User " + userid));
             Assert.Equal("1", row[4]);
-            int[] body = Ui.Get(() => table.GetColumnWidths());
-            int[] header = Ui.Get(() => Ui.Field<TableLayoutPanel>(accounts, "headerTablePanel").GetColumnWidths());
+            int[] body = ui.On(() => table.GetColumnWidths());
+            int[] header = ui.On(() => UiThread.Field<TableLayoutPanel>(accounts, "headerTablePanel").GetColumnWidths());
             Assert.Equal(header[0], body[0] + body[1]);
             Assert.Equal(header.Skip(2).Take(3), body.Skip(2).Take(3));
         }
@@ -276,46 +307,46 @@ namespace IxdaLin.Tests
             string userid = "pages-add";
             string big = TestEnv.Root + "/pages-big.png";
             File.WriteAllBytes(big, new byte[Convert.ToInt32(Resources.MaxProfileimgSize) + 1]);
-            Ui.Click(Ui.Main, "label_AccountButton");
-            Ui.Click(Ui.Page("accountUserControl"), "label_AddAccountButton");
-            Control add = Ui.Page("addAccountUserControl");
-            Action<string, string, string> fill = (id, pd, pdConfirm) => Ui.Do(() =>
+            ui.Click(main, "label_AccountButton");
+            ui.Click(Page("accountUserControl"), "label_AddAccountButton");
+            Control add = Page("addAccountUserControl");
+            Action<string, string, string> fill = (id, pd, pdConfirm) => ui.On(() =>
             {
-                Ui.Field<TextBox>(add, "textBox_Account").Text = id;
-                Ui.Field<TextBox>(add, "textBox_Pd").Text = pd;
-                Ui.Field<TextBox>(add, "textBox_PdConfirm").Text = pdConfirm;
-                Ui.Field<TextBox>(add, "textBox_Name").Text = "Added";
-                Ui.Field<TextBox>(add, "textBox_Note").Text = "note";
+                UiThread.Field<TextBox>(add, "textBox_Account").Text = id;
+                UiThread.Field<TextBox>(add, "textBox_Pd").Text = pd;
+                UiThread.Field<TextBox>(add, "textBox_PdConfirm").Text = pdConfirm;
+                UiThread.Field<TextBox>(add, "textBox_Name").Text = "Added";
+                UiThread.Field<TextBox>(add, "textBox_Note").Text = "note";
             });
             foreach (var bad in new[] { Tuple.Create("x", "pd", strings.ErrorMsgInvalidUserid), Tuple.Create(TestEnv.OwnerUserid, "pd", strings.ErrorMsgUseridExists),
                 Tuple.Create(userid, "other", strings.ErrorMsgPdNotEqual) })
             {
                 fill(bad.Item1, "pd", bad.Item2);
-                using (new Press(add, "label_CreateAccountButton"))
+                using (ui.Press(add, "label_CreateAccountButton"))
                 {
-                    Assert.Contains(bad.Item3, Ui.Answer<AlertFormDialog>(Ui.Close));
+                    Assert.Contains(bad.Item3, ui.Answer<AlertFormDialog>(ui.Close));
                 }
             }
-            FileDialog fileDialog = Ui.FileDialogOf(add);
-            using (new Press(add, "label_ProfileImgButton"))
+            FileDialog fileDialog = FileDialogOf(add);
+            using (ui.Press(add, "label_ProfileImgButton"))
             {
-                Ui.ChooseFile(fileDialog, big);
-                Assert.Contains(strings.ErrorHintProfileimgTooLarge, Ui.Answer<AlertFormDialog>(Ui.Close));
+                ui.ChooseFile(fileDialog, big);
+                Assert.Contains(strings.ErrorHintProfileimgTooLarge, ui.Answer<AlertFormDialog>(ui.Close));
             }
             Assert.Null(new UserBusiness().GetUservoByUserid(userid));
 
             fill(userid, "pd", "pd");
-            using (new Press(add, "label_CreateAccountButton"))
+            using (ui.Press(add, "label_CreateAccountButton"))
             {
-                Ui.Answer<QRCodeFormDialog>(dialog =>
+                ui.Answer<QRCodeFormDialog>(dialog =>
                 {
-                    Assert.Contains(userid, Ui.Get(() => Ui.Texts(dialog)));
+                    Assert.Contains(userid, ui.On(() => UiThread.Texts(dialog)));
                     Assert.True(ShowsLoginQRCode(dialog, userid), "not the login QR code of " + userid);
-                    Ui.Click(dialog, "pictureBox_Close");
+                    ui.Click(dialog, "pictureBox_Close");
                 });
             }
             Assert.Equal("Added", new UserBusiness().GetUservoByUserid(userid).username);
-            Assert.Same(Ui.Page("accountUserControl"), Ui.Get(() => Ui.Field<Panel>(Ui.Main, "panel_Right").Controls[0]));
+            Assert.Same(Page("accountUserControl"), ui.On(() => UiThread.Field<Panel>(main, "panel_Right").Controls[0]));
         }
 
         [Fact]
@@ -328,19 +359,19 @@ namespace IxdaLin.Tests
                 face.Save(png, System.Drawing.Imaging.ImageFormat.Png);
             }
             Control manage = OpenManageAccount(userid);
-            Ui.Do(() =>
+            ui.On(() =>
             {
-                Ui.Field<TextBox>(manage, "textBox_Name").Text = "Renamed";
-                Ui.Field<TextBox>(manage, "textBox_Note").Text = "new note";
+                UiThread.Field<TextBox>(manage, "textBox_Name").Text = "Renamed";
+                UiThread.Field<TextBox>(manage, "textBox_Note").Text = "new note";
             });
-            FileDialog fileDialog = Ui.FileDialogOf(manage);
-            using (new Press(manage, "label_ProfileImgButton"))
+            FileDialog fileDialog = FileDialogOf(manage);
+            using (ui.Press(manage, "label_ProfileImgButton"))
             {
-                Ui.ChooseFile(fileDialog, png);
+                ui.ChooseFile(fileDialog, png);
             }
-            using (new Press(manage, "label_SaveButton"))
+            using (ui.Press(manage, "label_SaveButton"))
             {
-                Assert.Contains(strings.Account_SaveSuccessHint, Ui.Answer<AlertFormDialog>(Ui.Close));
+                Assert.Contains(strings.Account_SaveSuccessHint, ui.Answer<AlertFormDialog>(ui.Close));
             }
 
             Uservo uservo = new UserBusiness().GetUservoByUserid(userid);
@@ -354,15 +385,15 @@ namespace IxdaLin.Tests
         {
             string userid = ServerFixture.User("pages-pd");
             Control manage = OpenManageAccount(userid);
-            using (new Press(manage, "label_EditPdButton"))
+            using (ui.Press(manage, "label_EditPdButton"))
             {
-                Ui.Answer<EditPdFormDialog>(dialog =>
+                ui.Answer<EditPdFormDialog>(dialog =>
                 {
-                    Ui.Do(() => { Ui.Field<TextBox>(dialog, "textBox_Pd").Text = "new-pd"; Ui.Field<TextBox>(dialog, "textBox_PdConfirm").Text = "other"; });
-                    Ui.Click(dialog, "label_SaveButton");
-                    Assert.Equal(strings.ErrorMsgPdNotEqual, Ui.Get(() => Ui.Field<Label>(dialog, "label_PdError").Text));
-                    Ui.Do(() => Ui.Field<TextBox>(dialog, "textBox_PdConfirm").Text = "new-pd");
-                    Ui.Click(dialog, "label_SaveButton");
+                    ui.On(() => { UiThread.Field<TextBox>(dialog, "textBox_Pd").Text = "new-pd"; UiThread.Field<TextBox>(dialog, "textBox_PdConfirm").Text = "other"; });
+                    ui.Click(dialog, "label_SaveButton");
+                    Assert.Equal(strings.ErrorMsgPdNotEqual, ui.On(() => UiThread.Field<Label>(dialog, "label_PdError").Text));
+                    ui.On(() => UiThread.Field<TextBox>(dialog, "textBox_PdConfirm").Text = "new-pd");
+                    ui.Click(dialog, "label_SaveButton");
                 });
             }
             Assert.Equal(403, (int)server.Post("/rest/user/login", new { userid, pd = userid + "-pd", did = "pages-pd-d1" })["rcode"]);
@@ -376,24 +407,24 @@ namespace IxdaLin.Tests
             using (WsClient phone = server.LoggedIn(userid, "pages-device-d1"))
             {
                 Control manage = OpenManageAccount(userid);
-                using (new Press(manage, "label_GenerateQRCodeButton"))
+                using (ui.Press(manage, "label_GenerateQRCodeButton"))
                 {
-                    Ui.Answer<QRCodeFormDialog>(dialog =>
+                    ui.Answer<QRCodeFormDialog>(dialog =>
                     {
                         Assert.True(ShowsLoginQRCode(dialog, userid), "not the login QR code of " + userid);
-                        Ui.Click(dialog, "pictureBox_Close");
+                        ui.Click(dialog, "pictureBox_Close");
                     });
                 }
 
-                TableLayoutPanel devices = Ui.Field<TableLayoutPanel>(manage, "devicesTablePanel");
-                Assert.StartsWith("Phone pages-device-d1(" + strings.Account_OnlineState, Ui.Get(() => devices.GetControlFromPosition(0, 0).Text));
-                using (new Press(Ui.Get(() => devices.GetControlFromPosition(2, 0))))
+                TableLayoutPanel devices = UiThread.Field<TableLayoutPanel>(manage, "devicesTablePanel");
+                Assert.StartsWith("Phone pages-device-d1(" + strings.Account_OnlineState, ui.On(() => devices.GetControlFromPosition(0, 0).Text));
+                using (ui.Press(ui.On(() => devices.GetControlFromPosition(2, 0))))
                 {
-                    Assert.Contains(strings.Account_DeleteUserauthHint, Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "label_ConfirmButton")));
+                    Assert.Contains(strings.Account_DeleteUserauthHint, ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "label_ConfirmButton")));
                 }
                 Assert.Null(new UserBusiness().GetUserauthByUserIDAndDid(userid, "pages-device-d1"));
                 Assert.True(phone.Closed.Wait(10000), "the device's connection was not closed");
-                Assert.Equal(0, Ui.Get(() => Ui.Field<TableLayoutPanel>(manage, "devicesTablePanel").RowCount));
+                Assert.Equal(0, ui.On(() => UiThread.Field<TableLayoutPanel>(manage, "devicesTablePanel").RowCount));
             }
         }
 
@@ -402,30 +433,30 @@ namespace IxdaLin.Tests
         {
             string userid = ServerFixture.User("pages-delete");
             Control manage = OpenManageAccount(userid);
-            using (new Press(manage, "label_DeleteAccountButton"))
+            using (ui.Press(manage, "label_DeleteAccountButton"))
             {
-                Assert.Contains(strings.Account_DeleteAccountHint, Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "pictureBox_Close")));
+                Assert.Contains(strings.Account_DeleteAccountHint, ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "pictureBox_Close")));
             }
             Assert.NotNull(new UserBusiness().GetUservoByUserid(userid));
-            using (new Press(manage, "label_DeleteAccountButton"))
+            using (ui.Press(manage, "label_DeleteAccountButton"))
             {
-                Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "label_ConfirmButton"));
+                ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "label_ConfirmButton"));
             }
             Assert.Null(new UserBusiness().GetUservoByUserid(userid));
-            Assert.Same(Ui.Page("accountUserControl"), Ui.Get(() => Ui.Field<Panel>(Ui.Main, "panel_Right").Controls[0]));
+            Assert.Same(Page("accountUserControl"), ui.On(() => UiThread.Field<Panel>(main, "panel_Right").Controls[0]));
         }
 
         [Fact]
         public void DataUsageShowsTheDriveInThePieAndClearsDataAfterConfirmation()
         {
-            string file = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-usage.txt";
+            string file = ServerFixture.Home(TestEnv.OwnerUserid) + "/pages-usage.txt";
             File.WriteAllText(file, "usage");
             FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
-            WaitIndexed();
-            Ui.Click(Ui.Main, "label_UsageButton");
-            Control usage = Ui.Page("diskUsageUserControl");
+            TestEnv.WaitIndexed();
+            ui.Click(main, "label_UsageButton");
+            Control usage = Page("diskUsageUserControl");
             Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
-            double[] pie = Ui.Get(() => Ui.Field<System.Windows.Forms.DataVisualization.Charting.Chart>(usage, "chart_Usage").Series[0].Points.Select(p => p.YValues[0]).ToArray());
+            double[] pie = ui.On(() => UiThread.Field<System.Windows.Forms.DataVisualization.Charting.Chart>(usage, "chart_Usage").Series[0].Points.Select(p => p.YValues[0]).ToArray());
 
             Assert.Equal(3, pie.Length);
             Assert.Equal(cloudpc.diskused, pie[0]);
@@ -433,42 +464,28 @@ namespace IxdaLin.Tests
             Assert.InRange(pie[2], 0, cloudpc.disksize);
             Assert.Equal(cloudpc.disksize, pie.Sum());
 
-            using (new Press(usage, "label_ClearAllDataButton"))
+            using (ui.Press(usage, "label_ClearAllDataButton"))
             {
-                Assert.Contains(string.Format(strings.DataUsage_ClearAllHint, cloudpc.sysfolder), Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "pictureBox_Close")));
+                Assert.Contains(string.Format(strings.DataUsage_ClearAllHint, cloudpc.sysfolder), ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "pictureBox_Close")));
             }
             Assert.True(File.Exists(file));
-            using (new Press(usage, "label_ClearAllDataButton"))
+            using (ui.Press(usage, "label_ClearAllDataButton"))
             {
-                Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "label_ConfirmButton"));
+                ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "label_ConfirmButton"));
             }
             Assert.False(File.Exists(file));
             Assert.True(Directory.Exists(Path.GetDirectoryName(file)));
         }
 
-        /// <summary>Waits until the index is idle for a second (the folder watch may still bring the last changes).</summary>
-        private static void WaitIndexed()
-        {
-            DateTime idleSince = DateTime.UtcNow;
-            Assert.True(Ui.WaitFor(() =>
-            {
-                if (!FileIndexHelper.Instance.IsFileIndexFinished())
-                {
-                    idleSince = DateTime.UtcNow;
-                }
-                return DateTime.UtcNow - idleSince > TimeSpan.FromSeconds(1);
-            }, 60000), "indexing did not finish");
-        }
-
         private static Control OpenManageAccount(string userid)
         {
-            Ui.Click(Ui.Main, "label_AccountButton");
-            Control accounts = Ui.Page("accountUserControl");
-            TableLayoutPanel table = Ui.Field<TableLayoutPanel>(accounts, "accountTablePanel");
-            Control name = Ui.Get(() => table.Controls.Cast<Control>().First(c => (c.Tag as Uservo)?.userid == userid));
-            Ui.Click(name);
-            Control manage = Ui.Page("manageAccountUserControl");
-            Assert.Same(manage, Ui.Get(() => Ui.Field<Panel>(Ui.Main, "panel_Right").Controls[0]));
+            ui.Click(main, "label_AccountButton");
+            Control accounts = Page("accountUserControl");
+            TableLayoutPanel table = UiThread.Field<TableLayoutPanel>(accounts, "accountTablePanel");
+            Control name = ui.On(() => table.Controls.Cast<Control>().First(c => (c.Tag as Uservo)?.userid == userid));
+            ui.Click(name);
+            Control manage = Page("manageAccountUserControl");
+            Assert.Same(manage, ui.On(() => UiThread.Field<Panel>(main, "panel_Right").Controls[0]));
             return manage;
         }
 
@@ -480,7 +497,7 @@ namespace IxdaLin.Tests
                 .Select(f => f.GetValue(QRCodeLoginManager.Instance)).OfType<Dictionary<string, string>>().First();
             string key = keys.First(k => k.Value == userid).Key;
             string url = $"https://{cloudpc.host}:{cloudpc.port}/qrcodeLogin.html?cloudpcid={cloudpc.cloudpcid}&qrcodekey={key}";
-            Bitmap image = new Bitmap(Ui.Get(() => Ui.Field<PictureBox>(dialog, "pictureBox_QRCode").Image));
+            Bitmap image = new Bitmap(ui.On(() => UiThread.Field<PictureBox>(dialog, "pictureBox_QRCode").Image));
             foreach (QRCodeGenerator.ECCLevel level in Enum.GetValues(typeof(QRCodeGenerator.ECCLevel)))
             {
                 List<System.Collections.BitArray> modules = new QRCodeGenerator().CreateQrCode(url, level).ModuleMatrix;
@@ -497,8 +514,8 @@ namespace IxdaLin.Tests
         [Fact]
         public void AboutShowsTheProgramNameAndVersion()
         {
-            Ui.Click(Ui.Main, "label_AboutButton");
-            string texts = Ui.Get(() => Ui.Texts(Ui.Page("aboutUserControl")));
+            ui.Click(main, "label_AboutButton");
+            string texts = ui.On(() => UiThread.Texts(Page("aboutUserControl")));
 
             Assert.Contains(Resources.AppName, texts);
             Assert.Contains(typeof(PCServiceServer).Assembly.GetName().Version.ToString(), texts);
@@ -514,278 +531,33 @@ namespace IxdaLin.Tests
             {
                 notifyBusiness.SendAccountUpdatedNotify(uservo);
             }
-            Ui.Click(Ui.Main, "label_NotifyButton");
-            Control notify = Ui.Page("notifyUserControl");
-            Func<int> rows = () => Ui.Get(() => Ui.Field<TableLayoutPanel>(notify, "notifyTablePanel").Controls.Count / 3);
-            Func<string> pageInfo = () => Ui.Get(() => Ui.Field<Label>(notify, "label_PageInfo").Text.Trim());
+            ui.Click(main, "label_NotifyButton");
+            Control notify = Page("notifyUserControl");
+            Func<int> rows = () => ui.On(() => UiThread.Field<TableLayoutPanel>(notify, "notifyTablePanel").Controls.Count / 3);
+            Func<string> pageInfo = () => ui.On(() => UiThread.Field<Label>(notify, "label_PageInfo").Text.Trim());
 
             Assert.Equal(6, rows());
             Assert.Equal("1 / 2", pageInfo());
-            Ui.Click(notify, "label_NextButon");
+            ui.Click(notify, "label_NextButon");
             Assert.Equal(2, rows());
             Assert.Equal("2 / 2", pageInfo());
-            Ui.Click(notify, "label_NextButon");
+            ui.Click(notify, "label_NextButon");
             Assert.Equal("2 / 2", pageInfo());
-            Ui.Click(notify, "label_PrevButton");
+            ui.Click(notify, "label_PrevButton");
             Assert.Equal("1 / 2", pageInfo());
 
-            using (new Press(notify, "label_RemoveNotifyButton"))
+            using (ui.Press(notify, "label_RemoveNotifyButton"))
             {
-                Assert.Contains(strings.Notify_ClearAllHint, Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "pictureBox_Close")));
+                Assert.Contains(strings.Notify_ClearAllHint, ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "pictureBox_Close")));
             }
             Assert.Equal(8, notifyBusiness.GetNotifyCount());
-            using (new Press(notify, "label_RemoveNotifyButton"))
+            using (ui.Press(notify, "label_RemoveNotifyButton"))
             {
-                Ui.Answer<ConfirmFormDialog>(dialog => Ui.Click(dialog, "label_ConfirmButton"));
+                ui.Answer<ConfirmFormDialog>(dialog => ui.Click(dialog, "label_ConfirmButton"));
             }
             Assert.Equal(0, notifyBusiness.GetNotifyCount());
             Assert.Equal(0, rows());
             Assert.Equal("0 / 0", pageInfo());
-        }
-    }
-
-    /// <summary>The UI thread, the main window on it, and the user's hands.</summary>
-    internal static class Ui
-    {
-        private const int Timeout = 30000;
-        private static Control anchor;
-        private static Exception uiError;
-        public static IxdaLin.MainForm Form;
-        public static MainUserControl Main;
-
-        public static void Start()
-        {
-            lock (typeof(Ui))
-            {
-                if (anchor != null)
-                {
-                    return;
-                }
-                Exception error = null;
-                ManualResetEventSlim ready = new ManualResetEventSlim();
-                Thread thread = new Thread(() =>
-                {
-                    // An exception a handler lets out is kept for the test instead of opening the exception dialog.
-                    Application.ThreadException += (sender, e) => uiError = e.Exception;
-                    try
-                    {
-                        Control control = new Control();
-                        control.CreateControl();
-                        Form = new IxdaLin.MainForm();
-                        // What MainForm_Load does after the device check: the tray menu, MainUserControl in panel_Main.
-                        Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, "MainForm_Load");
-                        Call(Form, "addContextMenu");
-                        // A main window made earlier in this process (by another test class) still holds the names its
-                        // pages registered under with the servers, which refuse a name twice; a fresh start has none.
-                        foreach (string name in new[] { "StateUserControl", "AccountUserControl", "ManageAccountUserControl" })
-                        {
-                            WebSocketServer.Instance.RemoveWebsocketClientChangedObserver(name);
-                        }
-                        PCServiceServer.Instance.RemoveWebserverChangedObserver("SettingsUserControl");
-                        Main = new MainUserControl(Form);
-                        typeof(IxdaLin.MainForm).GetField("mainUserControl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Form, Main);
-                        Field<Panel>(Form, "panel_Main").Controls.Add(Main);
-                        Form.PerformLocalization();
-                        Form.Show();
-                        anchor = control;
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true, Name = "PagesUi" };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                Assert.True(ready.Wait(Timeout), "the main window did not open");
-                Assert.Null(error);
-            }
-        }
-
-        /// <summary>Runs f on the UI thread and returns its result (its exception is thrown here).</summary>
-        public static T Get<T>(Func<T> f)
-        {
-            T result = default(T);
-            Exception error = null;
-            IAsyncResult done = Post(() =>
-            {
-                try { result = f(); }
-                catch (Exception ex) { error = ex; }
-            });
-            Assert.True(done.AsyncWaitHandle.WaitOne(Timeout), "the UI thread did not answer");
-            error = error ?? Interlocked.Exchange(ref uiError, null);
-            if (error != null)
-            {
-                throw new TargetInvocationException(error);
-            }
-            return result;
-        }
-
-        public static void Do(Action a)
-        {
-            Get<object>(() => { a(); return null; });
-        }
-
-        public static bool WaitFor(Func<bool> condition, int timeoutMs = 20000)
-        {
-            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            while (!Get(condition))
-            {
-                if (DateTime.UtcNow > end)
-                {
-                    return false;
-                }
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
-        /// <summary>Clicks the named control of the page or form (its Click event, as a mouse click raises it).</summary>
-        public static void Click(Control owner, string name)
-        {
-            Click(Field<Control>(owner, name));
-        }
-
-        public static void Click(Control control)
-        {
-            Do(() => RaiseClick(control));
-        }
-
-        public static void RaiseClick(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Queues a on the UI thread as its own message loop would run it: without this thread's execution context,
-        /// which would otherwise bring this thread's culture along and take back the culture a page sets.
-        /// </summary>
-        public static IAsyncResult Post(Action a)
-        {
-            using (ExecutionContext.SuppressFlow())
-            {
-                return anchor.BeginInvoke(a);
-            }
-        }
-
-        /// <summary>Waits for a visible dialog of type T, hands it to answer and waits until it is gone; returns its texts.</summary>
-        public static string Answer<T>(Action<T> answer) where T : Form
-        {
-            T dialog = null;
-            Assert.True(WaitFor(() => (dialog = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible)) != null), typeof(T).Name + " did not open");
-            string texts = Get(() => Texts(dialog));
-            answer(dialog);
-            Assert.True(WaitFor(() => !dialog.Visible), typeof(T).Name + " did not close");
-            return texts;
-        }
-
-        public static void Close(Form dialog)
-        {
-            Do(() => dialog.Close());
-        }
-
-        /// <summary>
-        /// The page's file dialog, set to open in an empty folder (Mono's dialog deadlocks when it is closed while it
-        /// still makes thumbnails of the pictures in the folder it shows).
-        /// </summary>
-        public static FileDialog FileDialogOf(Control page)
-        {
-            FileDialog fileDialog = Field<FileDialog>(page, "openFileDialog_Profileimg");
-            Do(() => fileDialog.InitialDirectory = Directory.CreateDirectory(TestEnv.Root + "/pages-empty").FullName);
-            return fileDialog;
-        }
-
-        /// <summary>Picks the file in the open file dialog as a user types its path and presses Open.</summary>
-        public static void ChooseFile(FileDialog fileDialog, string path)
-        {
-            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            Assert.True(WaitFor(() => Field<Form>(fileDialog, "form")?.Visible == true), "the file dialog did not open");
-            Do(() =>
-            {
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(fileDialog)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(fileDialog)).PerformClick();
-            });
-        }
-
-        /// <summary>Picks the folder in the folder browser (preset as its selected path) and presses OK.</summary>
-        public static void ChooseFolder(FolderBrowserDialog folderDialog, string path)
-        {
-            Do(() => folderDialog.SelectedPath = path);
-            Assert.True(WaitFor(() => Field<Form>(folderDialog, "form")?.Visible == true), "the folder dialog did not open");
-            Do(() => Field<Button>(folderDialog, "okButton").PerformClick());
-        }
-
-        /// <summary>Texts of the control and all its children.</summary>
-        public static string Texts(Control control)
-        {
-            return control.Text + "\n" + string.Join("\n", control.Controls.Cast<Control>().Select(Texts));
-        }
-
-        public static Control Page(string field)
-        {
-            return Field<Control>(Main, field);
-        }
-
-        public static Control ShowSettings()
-        {
-            Click(Main, "label_SettingButton");
-            return Page("settingsUserControl");
-        }
-
-        public static T Field<T>(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
-                {
-                    return (T)field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        public static object Call(object owner, string name, params object[] args)
-        {
-            return owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, args);
-        }
-    }
-
-    /// <summary>
-    /// A click whose handler may open modal dialogs: it is posted to the UI thread, the test answers the dialogs in
-    /// order (Ui.Answer), and Dispose waits until the handler has returned (closing what is left open if it does not).
-    /// </summary>
-    internal sealed class Press : IDisposable
-    {
-        private volatile bool returned;
-
-        public Press(Control owner, string name) : this(Ui.Field<Control>(owner, name))
-        {
-        }
-
-        public Press(Control control)
-        {
-            Ui.Post(() =>
-            {
-                try
-                {
-                    Ui.RaiseClick(control);
-                }
-                finally
-                {
-                    returned = true;
-                }
-            });
-        }
-
-        public void Dispose()
-        {
-            if (!Ui.WaitFor(() => returned))
-            {
-                Ui.Do(() => Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close()));
-                Assert.True(returned, "the click did not return");
-            }
         }
     }
 }

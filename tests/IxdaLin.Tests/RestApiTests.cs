@@ -1,11 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using IxdaLin.Business;
-using IxdaLin.Dao;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using Newtonsoft.Json.Linq;
@@ -96,8 +93,8 @@ namespace IxdaLin.Tests
         {
             string userid = ServerFixture.User("rest-sync1");
             string token = server.Login(userid, "rest-sync-d1");
-            string shared = TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid + "/rest-shared.txt";
-            string offline = TestEnv.Sysfolder + "/Home/" + userid + "/rest-offline.txt";
+            string shared = ServerFixture.Home(TestEnv.OwnerUserid) + "/rest-shared.txt";
+            string offline = ServerFixture.Home(userid) + "/rest-offline.txt";
             DateTime now = DateTime.UtcNow;
             new SharefileBusiness().InsertOrUpdateSharefile(new Sharefile { filenamefull = shared, fromuserid = TestEnv.OwnerUserid, touserid = userid, cdate = now, udate = now });
             new OfflinefileBusiness().InsertOrUpdateOfflinefile(new Offlinefile { filenamefull = offline, fromuserid = userid, cdate = now, udate = now });
@@ -117,27 +114,6 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
-        public void SyncFileindexListsTheIndexedFilesOfAFolder()
-        {
-            string userid = ServerFixture.User("rest-index1");
-            string home = TestEnv.Sysfolder + "/Home/" + userid;
-            File.WriteAllText(home + "/indexed.txt", "hello");
-            FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
-            DateTime end = DateTime.UtcNow.AddSeconds(30);
-            while (!FileIndexHelper.Instance.IsFileIndexFinished() && DateTime.UtcNow < end)
-            {
-                System.Threading.Thread.Sleep(200);
-            }
-            string token = server.Login(userid, "rest-index-d1");
-
-            JObject reply = server.Post("/rest/sync/syncfileindex",
-                new { did = "rest-index-d1", token, filenamefull = home, isdirectory = 1, row_count = -1, max_result = 100 });
-
-            Assert.Equal(200, (int)reply["rcode"]);
-            Assert.Contains(home + "/indexed.txt", reply["obj"]["vos"].Select(o => (string)o["filenamefull"]));
-        }
-
-        [Fact]
         public void WebFolderFilesAreServedAndUnknownPathsReachTheCatchAll()
         {
             HttpResponseMessage page = server.Send(HttpMethod.Get, "/qrcodeLogin.html?qrcodekey=abc");
@@ -149,28 +125,6 @@ namespace IxdaLin.Tests
             {
                 HttpResponseMessage unknown = server.Send(method, "/rest/user/no-such-api", new { });
                 Assert.Equal("Error", (string)JObject.Parse(unknown.Content.ReadAsStringAsync().Result)["credential"]);
-            }
-        }
-
-        [Fact]
-        public void ServerMovesToTheNextPortWhenItsPortIsTakenAndSavesIt()
-        {
-            PCServiceServer.Instance.StopServer();
-            int taken = ServerFixture.FreePort();
-            TcpListener other = new TcpListener(IPAddress.Any, taken);
-            other.Start();
-            try
-            {
-                new CloudpcBusiness().UpdateCloudpcPort(taken);
-                PCServiceServer.Instance.Start();
-
-                Assert.Equal(taken + 1, server.WaitListening());
-                Assert.Equal(taken + 1, new CloudpcBusiness().GetCloudpc().port);
-                Assert.Equal(200, (int)server.Post("/rest/info/version", new { })["rcode"]);
-            }
-            finally
-            {
-                other.Stop();
             }
         }
     }

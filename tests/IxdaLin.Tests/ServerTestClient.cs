@@ -28,10 +28,12 @@ namespace IxdaLin.Tests
     {
         private readonly string observerName = "ServerFixture-" + Guid.NewGuid().ToString("N");
         private readonly BlockingCollection<int> ports = new BlockingCollection<int>();
-        private readonly HttpClient http = new HttpClient(new HttpClientHandler
+
+        /// <summary>An HTTPS client that accepts the server's self-signed certificate.</summary>
+        public static readonly HttpClient Http = new HttpClient(new HttpClientHandler
         {
             ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => true
-        }) { Timeout = TimeSpan.FromSeconds(30) };
+        }) { Timeout = TimeSpan.FromSeconds(60) };
 
         private readonly int cloudpcPort;
 
@@ -73,17 +75,35 @@ namespace IxdaLin.Tests
             PCServiceServer.Instance.StopServer();
             PCServiceServer.Instance.RemoveWebserverChangedObserver(observerName);
             new CloudpcBusiness().UpdateCloudpcPort(cloudpcPort);
-            http.Dispose();
         }
 
         public HttpResponseMessage Send(HttpMethod method, string path, object body = null)
         {
-            HttpRequestMessage request = new HttpRequestMessage(method, $"https://127.0.0.1:{Port}{path}");
+            return Send(Port, method, path, body);
+        }
+
+        public static HttpResponseMessage Send(int port, HttpMethod method, string path, object body = null)
+        {
+            HttpRequestMessage request = new HttpRequestMessage(method, $"https://127.0.0.1:{port}{path}");
             if (body != null)
             {
                 request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
             }
-            return http.SendAsync(request).Result;
+            return Http.SendAsync(request).Result;
+        }
+
+        /// <summary>POSTs {} to the path on this machine's port: the JSON reply (empty when there is none), or null when nothing answers.</summary>
+        public static JObject TryPost(int port, string path)
+        {
+            try
+            {
+                string reply = Send(port, HttpMethod.Post, path, new { }).Content.ReadAsStringAsync().Result;
+                return reply == "" ? new JObject() : JObject.Parse(reply);
+            }
+            catch (AggregateException)
+            {
+                return null;
+            }
         }
 
         /// <summary>POSTs the body as JSON and returns the JSON reply.</summary>
@@ -103,6 +123,12 @@ namespace IxdaLin.Tests
                 business.InsertUser(new Uservo { userid = userid, pwd = userid + "-pd", username = "User " + userid, note = "" });
             }
             return userid;
+        }
+
+        /// <summary>The home folder of the user (created with the user when missing) in the system folder.</summary>
+        public static string Home(string userid)
+        {
+            return TestEnv.Sysfolder + "/Home/" + User(userid);
         }
 
         /// <summary>Logs the device in through /rest/user/login and returns its token.</summary>

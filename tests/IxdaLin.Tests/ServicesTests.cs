@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
@@ -42,8 +41,8 @@ namespace IxdaLin.Tests
                     new FileChangedEvent(FileChangedEvent.EventType.Created, cloudpc.sysfolder + "/Home/svc-files/f" + i + ".txt"));
             }
             SQLiteManager.Instance.ExecuteStatement(
-                "INSERT INTO eventlog (logcate, logkey1, cdate) WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < @n) "
-                + "SELECT 'test', 'fill', @d FROM c", new { n = 10005, d = DateTime.UtcNow });
+                "INSERT INTO eventlog (logcate, logkey1, logkey2, cdate) WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < @n) "
+                + "SELECT @cate, @key, x, @d FROM c", new { n = 10005, cate = "test", key = "fill", d = DateTime.UtcNow });
 
             // Another test class may have run the loops already: their first pass is due at once only after a long pause.
             foreach (object manager in new object[] { FileChangedAppNotifyManager.Instance, EventlogCheckManager.Instance })
@@ -54,32 +53,33 @@ namespace IxdaLin.Tests
             ServicesManager.Instance.InitServices();
             try
             {
-                // The event-log loop's first pass trims at once to Const.EVENTLOG_RESERVED_ROWS.
+                // The event-log loop's first pass trims at once to Const.EVENTLOG_RESERVED_ROWS, keeping the newest rows.
                 Assert.Equal(10000L, SQLiteManager.Instance.ExecuteScalar("SELECT count(*) FROM eventlog"));
+                Assert.Equal(new[] { "10005" }, SQLiteManager.Instance.Query<string>("SELECT logkey2 FROM eventlog WHERE logkey1 = @key AND logkey2 IN (@first, @last)",
+                    new { key = "fill", first = "1", last = "10005" }));
 
                 // The notice loop's first pass sends the three gathered changes as one notice.
-                List<Notify> notices = SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE touserid='svc-files'");
+                List<Notify> notices = SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE touserid = @userid", new { userid = "svc-files" });
                 Assert.Equal("3 files were updated in the last 5 minute(s).", new NotifyBusiness().ConvertNotifyMsg(Assert.Single(notices)));
 
                 // The file watch: once the first index is done, a new file is indexed as it appears.
-                Assert.True(await WaitForAsync(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60));
-                string watched = cloudpc.sysfolder + "/Home/" + TestEnv.OwnerUserid + "/svc-watched.txt";
+                Assert.True(TestEnv.WaitFor(() => FileIndexHelper.Instance.IsFileIndexFinished(), 60000));
+                string watched = ServerFixture.Home(TestEnv.OwnerUserid) + "/svc-watched.txt";
                 File.WriteAllText(watched, "watched");
-                Assert.True(await WaitForAsync(() => new FileDAO().GetFile(watched) != null, 30));
+                Assert.True(TestEnv.WaitFor(() => new FileDAO().GetFile(watched) != null));
 
-                JObject version = await GetVersionAsync(TimeSpan.FromSeconds(60));
-                Assert.Equal(cloudpc.cloudpcid, (string)version["cloudpcid"]);
+                Assert.Equal(cloudpc.cloudpcid, (string)Version()["cloudpcid"]);
                 port = new CloudpcBusiness().GetCloudpc().port;
 
-                Assert.Equal(port, await FindAdvertisedPortAsync(cloudpc.cloudpcid, TimeSpan.FromSeconds(10)));
+                Assert.True(await AdvertisesAsync(cloudpc.cloudpcid, port), "not advertised on port " + port);
             }
             finally
             {
                 ServicesManager.Instance.stopThreads();
             }
 
-            Assert.True(await CanListenAsync(port, TimeSpan.FromSeconds(10)), "port " + port + " still taken after stopThreads");
-            string unwatched = cloudpc.sysfolder + "/Home/" + TestEnv.OwnerUserid + "/svc-unwatched.txt";
+            Assert.True(TestEnv.WaitFor(() => CanListen(port), 10000), "port " + port + " still taken after stopThreads");
+            string unwatched = ServerFixture.Home(TestEnv.OwnerUserid) + "/svc-unwatched.txt";
             File.WriteAllText(unwatched, "unwatched");
             await Task.Delay(3000);
             Assert.Null(new FileDAO().GetFile(unwatched));
@@ -88,22 +88,23 @@ namespace IxdaLin.Tests
         [Fact]
         public async Task AfterThePortIsChangedTheAdvertisementFollowsTheServer()
         {
-            int newPort = ServerFixture.FreePort();
+            // The cloudpc's port is taken when the services start: the server moves to the next port and saves it,
+            // and the advertisement follows.
+            TcpListener taken = new TcpListener(IPAddress.Any, ServerFixture.FreePort());
+            taken.Start();
+            int port = ((IPEndPoint)taken.LocalEndpoint).Port;
+            new CloudpcBusiness().UpdateCloudpcPort(port);
             ServicesManager.Instance.InitServices();
             try
             {
-                await GetVersionAsync(TimeSpan.FromSeconds(60));
-                // As the Settings page saves a new port.
-                PCServiceServer.Instance.RestartServerWithPort(newPort);
-                ServicesManager.Instance.StartMDNSService();
-
-                Assert.True(await WaitForAsync(() => new CloudpcBusiness().GetCloudpc().port == newPort, 30));
-                Assert.Equal(200, (int)(await GetVersionAsync(TimeSpan.FromSeconds(10)))["rcode"]);
-                Assert.Equal(newPort, await FindAdvertisedPortAsync(cloudpc.cloudpcid, TimeSpan.FromSeconds(10)));
+                Assert.True(TestEnv.WaitFor(() => new CloudpcBusiness().GetCloudpc().port == port + 1, 60000), "the server did not move to the next port");
+                Assert.Equal(200, (int)Version()["rcode"]);
+                Assert.True(await AdvertisesAsync(cloudpc.cloudpcid, port + 1), "not advertised on port " + (port + 1));
             }
             finally
             {
                 ServicesManager.Instance.stopThreads();
+                taken.Stop();
                 new CloudpcBusiness().UpdateCloudpcPort(cloudpc.port);
             }
         }
@@ -125,7 +126,7 @@ namespace IxdaLin.Tests
                 Assert.NotNull(client.Next(7007));
             }
 
-            Notify notify = Assert.Single(SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE msg LIKE '%svc-new%'"));
+            Notify notify = Assert.Single(SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE msg LIKE @msg", new { msg = "%svc-new%" }));
             string text = new NotifyBusiness().ConvertNotifyMsg(notify);
             Assert.Equal("Account New (svc-new) was created.", text);
 
@@ -180,7 +181,7 @@ namespace IxdaLin.Tests
                 manager.StartCheckingFileChangedEventAndSendNotify();
                 await Task.Delay(TimeSpan.FromSeconds(7));
 
-                Assert.Empty(SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE touserid='svc-never'"));
+                Assert.Empty(SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE touserid = @userid", new { userid = "svc-never" }));
             }
             finally
             {
@@ -242,92 +243,58 @@ namespace IxdaLin.Tests
             return login.token;
         }
 
-        private static async Task<bool> WaitForAsync(Func<bool> condition, int seconds)
+        /// <summary>/rest/info/version from the port the cloudpc holds, once the server there answers (within 60 s).</summary>
+        private static JObject Version()
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                await Task.Delay(100);
-            }
-            return true;
-        }
-
-        private static async Task<JObject> GetVersionAsync(TimeSpan timeout)
-        {
-            HttpClientHandler handler = new HttpClientHandler { ServerCertificateCustomValidationCallback = (m, c, ch, e) => true };
-            using (HttpClient client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) })
-            {
-                DateTime end = DateTime.UtcNow + timeout;
-                while (true)
-                {
-                    try
-                    {
-                        int port = new CloudpcBusiness().GetCloudpc().port;
-                        HttpResponseMessage response = await client.PostAsync("https://127.0.0.1:" + port + "/rest/info/version", new StringContent("{}"));
-                        return JObject.Parse(await response.Content.ReadAsStringAsync());
-                    }
-                    catch (Exception) when (DateTime.UtcNow < end)
-                    {
-                        await Task.Delay(500);
-                    }
-                }
-            }
+            JObject version = null;
+            Assert.True(TestEnv.WaitFor(() => (version = ServerFixture.TryPost(new CloudpcBusiness().GetCloudpc().port, "/rest/info/version")) != null, 60000));
+            return version;
         }
 
         /// <summary>
-        /// Asks on the local network, as a phone app would, for the SRV record of this PC's service instance.
+        /// Asks on the local network every second, as a phone app would, for the SRV records of this PC's service
+        /// instance; true once one gives the port (within 10 s).
         /// </summary>
-        private static async Task<int> FindAdvertisedPortAsync(string instance, TimeSpan timeout)
+        private static async Task<bool> AdvertisesAsync(string instance, int port)
         {
-            TaskCompletionSource<int> found = new TaskCompletionSource<int>();
+            TaskCompletionSource<bool> found = new TaskCompletionSource<bool>();
             using (MulticastService mdns = new MulticastService())
             using (ServiceDiscovery discovery = new ServiceDiscovery(mdns))
             {
                 mdns.AnswerReceived += (s, e) =>
                 {
-                    foreach (SRVRecord srv in e.Message.Answers.Concat(e.Message.AdditionalRecords).OfType<SRVRecord>())
+                    if (e.Message.Answers.Concat(e.Message.AdditionalRecords).OfType<SRVRecord>()
+                        .Any(srv => srv.Name.ToString().StartsWith(instance + "." + ServicesManager.MDNS_SERVICE_NAME) && srv.Port == port))
                     {
-                        if (srv.Name.ToString().StartsWith(instance + "." + ServicesManager.MDNS_SERVICE_NAME))
-                        {
-                            found.TrySetResult(srv.Port);
-                        }
+                        found.TrySetResult(true);
                     }
                 };
                 mdns.Start();
-                DateTime end = DateTime.UtcNow + timeout;
+                DateTime end = DateTime.UtcNow.AddSeconds(10);
                 while (!found.Task.IsCompleted && DateTime.UtcNow < end)
                 {
                     discovery.QueryServiceInstances(ServicesManager.MDNS_SERVICE_NAME);
                     await Task.WhenAny(found.Task, Task.Delay(1000));
                 }
-                return found.Task.IsCompleted ? found.Task.Result : -1;
+                return found.Task.IsCompleted;
             }
         }
 
-        private static async Task<bool> CanListenAsync(int port, TimeSpan timeout)
+        private static bool CanListen(int port)
         {
-            DateTime end = DateTime.UtcNow + timeout;
-            while (true)
+            TcpListener listener = new TcpListener(IPAddress.Any, port);
+            try
             {
-                TcpListener listener = new TcpListener(IPAddress.Any, port);
-                try
-                {
-                    listener.Start();
-                    return true;
-                }
-                catch (SocketException) when (DateTime.UtcNow < end)
-                {
-                    await Task.Delay(250);
-                }
-                catch (SocketException)
-                {
-                    return false;
-                }
-                finally
-                {
-                    listener.Stop();
-                }
+                listener.Start();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using IxdaLin.Business;
 using IxdaLin.Dao;
 using IxdaLin.Manager;
@@ -24,27 +23,6 @@ namespace IxdaLin.Tests
             this.server = server;
         }
 
-        private static string Home(string userid)
-        {
-            return TestEnv.Sysfolder + "/Home/" + ServerFixture.User(userid);
-        }
-
-        private static bool Eventually(Func<bool> condition, int timeoutMs = 10000)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < timeoutMs)
-            {
-                Thread.Sleep(100);
-            }
-            return condition();
-        }
-
-        private static void IndexSysfolder()
-        {
-            FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
-            Assert.True(Eventually(() => FileIndexHelper.Instance.IsFileIndexFinished(), 30000));
-        }
-
         [Fact]
         public void LoginWithAValidTokenAnswersOkAndABadTokenAnError()
         {
@@ -62,12 +40,12 @@ namespace IxdaLin.Tests
                 Assert.True(WebSocketServer.Instance.IsOnline(TestEnv.OwnerUserid, "ws-login-d1"));
                 Assert.Equal("127.0.0.1", WebSocketServer.Instance.GetClientIP(TestEnv.OwnerUserid, "ws-login-d1"));
             }
-            Assert.True(Eventually(() => !WebSocketServer.Instance.IsOnline(TestEnv.OwnerUserid, "ws-login-d1")));
+            Assert.True(TestEnv.WaitFor(() => !WebSocketServer.Instance.IsOnline(TestEnv.OwnerUserid, "ws-login-d1")));
 
             // The event log holds the connection's Connected row, then its Disconnected row.
             string context = SQLiteManager.Instance.Query<string>("SELECT logkey2 FROM eventlog WHERE logkey1 = @msgid AND logdata = @did ORDER BY id DESC",
                 new { msgid = "1001", did = "ws-login-d1" }).First();
-            Assert.True(Eventually(() => SQLiteManager.Instance.Query<string>("SELECT logkey1 FROM eventlog WHERE logsubcate = @status AND logkey2 = @context ORDER BY id",
+            Assert.True(TestEnv.WaitFor(() => SQLiteManager.Instance.Query<string>("SELECT logkey1 FROM eventlog WHERE logsubcate = @status AND logkey2 = @context ORDER BY id",
                 new { status = EventlogBusiness.LOG_SUBCATE_API_WS_STATUS, context }).SequenceEqual(new[] { "Connected", "Disconnected" })));
         }
 
@@ -88,7 +66,7 @@ namespace IxdaLin.Tests
         [Fact]
         public void FileOperationsAnswerAndChangeTheDisk()
         {
-            string home = Home("ws-files1");
+            string home = ServerFixture.Home("ws-files1");
             File.WriteAllText(home + "/a.txt", "A");
             using (WsClient client = server.LoggedIn("ws-files1", "ws-files-d1"))
             {
@@ -101,7 +79,7 @@ namespace IxdaLin.Tests
                 Assert.Equal(200, (int)client.Call(2005, new { filenamefull = home + "/a.txt", newfilenamefull = docs + "/a-copy.txt", isdirectory = 0 })["rcode"]);
                 Assert.Equal("A", File.ReadAllText(docs + "/a-copy.txt"));
                 Assert.Equal(200, (int)client.Call(2005, new { filenamefull = docs, newfilenamefull = home + "/docs-copy", isdirectory = 1 })["rcode"]);
-                Assert.True(Eventually(() => File.Exists(home + "/docs-copy/inner.txt") && File.Exists(home + "/docs-copy/a-copy.txt")));
+                Assert.True(TestEnv.WaitFor(() => File.Exists(home + "/docs-copy/inner.txt") && File.Exists(home + "/docs-copy/a-copy.txt")));
 
                 JObject moved = client.Call(2003, new { filenamefull = docs, newfilenamefull = home + "/papers", isdirectory = 1 });
                 Assert.Equal(200, (int)moved["rcode"]);
@@ -120,29 +98,30 @@ namespace IxdaLin.Tests
         [Fact]
         public void FileOperationsInAnotherUsersFolderAreRefused()
         {
-            string theirs = Home("ws-rights-b") + "/private.txt";
+            string theirs = ServerFixture.Home("ws-rights-b") + "/private.txt";
             File.WriteAllText(theirs, "B");
-            string mine = Home("ws-rights-a") + "/mine.txt";
+            string mine = ServerFixture.Home("ws-rights-a") + "/mine.txt";
             File.WriteAllText(mine, "A");
             using (WsClient client = server.LoggedIn("ws-rights-a", "ws-rights-d1"))
             {
-                Assert.Equal(403, (int)client.Call(2002, new { filenamefull = Home("ws-rights-b") + "/new" })["rcode"]);
-                Assert.Equal(403, (int)client.Call(2003, new { filenamefull = mine, newfilenamefull = Home("ws-rights-b") + "/mine.txt", isdirectory = 0 })["rcode"]);
+                Assert.Equal(403, (int)client.Call(2002, new { filenamefull = ServerFixture.Home("ws-rights-b") + "/new" })["rcode"]);
+                Assert.Equal(403, (int)client.Call(2003, new { filenamefull = mine, newfilenamefull = ServerFixture.Home("ws-rights-b") + "/mine.txt", isdirectory = 0 })["rcode"]);
                 Assert.Equal(403, (int)client.Call(2004, new { filenamefull = theirs, isdirectory = 0 })["rcode"]);
-                Assert.Equal(403, (int)client.Call(2005, new { filenamefull = theirs, newfilenamefull = Home("ws-rights-a") + "/stolen.txt", isdirectory = 0 })["rcode"]);
-                Assert.Equal(403, (int)client.Call(2001, new { parentpath = Home("ws-rights-b"), page_no = 1, max_result = 10, row_count = -1 })["rcode"]);
+                Assert.Equal(403, (int)client.Call(2005, new { filenamefull = theirs, newfilenamefull = ServerFixture.Home("ws-rights-a") + "/stolen.txt", isdirectory = 0 })["rcode"]);
+                Assert.Equal(403, (int)client.Call(2001, new { parentpath = ServerFixture.Home("ws-rights-b"), page_no = 1, max_result = 10, row_count = -1 })["rcode"]);
             }
             Assert.True(File.Exists(theirs) && File.Exists(mine));
-            Assert.False(Directory.Exists(Home("ws-rights-b") + "/new") || File.Exists(Home("ws-rights-a") + "/stolen.txt"));
+            Assert.False(Directory.Exists(ServerFixture.Home("ws-rights-b") + "/new") || File.Exists(ServerFixture.Home("ws-rights-a") + "/stolen.txt"));
         }
 
         [Fact]
         public void ListSearchInfoAndRecentAnswerFromTheFileIndex()
         {
-            string home = Home("ws-index1");
+            string home = ServerFixture.Home("ws-index1");
             string file = home + "/ws-report.txt";
             File.WriteAllText(file, "12345");
-            IndexSysfolder();
+            FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
+            TestEnv.WaitIndexed();
             using (WsClient client = server.LoggedIn("ws-index1", "ws-index-d1"))
             {
                 Assert.Equal(200, (int)client.Call(2002, new { filenamefull = home + "/ws-made" })["rcode"]);
@@ -169,10 +148,10 @@ namespace IxdaLin.Tests
         public void ShareAndOfflineAnswerStoreTheRowsAndPushToTheOtherClients()
         {
             string owner = "ws-share-a", friend = "ws-share-b";
-            string folder = Home(owner) + "/shared";
-            string own = Home(owner) + "/own.txt";
+            string folder = ServerFixture.Home(owner) + "/shared";
+            string own = ServerFixture.Home(owner) + "/own.txt";
             File.WriteAllText(own, "own");
-            Home(friend);
+            ServerFixture.Home(friend);
             using (WsClient a1 = server.LoggedIn(owner, "ws-share-a1"))
             using (WsClient a2 = server.LoggedIn(owner, "ws-share-a2"))
             using (WsClient b1 = server.LoggedIn(friend, "ws-share-b1"))

@@ -37,7 +37,7 @@ namespace IxdaLin.Tests
                 CultureInfo zhTW = CultureInfo.GetCultureInfo("zh-TW");
                 Assert.Equal(strings.ResourceManager.GetString("SysfolderSelectPathLabel", zhTW), ui.Text(folder, "label_Title"));
                 Assert.Equal(strings.ResourceManager.GetString("NextButton", zhTW), ui.Text(folder, "label_NextButton"));
-                Assert.Equal("zh-TW", ui.On(() => ((SetupWizardUserControl)UiThread.Field(wizard, "setupWizardUserControl")).GetCloudpc().locale));
+                Assert.Equal("zh-TW", ui.On(() => UiThread.Field<SetupWizardUserControl>(wizard, "setupWizardUserControl").GetCloudpc().locale));
 
                 EnterAccount(ui, ToAccountStep(ui, wizard, root, folder), "ann", "Ann", "pd", "pd", null);
                 Control download = Step<DownloadAppUserControl>(ui, wizard);
@@ -148,15 +148,10 @@ namespace IxdaLin.Tests
         /// <summary>"Change", then OK in the folder dialog with parent selected.</summary>
         private static void ChooseFolder(UiThread ui, Control folderStep, string parent)
         {
-            ui.On(() => ((FolderBrowserDialog)UiThread.Field(folderStep, "folderBrowserDialog1")).SelectedPath = parent);
-            ui.ClickOpeningDialog(ui.Find<Label>(folderStep, "label_ChangeSysfolderButton"));
-            Form dialog = ui.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && ui.Own(f) && f.Text == "Browse For Folder"));
-            // Until its modal loop runs, the dialog forgets a click; click OK until it closes.
-            ui.WaitFor(() =>
+            using (ui.Press(folderStep, "label_ChangeSysfolderButton"))
             {
-                dialog.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
-                return !dialog.Visible;
-            });
+                ui.ChooseFolder(UiThread.Field<FolderBrowserDialog>(folderStep, "folderBrowserDialog1"), parent);
+            }
         }
 
         /// <summary>Fills the account step, clicks Next and returns the text of errorLabel.</summary>
