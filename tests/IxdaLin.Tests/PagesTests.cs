@@ -151,9 +151,7 @@ namespace IxdaLin.Tests
             try
             {
                 ui.On(() => UiThread.Field<TextBox>(settings, "textBox_CloudpcPort").Text = takenPort.ToString());
-                using (ui.Press(settings, "label_SaveCloudpcPortButton"))
-                {
-                }
+                ui.Click(settings, "label_SaveCloudpcPortButton");
                 // Shown once the server listens: it tries the taken port a few times first.
                 string hint = ui.Answer<AlertFormDialog>(ui.Close, 60000);
                 int port = server.WaitListening();

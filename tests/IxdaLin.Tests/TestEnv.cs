@@ -229,7 +229,7 @@ namespace IxdaLin.Tests
         }
 
         /// <summary>A form opened after this one (Mono keeps the forms of ended threads in OpenForms).</summary>
-        public bool Own(Form form)
+        private bool Own(Form form)
         {
             return !formsBefore.Contains(form);
         }
