@@ -908,6 +908,7 @@ namespace IxdaLin.Business
                 return false;
             }
 
+            path = TextUtil.ToUnixPath(Path.GetFullPath(path)); // the path the file system opens, without '..'
             CloudpcDAO cloudpcDao = new CloudpcDAO();
             Cloudpc cloudpc = cloudpcDao.GetCloudpc();
             if (cloudpc == null || string.IsNullOrEmpty(cloudpc.sysfolder))
@@ -965,6 +966,7 @@ namespace IxdaLin.Business
                 return false;
             }
 
+            path = TextUtil.ToUnixPath(Path.GetFullPath(path)); // the path the file system opens, without '..'
             CloudpcDAO cloudpcDao = new CloudpcDAO();
             Cloudpc cloudpc = cloudpcDao.GetCloudpc();
             if (cloudpc == null || string.IsNullOrEmpty(cloudpc.sysfolder))

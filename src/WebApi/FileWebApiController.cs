@@ -130,6 +130,12 @@ namespace IxdaLin.WebApi
                 else if (String.Equals(filetype, DOWNLOAD_FILETYPE_FILE))
                 {
                     var filenamefull = data.Get("filenamefull");
+                    if (!new FileBusiness().CheckFileAccessRight(userauth.userid, filenamefull, 0))
+                    {
+                        logger.Warn("No access right:" + filenamefull);
+                        Manager.ClientStatusManager.Instance.setDownloadingfile(userauth.userid, userauth.did, false);
+                        throw HttpException.Unauthorized();
+                    }
 
                     if (String.Equals(rawfile, "1"))
                     {

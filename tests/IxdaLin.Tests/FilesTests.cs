@@ -145,6 +145,7 @@ namespace IxdaLin.Tests
             Assert.True(TestEnv.WaitFor(() => (long?)Row(Index("files-up-d1", token, home), "data.bin")?["filesize"] == content.Length));
             Assert.Equal(403, Upload("files-up-d1", token + "x", "2", home + "/bad.bin", content));
             Assert.Equal(403, Upload("files-up-d1", token, "2", ServerFixture.Home("files-up-other") + "/stolen.bin", content));
+            Assert.Equal(403, Upload("files-up-d1", token, "2", home + "/../files-up-other/stolen.bin", content));
             Assert.False(File.Exists(home + "/bad.bin") || File.Exists(ServerFixture.Home("files-up-other") + "/stolen.bin"));
         }
 
@@ -177,6 +178,11 @@ namespace IxdaLin.Tests
             Assert.Equal(new Size(60, 60), SizeOf(thumb.Content.ReadAsByteArrayAsync().Result));
             Assert.Equal(HttpStatusCode.NotFound, Download("files-down-d1", token, "files-down", "2", "0", home + "/none.txt").StatusCode);
             Assert.NotEqual(HttpStatusCode.OK, Download("files-down-d1", token + "x", "files-down", "2", "0", home + "/letter.txt").StatusCode);
+
+            // Another user's private file, named plainly or through the caller's own folder, is refused.
+            File.WriteAllText(ServerFixture.Home("files-down-other") + "/private.txt", "not yours");
+            Assert.Equal(HttpStatusCode.Unauthorized, Download("files-down-d1", token, "files-down", "2", "0", ServerFixture.Home("files-down-other") + "/private.txt").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Download("files-down-d1", token, "files-down", "2", "0", home + "/../files-down-other/private.txt").StatusCode);
         }
 
         [Fact]
