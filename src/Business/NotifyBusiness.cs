@@ -78,8 +78,8 @@ namespace IxdaLin.Business
 
                 DateTime syncnotifydate = DateTime.MinValue;
                 // An empty or unparsable date falls back to DateTime.MinValue, which makes the
-                // sync return every notice. Convert.ToDateTime parses with the server's current
-                // culture.
+                // sync return every notice of the user. Convert.ToDateTime parses with the
+                // server's current culture.
                 if(!string.IsNullOrEmpty(apiIn.syncnotifydate))
                 {
                     try
@@ -104,11 +104,12 @@ namespace IxdaLin.Business
 
                 NotifyDAO notifyDao = new NotifyDAO();
                 
-                // page_no and max_result both zero mean "no paging": every notice newer than
-                // syncnotifydate is returned in one list, and no counts are computed.
+                // page_no and max_result both zero mean "no paging": every notice of the user
+                // (addressed to everyone, to the user or from the user) newer than syncnotifydate
+                // is returned in one list, and no counts are computed.
                 if(apiIn.page_no == 0  && apiIn.max_result ==0)
                 {
-                    List<Notify> notifyList = notifyDao.GetNewNotify(syncnotifydate);
+                    List<Notify> notifyList = notifyDao.GetNewNotify(syncnotifydate, userauth.userid);
                     apiOut.SetObjsFromNotifyList(notifyList);
                     apiOut.rcode = ApiOut.RCODE_OK;
                     apiOut.rdesc = ApiOut.RDESC_OK;
@@ -139,7 +140,7 @@ namespace IxdaLin.Business
                 if (apiIn.row_count < 0 )
                 {
                     // client does NOT have the row_count
-                    rowCount = notifyDao.GetNewNotifyCount(syncnotifydate);
+                    rowCount = notifyDao.GetNewNotifyCount(syncnotifydate, userauth.userid);
                     logger.Debug(string.Format("GetNewNotifyCount:{0}", rowCount));
                     // The page count rounds up, e.g. 41 rows at 20 per page gives 3 pages. Decimal
                     // division keeps the fraction that long division would drop.
@@ -162,7 +163,7 @@ namespace IxdaLin.Business
                     }
                 }
 
-                List<Notify> allNotifyList = notifyDao.GetNewNotify(syncnotifydate, pageLimit, pageOffset);
+                List<Notify> allNotifyList = notifyDao.GetNewNotify(syncnotifydate, userauth.userid, pageLimit, pageOffset);
                 apiOut.SetPagingObjsFromNotifyList(pageNo, pageSize, pageCount, rowCount, allNotifyList);
                 apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = ApiOut.RDESC_OK;

@@ -51,34 +51,36 @@ ORDER BY cdate DESC  LIMIT @limit OFFSET @offset
         }
 
         /// <summary>
-        /// Returns every notification created after date, with no paging and no defined order.
+        /// Returns every notification for userid (addressed to everyone, to the user or from the
+        /// user) created after date, with no paging and no defined order.
         /// </summary>
-        public List<Notify> GetNewNotify(DateTime date) {
-            return SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE cdate>@cdate", new { cdate = date });
+        public List<Notify> GetNewNotify(DateTime date, string userid) {
+            return SQLiteManager.Instance.Query<Notify>("SELECT * FROM notify WHERE cdate>@cdate AND (touserid='' OR touserid=@userid OR fromuserid=@userid)", new { cdate = date, userid = userid });
         }
 
         /// <summary>
         /// Sorted oldest first, so a client can advance its date cursor page by page. Rows sharing
         /// the same cdate have no tie-breaker, so their order across pages is not fixed.
         /// </summary>
-        public List<Notify> GetNewNotify(DateTime date, long limit, long offset) {
+        public List<Notify> GetNewNotify(DateTime date, string userid, long limit, long offset) {
             return SQLiteManager.Instance.Query<Notify>(
 @"
 SELECT * FROM notify 
-WHERE cdate>@cdate
+WHERE cdate>@cdate AND (touserid='' OR touserid=@userid OR fromuserid=@userid)
 ORDER BY cdate ASC LIMIT @limit OFFSET @offset
 ", new {
                 cdate = date,
+                userid = userid,
                 limit = limit,
                 offset = offset
             });
         }
 
-        public long GetNewNotifyCount(DateTime date) {
+        public long GetNewNotifyCount(DateTime date, string userid) {
             return SQLiteManager.Instance.ExecuteScalar(
 @"
 SELECT COUNT(*) FROM notify 
-WHERE cdate>@cdate", new { cdate = date });
+WHERE cdate>@cdate AND (touserid='' OR touserid=@userid OR fromuserid=@userid)", new { cdate = date, userid = userid });
         }
 
         public long DeleteAll() {

@@ -98,11 +98,21 @@ namespace IxdaLin.Tests
             DateTime now = DateTime.UtcNow;
             new SharefileBusiness().InsertOrUpdateSharefile(new Sharefile { filenamefull = shared, fromuserid = TestEnv.OwnerUserid, touserid = userid, cdate = now, udate = now });
             new OfflinefileBusiness().InsertOrUpdateOfflinefile(new Offlinefile { filenamefull = offline, fromuserid = userid, cdate = now, udate = now });
+            new NotifyBusiness().InsertNotify(new Notify { fromuserid = "", touserid = userid, msg = "{}", cdate = now });
+            new NotifyBusiness().InsertNotify(new Notify { fromuserid = "", touserid = "rest-sync-else", msg = "{}", cdate = now });
             var auth = new { did = "rest-sync-d1", token };
 
             Assert.Equal(new CloudpcBusiness().GetCloudpc().cloudpcid, (string)server.Post("/rest/sync/synccloudpc", auth)["obj"]["cloudpcid"]);
             Assert.Contains(userid, server.Post("/rest/sync/syncuser", auth)["objs"].Select(o => (string)o["userid"]));
             Assert.Contains(server.Post("/rest/sync/syncnotify", auth)["objs"], o => ((string)o["msg"]).Contains(userid));
+            // Notices addressed to the caller are synced, those addressed to another user are not, with or without paging.
+            JObject page = server.Post("/rest/sync/syncnotify", new { did = "rest-sync-d1", token, page_no = 1, max_result = 1000, row_count = -1, page_count = -1 });
+            foreach (JToken notices in new[] { server.Post("/rest/sync/syncnotify", auth)["objs"], page["obj"]["vos"] })
+            {
+                Assert.Contains(userid, notices.Select(o => (string)o["touserid"]));
+                Assert.DoesNotContain("rest-sync-else", notices.Select(o => (string)o["touserid"]));
+            }
+            Assert.Equal(page["obj"]["vos"].Count(), (int)page["obj"]["row_count"]);
             Assert.Contains(shared, server.Post("/rest/sync/syncsharefile", auth)["objs"].Select(o => (string)o["filenamefull"]));
             Assert.Contains(offline, server.Post("/rest/sync/syncofflinefile", auth)["objs"].Select(o => (string)o["filenamefull"]));
 
