@@ -133,6 +133,10 @@ namespace IxdaLin.WebApi
         public void HandleStreamClose()
         {
             logger.Debug("handleStreamClose");
+            if (fstream != null)
+            {
+                fstream.Close(); // the whole file is on disk before it is recorded and thumbnailed
+            }
             if (String.Equals(filetype, UPLOAD_FILETYPE_PROFILEIMG))
             {
                 HandleUploadProfileImgEnd();
@@ -144,10 +148,6 @@ namespace IxdaLin.WebApi
             if (mstream != null)
             {
                 mstream.Close();
-            }
-            if (fstream != null)
-            {
-                fstream.Close();
             }
         }
 

@@ -5,9 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using IxdaLin.Business;
+using IxdaLin.Dao;
 using IxdaLin.Manager;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -143,6 +145,18 @@ namespace IxdaLin.Tests
 
             Assert.Equal(content, File.ReadAllBytes(home + "/docs/data.bin"));
             Assert.True(TestEnv.WaitFor(() => (long?)Row(Index("files-up-d1", token, home), "data.bin")?["filesize"] == content.Length));
+            // The row the upload itself records holds the whole file (the folder watch, paused here, would record the size later).
+            FileSystemWatcher watch = (FileSystemWatcher)typeof(FileIndexHelper).GetField("watcher", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FileIndexHelper.Instance);
+            watch.EnableRaisingEvents = false;
+            try
+            {
+                Assert.Equal(200, Upload("files-up-d1", token, "2", home + "/whole.bin", content));
+                Assert.Equal(content.Length, new FileDAO().GetFileVO(home + "/whole.bin", 0).filesize);
+            }
+            finally
+            {
+                watch.EnableRaisingEvents = true;
+            }
             Assert.Equal(403, Upload("files-up-d1", token + "x", "2", home + "/bad.bin", content));
             Assert.Equal(403, Upload("files-up-d1", token, "2", ServerFixture.Home("files-up-other") + "/stolen.bin", content));
             Assert.Equal(403, Upload("files-up-d1", token, "2", home + "/../files-up-other/stolen.bin", content));
