@@ -317,7 +317,7 @@ namespace IxdaLin.WebApi
 
                     if (image != null)
                     {
-                        DeleteObject(image.GetHbitmap());
+                        image.Dispose();
                     }
 
                     apiOut = new ApiOutRestFileUploadFile();
@@ -429,6 +429,13 @@ namespace IxdaLin.WebApi
                 if (apiOut != null)
                 {
                     return; // refused at the start: that answer stands
+                }
+                if (fstream == null)
+                {
+                    apiOut = new ApiOutRestFileUploadFile();
+                    apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
+                    apiOut.rdesc = ApiOut.RDESC_BAD_REQUEST;
+                    return; // no file part came, so nothing was checked or written
                 }
                 if (userauth != null && !String.IsNullOrEmpty(userauth.userid))
                 {
