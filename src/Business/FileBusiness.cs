@@ -174,6 +174,7 @@ namespace IxdaLin.Business
                             Image image = ImageUtil.GetImageFromByteArray(ms.ToArray());
                             DateTime udate = DateTime.UtcNow;
                             userBiz.InsertOrUpdateUservoimg(userauth.userid, "png", udate, image, null);
+                            image.Dispose();
 
                             apiOut = new ApiOutRestFileUploadFile();
                             apiOut.rcode = ApiOut.RCODE_OK;
@@ -326,6 +327,14 @@ namespace IxdaLin.Business
                     return apiOut;
                 }
 
+                if (raw == null)
+                {
+                    logger.Error("raw is null");
+                    apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
+                    apiOut.rdesc = ApiOut.RDESC_BAD_REQUEST;
+                    return apiOut;
+                }
+
                 logger.Debug("ApiOutRestFileUploadFile saving...");
                 FileInfo fi = new FileInfo(filenamefull);
                 if (fi.Exists)
@@ -353,14 +362,6 @@ namespace IxdaLin.Business
                     }
 
                     File.Move(filenamefull, fi2.FullName);
-                }
-
-                if (raw == null)
-                {
-                    logger.Error("raw is null");
-                    apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
-                    apiOut.rdesc = ApiOut.RDESC_BAD_REQUEST;
-                    return apiOut;
                 }
 
                 using (Stream StreamOfFilePart = raw.Data)
@@ -615,7 +616,7 @@ namespace IxdaLin.Business
                     }
                     else if (sf.filenamefull.StartsWith(filenamefull + "/"))
                     {
-                        newsharefile.filenamefull = sf.filenamefull.Replace(filenamefull, newfilenamefull);
+                        newsharefile.filenamefull = newfilenamefull + sf.filenamefull.Substring(filenamefull.Length);
                     }
                     else
                     {
@@ -676,7 +677,7 @@ namespace IxdaLin.Business
                     }
                     else if (off.filenamefull.StartsWith(filenamefull + "/"))
                     {
-                        newofflinefile.filenamefull = off.filenamefull.Replace(filenamefull, newfilenamefull);
+                        newofflinefile.filenamefull = newfilenamefull + off.filenamefull.Substring(filenamefull.Length);
                         logger.Debug("newofflinefile: " + newofflinefile.filenamefull);
                     }
                     else
@@ -881,15 +882,15 @@ namespace IxdaLin.Business
             //Now Create all of the directories
             foreach (string dirPath in Directory.GetDirectories(sourcePath, "*", SearchOption.AllDirectories))
             {
-                logger.Debug("newPath:" + dirPath + ", Replace:" + dirPath.Replace(sourcePath, targetPath) + ",");
-                Directory.CreateDirectory(dirPath.Replace(sourcePath, targetPath));
+                logger.Debug("newPath:" + dirPath + ", Replace:" + targetPath + dirPath.Substring(sourcePath.Length) + ",");
+                Directory.CreateDirectory(targetPath + dirPath.Substring(sourcePath.Length));
             }
 
             //Copy all the files & Replaces any files with the same name
             foreach (string newPath in Directory.GetFiles(sourcePath, "*.*", SearchOption.AllDirectories))
             {
-                logger.Debug("newPath:" + newPath + ", Replace:" + newPath.Replace(sourcePath, targetPath) + ",");
-                File.Copy(newPath, newPath.Replace(sourcePath, targetPath), true);
+                logger.Debug("newPath:" + newPath + ", Replace:" + targetPath + newPath.Substring(sourcePath.Length) + ",");
+                File.Copy(newPath, targetPath + newPath.Substring(sourcePath.Length), true);
             }
         }
 
