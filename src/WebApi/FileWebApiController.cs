@@ -3,6 +3,7 @@ using EmbedIO.Routing;
 using EmbedIO.WebApi;
 using IxdaLin.Business;
 using IxdaLin.Data.API;
+using IxdaLin.Data.Database;
 using System;
 using System.IO;
 using System.Runtime.Serialization.Json;
@@ -96,10 +97,11 @@ namespace IxdaLin.WebApi
             string filetype = data.Get("filetype");
             string rawfile = data.Get("rawfile");
 
+            Userauth userauth = null;
             try
             {
                 var userBusiness = new UserBusiness();
-                var userauth = userBusiness.GetUserauth(did, token);
+                userauth = userBusiness.GetUserauth(did, token);
                 if (userauth == null)
                 {
                     throw HttpException.Unauthorized();
@@ -113,7 +115,7 @@ namespace IxdaLin.WebApi
                     {
                         using (var stream = HttpContext.OpenResponseStream())
                         {
-                            Response.ContentType = "img/png";
+                            Response.ContentType = "image/png";
                             byte[] serviceData;
                             if (String.Equals(rawfile, "1"))
                             {
@@ -153,7 +155,7 @@ namespace IxdaLin.WebApi
                             {
                                 using (var stream = HttpContext.OpenResponseStream())
                                 {
-                                    Response.ContentType = "img/png";
+                                    Response.ContentType = "image/png";
                                     byte[] serviceData = fileimg.thumb;
                                     await stream.WriteAsync(serviceData, 0, serviceData.Length);
                                 }
@@ -206,6 +208,10 @@ namespace IxdaLin.WebApi
             catch (Exception ex)
             {
                 logger.Error(ex);
+                if (userauth != null)
+                {
+                    Manager.ClientStatusManager.Instance.setDownloadingfile(userauth.userid, userauth.did, false);
+                }
                 throw HttpException.BadRequest();
             }
         }
