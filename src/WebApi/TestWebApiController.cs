@@ -30,10 +30,10 @@ namespace IxdaLin.WebApi
             using (var stream = HttpContext.OpenResponseStream())
             {
                 var fileInfo = new FileInfo(fileNmae);
-                var fileStream = new FileStream(fileNmae, FileMode.Open, FileAccess.Read);
+                using (var fileStream = new FileStream(fileNmae, FileMode.Open, FileAccess.Read))
                 using (var ms = new MemoryStream())
                 {
-                    Response.ContentType = "img/png";
+                    Response.ContentType = "image/png";
 
                     fileStream.CopyTo(ms);
                     var serviceData = ms.ToArray();
@@ -47,7 +47,11 @@ namespace IxdaLin.WebApi
         {
 
             var parser = await MultipartFormDataParser.ParseAsync(Request.InputStream);
-            var f = parser.Files.First();
+            var f = parser.Files.FirstOrDefault();
+            if (f == null)
+            {
+                throw HttpException.BadRequest();
+            }
             var fileName = f.FileName;
             var data = f.Data;
 
