@@ -979,7 +979,7 @@ namespace IxdaLin.Business
             }
 
             UservoimgDAO voimgDAO = new UservoimgDAO();
-            voimgDAO.UpdateUservoimg(userid, ext, unow, thumb, raw);
+            retval = voimgDAO.UpdateUservoimg(userid, ext, unow, thumb, raw);
 
             // update imgdate in Uservo
             UservoDAO uservoDAO = new UservoDAO();
