@@ -7,6 +7,7 @@ using EmbedIO.Sessions;
 using EmbedIO.WebSockets;
 using EmbedIO.Security;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -32,8 +33,8 @@ namespace IxdaLin
 
 
 
-        private Dictionary<string, WebsocketClientManager> wsClients
-            = new Dictionary<string, WebsocketClientManager>();
+        private ConcurrentDictionary<string, WebsocketClientManager> wsClients
+            = new ConcurrentDictionary<string, WebsocketClientManager>();
         private Dictionary<string, WebsocketClientChangedObserver> websocketClientChangedObserver;
 
 	private static WebSocketServer instance = new WebSocketServer();
@@ -75,7 +76,7 @@ namespace IxdaLin
             List<WebsocketClientManager> clientlist = new List<WebsocketClientManager>();
             foreach (string key in wsClients.Keys)
             {
-                WebsocketClientManager client = wsClients[key];
+                if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                 if (String.Equals(userid, client.userid))
                 {
                     clientlist.Add(client);
@@ -101,7 +102,7 @@ namespace IxdaLin
                     }
                     if (contextIDtoRemove != null)
                     {
-                        wsClients.Remove(contextIDtoRemove);
+                        wsClients.TryRemove(contextIDtoRemove, out _);
                     }
                 }
             }
@@ -122,7 +123,7 @@ namespace IxdaLin
                     }
                     if (contextIDtoRemove != null)
                     {
-                        wsClients.Remove(contextIDtoRemove);
+                        wsClients.TryRemove(contextIDtoRemove, out _);
                     }
                 }
             }
@@ -138,7 +139,7 @@ namespace IxdaLin
 
                 foreach (string key in wsClients.Keys)
                 {
-                    WebsocketClientManager client = wsClients[key];
+                    if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                     var context = client.GetContext();
 
                     DateTime connectedTime = client.ConnectedTime;
@@ -159,7 +160,7 @@ namespace IxdaLin
 
                 foreach (string contextid in contextIDsToKick)
                 {
-                    wsClients.Remove(contextid);
+                    wsClients.TryRemove(contextid, out _);
                 }
 
                 await Task.Delay(5000);
@@ -174,7 +175,7 @@ namespace IxdaLin
             bool online = false;
             foreach (string key in wsClients.Keys)
             {
-                WebsocketClientManager client = wsClients[key];
+                if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                 if (String.Equals(userid, client.userid))
                 {
                     return client.LoginTime != null;
@@ -188,7 +189,7 @@ namespace IxdaLin
             bool online = false;
             foreach (string key in wsClients.Keys)
             {
-                WebsocketClientManager client = wsClients[key];
+                if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                 if (String.Equals(userid, client.userid) && String.Equals(did, client.did))
                 {
                     return client.LoginTime != null;
@@ -202,7 +203,7 @@ namespace IxdaLin
             string ip = null;
             foreach (string key in wsClients.Keys)
             {
-                WebsocketClientManager client = wsClients[key];
+                if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                 if (String.Equals(userid, client.userid) && String.Equals(did, client.did))
                 {
                     if (client.LoginTime != null)
@@ -230,7 +231,7 @@ namespace IxdaLin
             logger.Debug("BroadcastMessage");
             foreach (string key in wsClients.Keys)
             {
-                WebsocketClientManager client = wsClients[key];
+                if (!wsClients.TryGetValue(key, out WebsocketClientManager client)) continue;
                 var context = client.GetContext();
                 if (client != null)
                 {
@@ -276,7 +277,7 @@ namespace IxdaLin
             string json = Encoding.GetString(rxBuffer);
             logger.Debug("OnMessageReceivedAsync, ID:{0}, message:{1}", context.HttpContextId, json);
 
-            WebsocketClientManager client = wsClients[context.HttpContextId];
+            wsClients.TryGetValue(context.HttpContextId, out WebsocketClientManager client);
             if (client == null)
             {
                 logger.Error("client == null");
@@ -348,9 +349,9 @@ namespace IxdaLin
             client.ConnectedTime = DateTime.UtcNow;
             client.LoginTime = null;
             if (wsClients.ContainsKey(context.HttpContextId)) {
-                wsClients.Remove(context.HttpContextId);
+                wsClients.TryRemove(context.HttpContextId, out _);
             }
-            wsClients.Add(context.HttpContextId, client);
+            wsClients[context.HttpContextId] = client;
             ebiz.addWsConnectedLog(context.HttpContextId);
         }
 
@@ -361,10 +362,10 @@ namespace IxdaLin
             {
 			    if ( wsClients.ContainsKey(context.HttpContextId) )
 			    {
-				    WebsocketClientManager removedClient = wsClients[context.HttpContextId];
+				    wsClients.TryGetValue(context.HttpContextId, out WebsocketClientManager removedClient);
                     string removedUserid = removedClient.userid;
                     string removedDid = removedClient.did;
-				    wsClients.Remove(context.HttpContextId);
+				    wsClients.TryRemove(context.HttpContextId, out _);
                     foreach (String key in websocketClientChangedObserver.Keys)
                     {
                     	websocketClientChangedObserver[key].connectionStatusChanged(removedUserid, removedDid, false);

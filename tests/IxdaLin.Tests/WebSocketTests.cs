@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using IxdaLin.Business;
 using IxdaLin.Dao;
 using IxdaLin.Manager;
@@ -61,6 +62,23 @@ namespace IxdaLin.Tests
                 Assert.False(loggedIn.Closed.IsCompleted);
                 Assert.Equal(200, (int)loggedIn.Call(2008)["rcode"]);
             }
+        }
+
+        [Fact]
+        public void ClientsConnectingAndLeavingWhileTheServerWalksItsClientsBreakNothing()
+        {
+            Task churn = Task.Run(() =>
+            {
+                for (int i = 0; i < 20; i++)
+                {
+                    using (server.Connect()) { }
+                }
+            });
+            while (!churn.IsCompleted)
+            {
+                WebSocketServer.Instance.IsOnline("ws-nobody"); // walks the clients as the login check and the pushes do
+            }
+            churn.Wait();
         }
 
         [Fact]
