@@ -224,10 +224,6 @@ namespace IxdaLin
                         currentPortRetryTimes = 0;
                         currentPortToCheck++;
                     }
-                    else
-                    {
-                        currentPortRetryTimes++;
-                    }
                     if (currentPortToCheck <= 655536)
                     {
                         StopServer();
