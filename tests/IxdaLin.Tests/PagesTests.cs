@@ -475,6 +475,28 @@ namespace IxdaLin.Tests
             Assert.True(Directory.Exists(Path.GetDirectoryName(file)));
         }
 
+        [Fact]
+        public void UsagePageRefreshAndResetRunWhileNoCloudpcRecordIsStored()
+        {
+            Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
+            SQLiteManager.Instance.ExecuteStatement("DELETE FROM cloudpc");
+            try
+            {
+                ui.Click(main, "label_UsageButton");
+                foreach (string handler in new[] { "button_Refresh_Click", "button_Reset_Click" })
+                {
+                    MethodInfo click = typeof(MainUserControl).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
+                    ui.On(() => click.Invoke(main, new object[] { main, EventArgs.Empty }));
+                }
+            }
+            finally
+            {
+                SQLiteManager.Instance.Insert(cloudpc);
+                FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
+                TestEnv.WaitIndexed();
+            }
+        }
+
         private static Control OpenManageAccount(string userid)
         {
             ui.Click(main, "label_AccountButton");

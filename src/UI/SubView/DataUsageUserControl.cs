@@ -71,6 +71,11 @@ namespace IxdaLin.UI.SubView
         {
             CloudpcBusiness cloudpcBusiness = new CloudpcBusiness();
             Cloudpc pcInfo = cloudpcBusiness.GetCloudpc();
+            // With no cloudpc record there is no folder to measure, so the chart keeps what it shows.
+            if (pcInfo == null)
+            {
+                return;
+            }
 
             //Get free space from DriveInfo
             DriveInfo drive = new DriveInfo(Path.GetPathRoot(pcInfo.sysfolder));

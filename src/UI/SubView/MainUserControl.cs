@@ -390,8 +390,8 @@ namespace IxdaLin.UI.SubView
             CloudpcBusiness bus = new CloudpcBusiness();
             Cloudpc cloudpc = bus.GetCloudpc();
 
-            // Indexing starts only when a service folder is stored.
-            if (!string.IsNullOrEmpty(cloudpc.sysfolder))
+            // Indexing starts only when a cloudpc record with a service folder is stored.
+            if (cloudpc != null && !string.IsNullOrEmpty(cloudpc.sysfolder))
             {
                 FileIndexHelper.Instance.CreateFileIndex(cloudpc.sysfolder);
 
@@ -410,7 +410,7 @@ namespace IxdaLin.UI.SubView
             CloudpcBusiness bus = new CloudpcBusiness();
             Cloudpc cloudpc = bus.GetCloudpc();
 
-            if (!string.IsNullOrEmpty(cloudpc.sysfolder))
+            if (cloudpc != null && !string.IsNullOrEmpty(cloudpc.sysfolder))
             {
                 FileIndexHelper.Instance.CreateFileIndex(cloudpc.sysfolder);
 
