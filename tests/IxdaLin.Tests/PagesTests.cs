@@ -423,6 +423,7 @@ namespace IxdaLin.Tests
                 Assert.Null(new UserBusiness().GetUserauthByUserIDAndDid(userid, "pages-device-d1"));
                 Assert.True(phone.Closed.Wait(10000), "the device's connection was not closed");
                 Assert.Equal(0, ui.On(() => UiThread.Field<TableLayoutPanel>(manage, "devicesTablePanel").RowCount));
+                Assert.True(ui.On(() => devices.IsDisposed), "the removed device table was not disposed");
             }
         }
 

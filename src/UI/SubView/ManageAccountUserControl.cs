@@ -68,6 +68,10 @@ namespace IxdaLin.UI.SubView
         /// with a new dictionary on every ReloadDevicesList, so entries never outlive their table.
         /// </summary>
         private Dictionary<string, Label> deviceStatusLabels = new Dictionary<string, Label>();
+        /// <summary>
+        /// Holds the client IP tooltips of the device labels; ReloadDevicesList empties it with the old table.
+        /// </summary>
+        private readonly ToolTip deviceToolTip = new ToolTip();
 
         public ManageAccountUserControl(MainUserControl parent) : base(parent)
         {
@@ -182,14 +186,16 @@ namespace IxdaLin.UI.SubView
 
         /// <summary>
         /// Rebuilds the device table from scratch. The old table is removed from the panel first,
-        /// otherwise each reload would stack another docked table.
+        /// otherwise each reload would stack another docked table, and disposed with its labels.
         /// </summary>
         public void ReloadDevicesList()
         {
             deviceStatusLabels = new Dictionary<string, Label>();
+            deviceToolTip.RemoveAll();
             if (devicesTablePanel != null)
             {
                 panel_DevicesVals.Controls.Remove(devicesTablePanel);
+                devicesTablePanel.Dispose();
             }
 
             // 70 is the table's maximum height. With two rows the table asks for 2 * 44 = 88 px,
@@ -544,8 +550,7 @@ namespace IxdaLin.UI.SubView
             };
             if (tooltipTxt!=null )
             {
-                ToolTip toolTip = new ToolTip();
-                toolTip.SetToolTip(label, tooltipTxt);
+                deviceToolTip.SetToolTip(label, tooltipTxt);
             }
             return label;
         }
@@ -727,8 +732,7 @@ namespace IxdaLin.UI.SubView
                 string typeName = $"{userauth.devicename}({stateStr})";
                 deviceLabel.Text = typeName;
 
-                ToolTip toolTip = new ToolTip();
-                toolTip.SetToolTip(deviceLabel, clientIP);
+                deviceToolTip.SetToolTip(deviceLabel, clientIP);
             }
             catch (Exception ex)
             {
@@ -741,6 +745,10 @@ namespace IxdaLin.UI.SubView
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                deviceToolTip.Dispose();
             }
             base.Dispose(disposing);
         }
