@@ -300,6 +300,53 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
+        public void AccountsShowATransferEndWhileAnotherUserTransfersAndAClosedPageIgnoresItsPendingUpdate()
+        {
+            string a = ServerFixture.User("pages-xfer-a"), b = ServerFixture.User("pages-xfer-b");
+            server.Login(a, "pages-xfer-a1");
+            server.Login(b, "pages-xfer-b1");
+            ui.Click(main, "label_AccountButton");
+            Label state = ui.On(() => UiThread.Field<Dictionary<string, Label>>(Page("accountUserControl"), "userStatusLabels")[a]);
+            ClientStatusManager.Instance.setUploadingfile(a, "pages-xfer-a1", true);
+            ui.WaitFor(() => state.Text.Contains("File Transfering"));
+            try
+            {
+                ClientStatusManager.Instance.setUploadingfile(a, "pages-xfer-a1", false);
+                ClientStatusManager.Instance.setDownloadingfile(b, "pages-xfer-b1", true);
+                ui.WaitFor(() => !state.Text.Contains("File Transfering"), 3000);
+            }
+            finally
+            {
+                ClientStatusManager.Instance.setDownloadingfile(b, "pages-xfer-b1", false);
+            }
+
+            // As the web server's threads raise it, on a page closed before its update is due.
+            AccountUserControl closed = ui.On(() => new AccountUserControl(main));
+            Continuations webServer = new Continuations();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(webServer);
+            closed.UploadingFile(a, "pages-xfer-a1", true);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            ui.On(() => closed.Dispose());
+            System.Threading.Thread.Sleep(500);
+            Assert.Null(webServer.Error);
+        }
+
+        /// <summary>Runs the continuations on the thread pool and keeps what one of them throws.</summary>
+        private sealed class Continuations : System.Threading.SynchronizationContext
+        {
+            public Exception Error;
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { d(state); }
+                    catch (Exception ex) { Error = ex; }
+                });
+            }
+        }
+
+        [Fact]
         public void AddAccountValidatesThenCreatesTheUserAndShowsItsQRCode()
         {
             string userid = "pages-add";

@@ -4,6 +4,7 @@ using IxdaLin.Manager;
 using IxdaLin.Properties;
 using IxdaLin.Utils;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -24,7 +25,7 @@ namespace IxdaLin.UI.SubView
         private Dictionary<string, Label> userUsageLabels = new Dictionary<string, Label>();
 
         private DateTime? recentUIUpdateDate = null;
-        private DateTime? recentUIFileTransferUpdateDate = null;
+        private ConcurrentDictionary<string, DateTime> recentUIFileTransferUpdateDates = new ConcurrentDictionary<string, DateTime>();
         public AccountUserControl()
         {
             InitializeComponent();
@@ -463,21 +464,21 @@ namespace IxdaLin.UI.SubView
         }
 
         /// <summary>
-        /// An end event (status false) waits one second and is dropped if any later transfer event
-        /// arrives meanwhile. This keeps the label from flickering between files. A start event
-        /// always goes through after 100 ms.
+        /// An end event (status false) waits one second and is dropped if a later transfer event
+        /// of the same user arrives meanwhile. This keeps the label from flickering between files.
+        /// A start event always goes through after 100 ms.
         /// </summary>
         public async void UploadingFile(string userid, string did, bool status)
         {
             DateTime unow = DateTime.UtcNow;
-            // This stamp is shared by every user, device and direction, so a later transfer event
-            // for anyone cancels a pending end-update here.
-            recentUIFileTransferUpdateDate = unow;
+            // This stamp is kept per user and shared by the user's devices and both directions, so
+            // a later transfer event of that user cancels a pending end-update here.
+            recentUIFileTransferUpdateDates[userid] = unow;
             if (!status)
             {
                 await Task.Delay(1000);
 
-                if (recentUIFileTransferUpdateDate != unow)
+                if (recentUIFileTransferUpdateDates[userid] != unow)
                 {
                     logger.Debug("recentUIFileTransferUpdateDate Changed! Skip!!!");
                     return;
@@ -489,31 +490,39 @@ namespace IxdaLin.UI.SubView
             }
 
 
-            Invoke((MethodInvoker)(() =>
+            try
             {
-                if (accountTablePanel != null)
+                // Invoke throws once the control is disposed during the delay above.
+                Invoke((MethodInvoker)(() =>
                 {
-                    accountTablePanel.SuspendLayout();
-                }
-                UpdateUserStatLabel(userid);
-                if (accountTablePanel != null)
-                {
-                    accountTablePanel.ResumeLayout();
-                }
-            }));
+                    if (accountTablePanel != null)
+                    {
+                        accountTablePanel.SuspendLayout();
+                    }
+                    UpdateUserStatLabel(userid);
+                    if (accountTablePanel != null)
+                    {
+                        accountTablePanel.ResumeLayout();
+                    }
+                }));
+            }
+            catch (Exception e)
+            {
+                logger.Error(e);
+            }
         }
 
         public async void DownloadingFile(string userid, string did, bool status)
         {
             DateTime unow = DateTime.UtcNow;
-            // Shares the stamp with UploadingFile, so an upload event can cancel a pending
-            // download end-update and the reverse.
-            recentUIFileTransferUpdateDate = unow;
+            // Shares the user's stamp with UploadingFile, so an upload event can cancel a pending
+            // download end-update of the same user and the reverse.
+            recentUIFileTransferUpdateDates[userid] = unow;
             if (!status)
             {
                 await Task.Delay(1000);
 
-                if (recentUIFileTransferUpdateDate != unow)
+                if (recentUIFileTransferUpdateDates[userid] != unow)
                 {
                     logger.Debug("recentUIFileTransferUpdateDate Changed! Skip!!!");
                     return;
@@ -525,18 +534,26 @@ namespace IxdaLin.UI.SubView
             }
 
 
-            Invoke((MethodInvoker)(() =>
+            try
             {
-                if (accountTablePanel != null)
+                // Invoke throws once the control is disposed during the delay above.
+                Invoke((MethodInvoker)(() =>
                 {
-                    accountTablePanel.SuspendLayout();
-                }
-                UpdateUserStatLabel(userid);
-                if (accountTablePanel != null)
-                {
-                    accountTablePanel.ResumeLayout();
-                }
-            }));
+                    if (accountTablePanel != null)
+                    {
+                        accountTablePanel.SuspendLayout();
+                    }
+                    UpdateUserStatLabel(userid);
+                    if (accountTablePanel != null)
+                    {
+                        accountTablePanel.ResumeLayout();
+                    }
+                }));
+            }
+            catch (Exception e)
+            {
+                logger.Error(e);
+            }
         }
 
         /// <summary>
