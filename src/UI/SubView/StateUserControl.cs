@@ -48,13 +48,14 @@ namespace IxdaLin.UI.SubView
         }
 
         /// <summary>
-        /// Rebuilds both tables from scratch. The old tables are detached, not disposed.
+        /// Rebuilds both tables from scratch. The old tables are detached and disposed.
         /// </summary>
         public void reloadAllUser()
         {
             if (stateHeaderTablePanel != null)
             {
                 panel_StateHeader.Controls.Remove(stateHeaderTablePanel);
+                stateHeaderTablePanel.Dispose();
             }
                 
             stateHeaderTablePanel = InitHeaderTable(panel_StateHeader, 55);
@@ -63,6 +64,7 @@ namespace IxdaLin.UI.SubView
             if (stateContentTablePanel != null)
             {
                 panel_StateContent.Controls.Remove(stateContentTablePanel);
+                stateContentTablePanel.Dispose();
             }
                 
             // The 269 cap matches panel_StateContent's height, so the table scrolls inside it.
@@ -175,7 +177,12 @@ namespace IxdaLin.UI.SubView
                     // the background.
                     smallBox.Image = Resources.sticker_mask_s;
                     if (uservoimg != null)
-                        smallBox.BackgroundImage = ImageUtil.ResizeImage(ImageUtil.GetImageFromByteArray(uservoimg.thumb), 30, 30);
+                    {
+                        using (Bitmap thumb = ImageUtil.GetImageFromByteArray(uservoimg.thumb))
+                        {
+                            smallBox.BackgroundImage = ImageUtil.ResizeImage(thumb, 30, 30);
+                        }
+                    }
                     else
                     {
                         smallBox.BackgroundImage = Resources.pic_defauit_s;
@@ -246,12 +253,16 @@ namespace IxdaLin.UI.SubView
        
 
         /// <summary>
-        /// Runs on whatever thread raises the event. BeginInvoke moves the work to the UI thread
-        /// and throws if the handle isn't created yet. The did and online arguments are ignored
-        /// because the state is read again.
+        /// Runs on whatever thread raises the event. BeginInvoke moves the work to the UI thread;
+        /// an event before the handle exists is dropped, as showing the page (reloadAllUser) reads
+        /// every state again. The did and online arguments are ignored because the state is read again.
         /// </summary>
         public void connectionStatusChanged(string userid, string did, bool online)
         {
+            if (!IsHandleCreated)
+            {
+                return;
+            }
             BeginInvoke((MethodInvoker)delegate
             {
                 LoadCurrentCultureInfo();
@@ -267,6 +278,10 @@ namespace IxdaLin.UI.SubView
 
         public void NetworkIPAddrChanged(string newip)
         {
+            if (!IsHandleCreated)
+            {
+                return;
+            }
             BeginInvoke((MethodInvoker)delegate
             {
                 LoadCurrentCultureInfo();
