@@ -111,20 +111,26 @@ namespace IxdaLin.UI.SubView
 
         }
         /// <summary>
-        /// Throws away both tables and builds new ones. Labels in userStatusLabels and
+        /// Throws away (disposes) both tables and builds new ones. Labels in userStatusLabels and
         /// userUsageLabels are overwritten per userid, so they point at the newest row.
         /// </summary>
         public void reloadAllUser()
         {
             if (headerTablePanel != null)
+            {
                 panel_Header.Controls.Remove(headerTablePanel);
+                headerTablePanel.Dispose();
+            }
             headerTablePanel = InitHeaderTable(panel_Header, 55);
             // init header
             AddHeaderRow();
 
 
             if (accountTablePanel != null)
+            {
                 panel1.Controls.Remove(accountTablePanel);
+                accountTablePanel.Dispose();
+            }
             accountTablePanel = InitTable(panel1, 280);
             ThemeManager.Instance.SetTablePanelStyle(accountTablePanel, 35);
 
@@ -204,7 +210,10 @@ namespace IxdaLin.UI.SubView
                     imgBox.Image = Resources.sticker_mask_s;
                     if (uservoimg != null)
                     {
-                        imgBox.BackgroundImage = ImageUtil.ResizeImage(ImageUtil.GetImageFromByteArray(uservoimg.thumb),30,30);
+                        using (Bitmap thumb = ImageUtil.GetImageFromByteArray(uservoimg.thumb))
+                        {
+                            imgBox.BackgroundImage = ImageUtil.ResizeImage(thumb,30,30);
+                        }
                     }
                     else
                     {
