@@ -154,8 +154,8 @@ namespace IxdaLin.UI.SubView
             string diskusedInStr = Utils.DataUsageUtil.ToReadableSize(diskused);
             string disksizeInStr = Utils.DataUsageUtil.ToReadableSize(disksize);
             string diskremainInStr = Utils.DataUsageUtil.ToReadableSize(diskremain);
-            // Float division, so a zero disksize does not throw.
-            float progress = (float)diskused / (float)disksize;
+            // A zero disksize (no size reported yet) shows an empty bar.
+            float progress = disksize > 0 ? (float)diskused / (float)disksize : 0f;
 
             // The grey-free part of the bar is drawn by covering the unused share from the right
             // with panel_ProgressVal. Example: a 175 px bar with 500 GB used of 2000 GB gives
