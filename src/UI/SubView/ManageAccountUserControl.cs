@@ -147,7 +147,10 @@ namespace IxdaLin.UI.SubView
             Uservo uservo = ubiz.GetUservoByUserid(userid);
             if (uservo == null)
             {
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, string.Format(strings.ErrorMsgUseridNotExists, userid)).ShowDialog(GetBasicForm());
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, string.Format(strings.ErrorMsgUseridNotExists, userid)))
+                {
+                    alert.ShowDialog(GetBasicForm());
+                }
                 return;
             }
             currentUservo = uservo;
@@ -255,8 +258,10 @@ namespace IxdaLin.UI.SubView
                     logger.Error("userid not exist:" + currentUserid);
                     return;
                 }
-                QRCodeFormDialog qrcode = new QRCodeFormDialog(GetBasicForm(), uservoModel.userid, url);
-                qrcode.ShowDialog(GetBasicForm());
+                using (QRCodeFormDialog qrcode = new QRCodeFormDialog(GetBasicForm(), uservoModel.userid, url))
+                {
+                    qrcode.ShowDialog(GetBasicForm());
+                }
             }
         }
 
@@ -271,14 +276,16 @@ namespace IxdaLin.UI.SubView
         /// </summary>
         private void DeleteAccount()
         {
-            ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteAccountHint);
-            form.ShowDialog();
-            if (form.GetConfirmResult())
+            using (ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteAccountHint))
             {
-                UserBusiness ubiz = new UserBusiness();
-                ubiz.DeleteUserByUserid(currentUserid);
+                form.ShowDialog();
+                if (form.GetConfirmResult())
+                {
+                    UserBusiness ubiz = new UserBusiness();
+                    ubiz.DeleteUserByUserid(currentUserid);
 
-                mainUserControl.SwitchToAccountView();
+                    mainUserControl.SwitchToAccountView();
+                }
             }
         }
 
@@ -343,11 +350,17 @@ namespace IxdaLin.UI.SubView
                 }
                 catch (ArgumentException ex)
                 {
-                    new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message).ShowDialog(GetBasicForm());
+                    using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message))
+                    {
+                        alert.ShowDialog(GetBasicForm());
+                    }
                 }
                 catch (Exception ex)
                 {
-                    new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message).ShowDialog(GetBasicForm());
+                    using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message))
+                    {
+                        alert.ShowDialog(GetBasicForm());
+                    }
                 }
             }
             else
@@ -384,8 +397,10 @@ namespace IxdaLin.UI.SubView
 
         private void button_EditPd_Click(object sender, EventArgs e)
         {
-            EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid);
-            form.ShowDialog(GetBasicForm());
+            using (EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid))
+            {
+                form.ShowDialog(GetBasicForm());
+            }
         }
 
         private void button_Save_Click(object sender, EventArgs e)
@@ -424,12 +439,18 @@ namespace IxdaLin.UI.SubView
 
                 // Reloads from the store so the preview shows what was actually saved.
                 LoadUservoimg();
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_HintTitle, strings.Account_SaveSuccessHint).ShowDialog();
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_HintTitle, strings.Account_SaveSuccessHint))
+                {
+                    alert.ShowDialog();
+                }
             }
             catch (Exception ex)
             {
                 logger.Error(ex);
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, ex.Message).ShowDialog();
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, ex.Message))
+                {
+                    alert.ShowDialog();
+                }
             }
         }
 
@@ -584,16 +605,18 @@ namespace IxdaLin.UI.SubView
                 Userauth userauth = (Userauth)((Control)sender).Tag;
                 if (userauth != null && !string.IsNullOrEmpty(userauth.userid) && !string.IsNullOrEmpty(userauth.did))
                 {
-                    ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteUserauthHint);
-                    form.ShowDialog();
-                    if (form.GetConfirmResult())
+                    using (ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteUserauthHint))
                     {
-                        // The stored authorization is removed before the live connection is
-                        // kicked. The list is rebuilt last so the deleted row disappears.
-                        ubiz.DeleteUserUserauth(userauth.userid, userauth.did);
-                        WebSocketServer.Instance.KickClientByUseridAndDid(userauth.userid, userauth.did);
+                        form.ShowDialog();
+                        if (form.GetConfirmResult())
+                        {
+                            // The stored authorization is removed before the live connection is
+                            // kicked. The list is rebuilt last so the deleted row disappears.
+                            ubiz.DeleteUserUserauth(userauth.userid, userauth.did);
+                            WebSocketServer.Instance.KickClientByUseridAndDid(userauth.userid, userauth.did);
 
-                        ReloadDevicesList();
+                            ReloadDevicesList();
+                        }
                     }
                 }
                 else
@@ -655,7 +678,10 @@ namespace IxdaLin.UI.SubView
 
         private async void label_EditPdButton_Click(object sender, EventArgs e)
         {
-            new EditPdFormDialog(GetBasicForm(), currentUserid).ShowDialog(GetBasicForm());
+            using (EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid))
+            {
+                form.ShowDialog(GetBasicForm());
+            }
             await Task.Delay(100);
             label_EditPdButton.Image = Resources.btn_b3_normal;
         }
