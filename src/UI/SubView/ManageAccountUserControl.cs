@@ -728,14 +728,15 @@ namespace IxdaLin.UI.SubView
         }
 
         /// <summary>
-        /// A null did is ignored. An unknown did (a new device) or a missing record (a removed
-        /// device) triggers a full rebuild. Otherwise only the row's text and tooltip change.
+        /// A null did and another account's device are ignored. An unknown did (a new device) or a
+        /// missing record (a removed device) triggers a full rebuild. Otherwise only the row's text
+        /// and tooltip change.
         /// </summary>
         public void UpdateDeviceStatLabel(string userid, string did)
         {
             try
             {
-                if (did == null)
+                if (did == null || userid != currentUserid)
                     return;
 
                 if (!deviceStatusLabels.ContainsKey(did))
