@@ -382,7 +382,10 @@ namespace IxdaLin.UI.SubView
             {
                 try
                 {
-                    pictureBox_ProfileImage.BackgroundImage = ImageUtil.ResizeImage(ImageUtil.GetImageFromByteArray(uservoimg.raw), 120, 120);
+                    using (Bitmap raw = ImageUtil.GetImageFromByteArray(uservoimg.raw))
+                    {
+                        pictureBox_ProfileImage.BackgroundImage = ImageUtil.ResizeImage(raw, 120, 120);
+                    }
                 }
                 catch (Exception ex)
                 {
