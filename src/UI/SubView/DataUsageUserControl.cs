@@ -179,14 +179,16 @@ namespace IxdaLin.UI.SubView
                 sysFolder = pcInfo.sysfolder;
             }
 
-            ConfirmFormDialog confirmFormDialog = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle,
-                string.Format(strings.DataUsage_ClearAllHint, sysFolder));
-            confirmFormDialog.ShowDialog();
-
-            if (confirmFormDialog.GetConfirmResult() == true)
+            using (ConfirmFormDialog confirmFormDialog = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle,
+                string.Format(strings.DataUsage_ClearAllHint, sysFolder)))
             {
-                FileBusiness fileBusiness = new FileBusiness();
-                fileBusiness.DeleteAllFiles();
+                confirmFormDialog.ShowDialog();
+
+                if (confirmFormDialog.GetConfirmResult() == true)
+                {
+                    FileBusiness fileBusiness = new FileBusiness();
+                    fileBusiness.DeleteAllFiles();
+                }
             }
 
             //await button effect
