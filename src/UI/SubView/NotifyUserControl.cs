@@ -102,9 +102,10 @@ namespace IxdaLin.UI.SubView
         {            
             
             // Each InitTable call docks a new table at the top of the parent, so the old one is
-            // removed first to keep a single header.
+            // removed (and disposed) first to keep a single header.
             if (notifyHeaderTablePanel != null) {
                 this.panel_NotifyHeader.Controls.Remove(notifyHeaderTablePanel); 
+                notifyHeaderTablePanel.Dispose();
             }
 
             this.notifyHeaderTablePanel = InitTable(panel_NotifyHeader, HEADER_ROW_HEIGHT);
@@ -132,6 +133,7 @@ namespace IxdaLin.UI.SubView
             if (notifyTablePanel != null)
             {
                 this.panel_Notify.Controls.Remove(notifyTablePanel);
+                notifyTablePanel.Dispose();
             }
 
             // Six rows of 40 give a 240-pixel cap, the same height as panel_Notify in the
