@@ -279,7 +279,7 @@ namespace IxdaLin.UI.SubView
             // the first reload the count is -1, so this always returns.
             if (newOffset >= this.totalNotifyCount)
             {                
-                logger.Debug("newOffset: {newOffset} >= totalNotifyCount: {totalNotifyCount}");
+                logger.Debug($"newOffset: {newOffset} >= totalNotifyCount: {totalNotifyCount}");
                 return;
             }
 
@@ -294,7 +294,7 @@ namespace IxdaLin.UI.SubView
             // Stops at the first page, so the offset never goes below 0.
             if (newOffset < 0)
             {                
-                logger.Debug("newOffset: {newOffset} < 0");
+                logger.Debug($"newOffset: {newOffset} < 0");
                 return;
             }
 
