@@ -331,10 +331,13 @@ namespace IxdaLin.UI.SubView
         private async void label_RemoveNotifyButton_Click(object sender, EventArgs e)
         {
 
-            ConfirmFormDialog cfd = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Notify_ClearAllHint);
-            cfd.ShowDialog();
+            bool result;
+            using (ConfirmFormDialog cfd = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Notify_ClearAllHint))
+            {
+                cfd.ShowDialog();
 
-            var result = cfd.GetConfirmResult();
+                result = cfd.GetConfirmResult();
+            }
 
             if (result == true)
             {
