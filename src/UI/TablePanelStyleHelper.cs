@@ -18,9 +18,11 @@ namespace IxdaLin.UI
             // Only the top cellHeight pixels of each cell are filled, whatever the cell's real
             // height.
             recObject.Height = this.cellHeight;
-            // A new brush is created for every cell paint and is not disposed here.
-            var cellPainBrush = this.GetCellBgColorBrush();
-            e.Graphics.FillRectangle(cellPainBrush, recObject);
+            // A new brush is created for every cell paint and disposed once the cell is filled.
+            using (var cellPainBrush = this.GetCellBgColorBrush())
+            {
+                e.Graphics.FillRectangle(cellPainBrush, recObject);
+            }
         }
 
         public Brush GetCellBgColorBrush()
