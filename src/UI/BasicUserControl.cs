@@ -60,9 +60,8 @@ namespace IxdaLin.UI
             var headerPanel = new Panel();
 
             headerPanel.BackColor = Color.Transparent;
-            // Uses this control's Location, which is relative to its own parent, while the panel
-            // is placed inside this control.
-            headerPanel.Location = this.Location;
+            // Placed at the top-left corner of this control, in this control's own coordinates.
+            headerPanel.Location = new Point(0, 0);
 
             var panelSize = this.Size;
             // The header strip is 30 pixels high and as wide as the control when it is added; it
