@@ -119,6 +119,7 @@ namespace IxdaLin.UI.SubView
             // Any value under AppName counts as enabled, whatever path it holds.
             var rkApp = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             var curValue = rkApp.GetValue(Properties.Resources.AppName);
+            rkApp.Close();
             logger.Info($"RegistryKey :{curValue}");
             if (curValue == null)
             {
@@ -472,6 +473,7 @@ namespace IxdaLin.UI.SubView
                 // Passing false means a missing value does not throw.
                 rkApp.DeleteValue(Properties.Resources.AppName, false);
             }
+            rkApp.Close();
         }
 
         private void label1_Click(object sender, EventArgs e)
