@@ -537,13 +537,19 @@ namespace IxdaLin.UI.SubView
                     //default value or highlight
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(ColorTranslator.FromHtml(Resources.HighlightColor)), e.Bounds);
-                        e.Graphics.DrawString(combo.Items[e.Index].ToString(), e.Font, new SolidBrush(Color.White), new Point(e.Bounds.X, e.Bounds.Y));
+                        using (SolidBrush back = new SolidBrush(ColorTranslator.FromHtml(Resources.HighlightColor)), fore = new SolidBrush(Color.White))
+                        {
+                            e.Graphics.FillRectangle(back, e.Bounds);
+                            e.Graphics.DrawString(combo.Items[e.Index].ToString(), e.Font, fore, new Point(e.Bounds.X, e.Bounds.Y));
+                        }
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(ColorTranslator.FromHtml(Resources.TextBoxBackColor)), e.Bounds);
-                        e.Graphics.DrawString(combo.Items[e.Index].ToString(), e.Font, new SolidBrush(ColorTranslator.FromHtml(Resources.TextColor)), new Point(e.Bounds.X, e.Bounds.Y));
+                        using (SolidBrush back = new SolidBrush(ColorTranslator.FromHtml(Resources.TextBoxBackColor)), fore = new SolidBrush(ColorTranslator.FromHtml(Resources.TextColor)))
+                        {
+                            e.Graphics.FillRectangle(back, e.Bounds);
+                            e.Graphics.DrawString(combo.Items[e.Index].ToString(), e.Font, fore, new Point(e.Bounds.X, e.Bounds.Y));
+                        }
                     }
                 }
             }
