@@ -76,10 +76,12 @@ namespace IxdaLin
                 bRet = true;
                 Hide();
                 notifyIcon_Main.Visible = false;
-                SetupWizardForm setupWizardForm = new SetupWizardForm(this);
-                // Blocks until the wizard closes. Its close button may set setupWizardClose in the
-                // meantime.
-                setupWizardForm.ShowDialog();
+                using (SetupWizardForm setupWizardForm = new SetupWizardForm(this))
+                {
+                    // Blocks until the wizard closes. Its close button may set setupWizardClose in the
+                    // meantime.
+                    setupWizardForm.ShowDialog();
+                }
                 
                 
             }

@@ -10,6 +10,15 @@ namespace IxdaLin.UI.SubView
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // The steps and the drag strip that a step switch detached from panel_Container.
+                foreach (System.Windows.Forms.Control step in new System.Windows.Forms.Control[] { panel1, localeSettingUserControl,
+                    sysfolderSettingUserControl, accountSettingUserControl, downloadAppUserControl, tutorialUserControl })
+                {
+                    step?.Dispose();
+                }
+            }
             base.Dispose(disposing);
         }
 
