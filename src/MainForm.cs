@@ -138,7 +138,7 @@ namespace IxdaLin
             {
 
                 // Services start only when no wizard was shown in this run. A failure here is
-                // caught and does not stop startup.
+                // caught and logged, and does not stop startup.
                 try
                 {
                     ServicesManager.Instance.InitServices();
@@ -146,6 +146,7 @@ namespace IxdaLin
                 }
                 catch (Exception ex)
                 {
+                    logger.Error(ex);
                     string errorMessageForUser = ex.Message;
                 }
 
