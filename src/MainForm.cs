@@ -76,10 +76,12 @@ namespace IxdaLin
                 bRet = true;
                 Hide();
                 notifyIcon_Main.Visible = false;
-                SetupWizardForm setupWizardForm = new SetupWizardForm(this);
-                // Blocks until the wizard closes. Its close button may set setupWizardClose in the
-                // meantime.
-                setupWizardForm.ShowDialog();
+                using (SetupWizardForm setupWizardForm = new SetupWizardForm(this))
+                {
+                    // Blocks until the wizard closes. Its close button may set setupWizardClose in the
+                    // meantime.
+                    setupWizardForm.ShowDialog();
+                }
                 
                 
             }
@@ -136,7 +138,7 @@ namespace IxdaLin
             {
 
                 // Services start only when no wizard was shown in this run. A failure here is
-                // caught and does not stop startup.
+                // caught and logged, and does not stop startup.
                 try
                 {
                     ServicesManager.Instance.InitServices();
@@ -144,6 +146,7 @@ namespace IxdaLin
                 }
                 catch (Exception ex)
                 {
+                    logger.Error(ex);
                     string errorMessageForUser = ex.Message;
                 }
 

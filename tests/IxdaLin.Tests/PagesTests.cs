@@ -300,6 +300,53 @@ namespace IxdaLin.Tests
         }
 
         [Fact]
+        public void AccountsShowATransferEndWhileAnotherUserTransfersAndAClosedPageIgnoresItsPendingUpdate()
+        {
+            string a = ServerFixture.User("pages-xfer-a"), b = ServerFixture.User("pages-xfer-b");
+            server.Login(a, "pages-xfer-a1");
+            server.Login(b, "pages-xfer-b1");
+            ui.Click(main, "label_AccountButton");
+            Label state = ui.On(() => UiThread.Field<Dictionary<string, Label>>(Page("accountUserControl"), "userStatusLabels")[a]);
+            ClientStatusManager.Instance.setUploadingfile(a, "pages-xfer-a1", true);
+            ui.WaitFor(() => state.Text.Contains("File Transfering"));
+            try
+            {
+                ClientStatusManager.Instance.setUploadingfile(a, "pages-xfer-a1", false);
+                ClientStatusManager.Instance.setDownloadingfile(b, "pages-xfer-b1", true);
+                ui.WaitFor(() => !state.Text.Contains("File Transfering"), 3000);
+            }
+            finally
+            {
+                ClientStatusManager.Instance.setDownloadingfile(b, "pages-xfer-b1", false);
+            }
+
+            // As the web server's threads raise it, on a page closed before its update is due.
+            AccountUserControl closed = ui.On(() => new AccountUserControl(main));
+            Continuations webServer = new Continuations();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(webServer);
+            closed.UploadingFile(a, "pages-xfer-a1", true);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            ui.On(() => closed.Dispose());
+            System.Threading.Thread.Sleep(500);
+            Assert.Null(webServer.Error);
+        }
+
+        /// <summary>Runs the continuations on the thread pool and keeps what one of them throws.</summary>
+        private sealed class Continuations : System.Threading.SynchronizationContext
+        {
+            public Exception Error;
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { d(state); }
+                    catch (Exception ex) { Error = ex; }
+                });
+            }
+        }
+
+        [Fact]
         public void AddAccountValidatesThenCreatesTheUserAndShowsItsQRCode()
         {
             string userid = "pages-add";
@@ -423,6 +470,7 @@ namespace IxdaLin.Tests
                 Assert.Null(new UserBusiness().GetUserauthByUserIDAndDid(userid, "pages-device-d1"));
                 Assert.True(phone.Closed.Wait(10000), "the device's connection was not closed");
                 Assert.Equal(0, ui.On(() => UiThread.Field<TableLayoutPanel>(manage, "devicesTablePanel").RowCount));
+                Assert.True(ui.On(() => devices.IsDisposed), "the removed device table was not disposed");
             }
         }
 
@@ -473,6 +521,28 @@ namespace IxdaLin.Tests
             }
             Assert.False(File.Exists(file));
             Assert.True(Directory.Exists(Path.GetDirectoryName(file)));
+        }
+
+        [Fact]
+        public void UsagePageRefreshAndResetRunWhileNoCloudpcRecordIsStored()
+        {
+            Cloudpc cloudpc = new CloudpcBusiness().GetCloudpc();
+            SQLiteManager.Instance.ExecuteStatement("DELETE FROM cloudpc");
+            try
+            {
+                ui.Click(main, "label_UsageButton");
+                foreach (string handler in new[] { "button_Refresh_Click", "button_Reset_Click" })
+                {
+                    MethodInfo click = typeof(MainUserControl).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
+                    ui.On(() => click.Invoke(main, new object[] { main, EventArgs.Empty }));
+                }
+            }
+            finally
+            {
+                SQLiteManager.Instance.Insert(cloudpc);
+                FileIndexHelper.Instance.CreateFileIndex(TestEnv.Sysfolder);
+                TestEnv.WaitIndexed();
+            }
         }
 
         private static Control OpenManageAccount(string userid)

@@ -71,6 +71,11 @@ namespace IxdaLin.UI.SubView
         {
             CloudpcBusiness cloudpcBusiness = new CloudpcBusiness();
             Cloudpc pcInfo = cloudpcBusiness.GetCloudpc();
+            // With no cloudpc record there is no folder to measure, so the chart keeps what it shows.
+            if (pcInfo == null)
+            {
+                return;
+            }
 
             //Get free space from DriveInfo
             DriveInfo drive = new DriveInfo(Path.GetPathRoot(pcInfo.sysfolder));
@@ -174,14 +179,16 @@ namespace IxdaLin.UI.SubView
                 sysFolder = pcInfo.sysfolder;
             }
 
-            ConfirmFormDialog confirmFormDialog = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle,
-                string.Format(strings.DataUsage_ClearAllHint, sysFolder));
-            confirmFormDialog.ShowDialog();
-
-            if (confirmFormDialog.GetConfirmResult() == true)
+            using (ConfirmFormDialog confirmFormDialog = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle,
+                string.Format(strings.DataUsage_ClearAllHint, sysFolder)))
             {
-                FileBusiness fileBusiness = new FileBusiness();
-                fileBusiness.DeleteAllFiles();
+                confirmFormDialog.ShowDialog();
+
+                if (confirmFormDialog.GetConfirmResult() == true)
+                {
+                    FileBusiness fileBusiness = new FileBusiness();
+                    fileBusiness.DeleteAllFiles();
+                }
             }
 
             //await button effect

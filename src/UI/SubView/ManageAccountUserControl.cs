@@ -68,6 +68,10 @@ namespace IxdaLin.UI.SubView
         /// with a new dictionary on every ReloadDevicesList, so entries never outlive their table.
         /// </summary>
         private Dictionary<string, Label> deviceStatusLabels = new Dictionary<string, Label>();
+        /// <summary>
+        /// Holds the client IP tooltips of the device labels; ReloadDevicesList empties it with the old table.
+        /// </summary>
+        private readonly ToolTip deviceToolTip = new ToolTip();
 
         public ManageAccountUserControl(MainUserControl parent) : base(parent)
         {
@@ -143,7 +147,10 @@ namespace IxdaLin.UI.SubView
             Uservo uservo = ubiz.GetUservoByUserid(userid);
             if (uservo == null)
             {
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, string.Format(strings.ErrorMsgUseridNotExists, userid)).ShowDialog(GetBasicForm());
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, string.Format(strings.ErrorMsgUseridNotExists, userid)))
+                {
+                    alert.ShowDialog(GetBasicForm());
+                }
                 return;
             }
             currentUservo = uservo;
@@ -182,14 +189,16 @@ namespace IxdaLin.UI.SubView
 
         /// <summary>
         /// Rebuilds the device table from scratch. The old table is removed from the panel first,
-        /// otherwise each reload would stack another docked table.
+        /// otherwise each reload would stack another docked table, and disposed with its labels.
         /// </summary>
         public void ReloadDevicesList()
         {
             deviceStatusLabels = new Dictionary<string, Label>();
+            deviceToolTip.RemoveAll();
             if (devicesTablePanel != null)
             {
                 panel_DevicesVals.Controls.Remove(devicesTablePanel);
+                devicesTablePanel.Dispose();
             }
 
             // 70 is the table's maximum height. With two rows the table asks for 2 * 44 = 88 px,
@@ -249,8 +258,10 @@ namespace IxdaLin.UI.SubView
                     logger.Error("userid not exist:" + currentUserid);
                     return;
                 }
-                QRCodeFormDialog qrcode = new QRCodeFormDialog(GetBasicForm(), uservoModel.userid, url);
-                qrcode.ShowDialog(GetBasicForm());
+                using (QRCodeFormDialog qrcode = new QRCodeFormDialog(GetBasicForm(), uservoModel.userid, url))
+                {
+                    qrcode.ShowDialog(GetBasicForm());
+                }
             }
         }
 
@@ -265,14 +276,16 @@ namespace IxdaLin.UI.SubView
         /// </summary>
         private void DeleteAccount()
         {
-            ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteAccountHint);
-            form.ShowDialog();
-            if (form.GetConfirmResult())
+            using (ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteAccountHint))
             {
-                UserBusiness ubiz = new UserBusiness();
-                ubiz.DeleteUserByUserid(currentUserid);
+                form.ShowDialog();
+                if (form.GetConfirmResult())
+                {
+                    UserBusiness ubiz = new UserBusiness();
+                    ubiz.DeleteUserByUserid(currentUserid);
 
-                mainUserControl.SwitchToAccountView();
+                    mainUserControl.SwitchToAccountView();
+                }
             }
         }
 
@@ -337,11 +350,17 @@ namespace IxdaLin.UI.SubView
                 }
                 catch (ArgumentException ex)
                 {
-                    new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message).ShowDialog(GetBasicForm());
+                    using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message))
+                    {
+                        alert.ShowDialog(GetBasicForm());
+                    }
                 }
                 catch (Exception ex)
                 {
-                    new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message).ShowDialog(GetBasicForm());
+                    using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Account_InvalidProfileimgHint, ex.Message))
+                    {
+                        alert.ShowDialog(GetBasicForm());
+                    }
                 }
             }
             else
@@ -363,7 +382,10 @@ namespace IxdaLin.UI.SubView
             {
                 try
                 {
-                    pictureBox_ProfileImage.BackgroundImage = ImageUtil.ResizeImage(ImageUtil.GetImageFromByteArray(uservoimg.raw), 120, 120);
+                    using (Bitmap raw = ImageUtil.GetImageFromByteArray(uservoimg.raw))
+                    {
+                        pictureBox_ProfileImage.BackgroundImage = ImageUtil.ResizeImage(raw, 120, 120);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -378,8 +400,10 @@ namespace IxdaLin.UI.SubView
 
         private void button_EditPd_Click(object sender, EventArgs e)
         {
-            EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid);
-            form.ShowDialog(GetBasicForm());
+            using (EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid))
+            {
+                form.ShowDialog(GetBasicForm());
+            }
         }
 
         private void button_Save_Click(object sender, EventArgs e)
@@ -418,12 +442,18 @@ namespace IxdaLin.UI.SubView
 
                 // Reloads from the store so the preview shows what was actually saved.
                 LoadUservoimg();
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_HintTitle, strings.Account_SaveSuccessHint).ShowDialog();
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_HintTitle, strings.Account_SaveSuccessHint))
+                {
+                    alert.ShowDialog();
+                }
             }
             catch (Exception ex)
             {
                 logger.Error(ex);
-                new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, ex.Message).ShowDialog();
+                using (AlertFormDialog alert = new AlertFormDialog(GetBasicForm(), strings.Dialog_ErrorTitle, ex.Message))
+                {
+                    alert.ShowDialog();
+                }
             }
         }
 
@@ -544,8 +574,7 @@ namespace IxdaLin.UI.SubView
             };
             if (tooltipTxt!=null )
             {
-                ToolTip toolTip = new ToolTip();
-                toolTip.SetToolTip(label, tooltipTxt);
+                deviceToolTip.SetToolTip(label, tooltipTxt);
             }
             return label;
         }
@@ -579,16 +608,18 @@ namespace IxdaLin.UI.SubView
                 Userauth userauth = (Userauth)((Control)sender).Tag;
                 if (userauth != null && !string.IsNullOrEmpty(userauth.userid) && !string.IsNullOrEmpty(userauth.did))
                 {
-                    ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteUserauthHint);
-                    form.ShowDialog();
-                    if (form.GetConfirmResult())
+                    using (ConfirmFormDialog form = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Account_DeleteUserauthHint))
                     {
-                        // The stored authorization is removed before the live connection is
-                        // kicked. The list is rebuilt last so the deleted row disappears.
-                        ubiz.DeleteUserUserauth(userauth.userid, userauth.did);
-                        WebSocketServer.Instance.KickClientByUseridAndDid(userauth.userid, userauth.did);
+                        form.ShowDialog();
+                        if (form.GetConfirmResult())
+                        {
+                            // The stored authorization is removed before the live connection is
+                            // kicked. The list is rebuilt last so the deleted row disappears.
+                            ubiz.DeleteUserUserauth(userauth.userid, userauth.did);
+                            WebSocketServer.Instance.KickClientByUseridAndDid(userauth.userid, userauth.did);
 
-                        ReloadDevicesList();
+                            ReloadDevicesList();
+                        }
                     }
                 }
                 else
@@ -650,7 +681,10 @@ namespace IxdaLin.UI.SubView
 
         private async void label_EditPdButton_Click(object sender, EventArgs e)
         {
-            new EditPdFormDialog(GetBasicForm(), currentUserid).ShowDialog(GetBasicForm());
+            using (EditPdFormDialog form = new EditPdFormDialog(GetBasicForm(), currentUserid))
+            {
+                form.ShowDialog(GetBasicForm());
+            }
             await Task.Delay(100);
             label_EditPdButton.Image = Resources.btn_b3_normal;
         }
@@ -697,14 +731,15 @@ namespace IxdaLin.UI.SubView
         }
 
         /// <summary>
-        /// A null did is ignored. An unknown did (a new device) or a missing record (a removed
-        /// device) triggers a full rebuild. Otherwise only the row's text and tooltip change.
+        /// A null did and another account's device are ignored. An unknown did (a new device) or a
+        /// missing record (a removed device) triggers a full rebuild. Otherwise only the row's text
+        /// and tooltip change.
         /// </summary>
         public void UpdateDeviceStatLabel(string userid, string did)
         {
             try
             {
-                if (did == null)
+                if (did == null || userid != currentUserid)
                     return;
 
                 if (!deviceStatusLabels.ContainsKey(did))
@@ -727,8 +762,7 @@ namespace IxdaLin.UI.SubView
                 string typeName = $"{userauth.devicename}({stateStr})";
                 deviceLabel.Text = typeName;
 
-                ToolTip toolTip = new ToolTip();
-                toolTip.SetToolTip(deviceLabel, clientIP);
+                deviceToolTip.SetToolTip(deviceLabel, clientIP);
             }
             catch (Exception ex)
             {
@@ -741,6 +775,10 @@ namespace IxdaLin.UI.SubView
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                deviceToolTip.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -102,9 +102,10 @@ namespace IxdaLin.UI.SubView
         {            
             
             // Each InitTable call docks a new table at the top of the parent, so the old one is
-            // removed first to keep a single header.
+            // removed (and disposed) first to keep a single header.
             if (notifyHeaderTablePanel != null) {
                 this.panel_NotifyHeader.Controls.Remove(notifyHeaderTablePanel); 
+                notifyHeaderTablePanel.Dispose();
             }
 
             this.notifyHeaderTablePanel = InitTable(panel_NotifyHeader, HEADER_ROW_HEIGHT);
@@ -132,6 +133,7 @@ namespace IxdaLin.UI.SubView
             if (notifyTablePanel != null)
             {
                 this.panel_Notify.Controls.Remove(notifyTablePanel);
+                notifyTablePanel.Dispose();
             }
 
             // Six rows of 40 give a 240-pixel cap, the same height as panel_Notify in the
@@ -277,7 +279,7 @@ namespace IxdaLin.UI.SubView
             // the first reload the count is -1, so this always returns.
             if (newOffset >= this.totalNotifyCount)
             {                
-                logger.Debug("newOffset: {newOffset} >= totalNotifyCount: {totalNotifyCount}");
+                logger.Debug($"newOffset: {newOffset} >= totalNotifyCount: {totalNotifyCount}");
                 return;
             }
 
@@ -292,7 +294,7 @@ namespace IxdaLin.UI.SubView
             // Stops at the first page, so the offset never goes below 0.
             if (newOffset < 0)
             {                
-                logger.Debug("newOffset: {newOffset} < 0");
+                logger.Debug($"newOffset: {newOffset} < 0");
                 return;
             }
 
@@ -329,10 +331,13 @@ namespace IxdaLin.UI.SubView
         private async void label_RemoveNotifyButton_Click(object sender, EventArgs e)
         {
 
-            ConfirmFormDialog cfd = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Notify_ClearAllHint);
-            cfd.ShowDialog();
+            bool result;
+            using (ConfirmFormDialog cfd = new ConfirmFormDialog(GetBasicForm(), strings.Dialog_ConfirmTitle, strings.Notify_ClearAllHint))
+            {
+                cfd.ShowDialog();
 
-            var result = cfd.GetConfirmResult();
+                result = cfd.GetConfirmResult();
+            }
 
             if (result == true)
             {
