@@ -118,20 +118,17 @@ WHERE filenamefull=@filenamefull and isdirectory=0 and udate>@udate
         /// Returns the folder row itself plus every row at any depth below it that changed after
         /// udate, with deleted rows included so clients see removals. Results are sorted by udate
         /// then filename so paging by offset stays stable. For example, "/a" matches parentpath
-        /// "/a" directly and "/a/b/c" through the pattern "/a/%". The "/" separator keeps a sibling
+        /// "/a" directly and "/a/b/c" because it begins with "/a/". The "/" separator keeps a sibling
         /// such as "/ab" out.
         /// </summary>
         public List<FileVO> SyncFolderIndex(String parentpath, DateTime udate,String homepath, long limit, long offset) {
-            String parentpathWithLikeSyntax = parentpath + "/%";
-
             return SQLiteManager.Instance.Query<FileVO>(@"
 SELECT * FROM file 
-WHERE ( (filenamefull=@filenamefull or parentpath=@parentpath or parentpath like @parentpathWithLikeSyntax) and udate>@udate and filenamefull!=@homepath )
+WHERE ( (filenamefull=@filenamefull or parentpath=@parentpath or substr(parentpath, 1, length(@parentpath) + 1)=@parentpath || '/') and udate>@udate and filenamefull!=@homepath )
 ORDER BY udate ASC, filename ASC LIMIT @limit OFFSET @offset
 ", new {
             	filenamefull=parentpath,
             	parentpath=parentpath,
-            	parentpathWithLikeSyntax=parentpathWithLikeSyntax,
                 homepath = homepath,
             	limit=limit,
             	offset=offset,
@@ -145,16 +142,13 @@ ORDER BY udate ASC, filename ASC LIMIT @limit OFFSET @offset
         /// </summary>
         public long GetFolderIndexCount(string parentpath, DateTime udate, string homepath)
         {
-            String parentpathWithLikeSyntax = parentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteScalar(
 @"
 SELECT COUNT(*) FROM file 
-WHERE (filenamefull=@filenamefull or parentpath=@parentpath or parentpath like @parentpathWithLikeSyntax) and udate>@udate and filenamefull!=@homepath
+WHERE (filenamefull=@filenamefull or parentpath=@parentpath or substr(parentpath, 1, length(@parentpath) + 1)=@parentpath || '/') and udate>@udate and filenamefull!=@homepath
 ", new {
                 filenamefull = parentpath,
                 parentpath = parentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
                 homepath = homepath,
                 udate = udate
             });
@@ -197,7 +191,7 @@ WHERE parentpath=@parentpath and ddate is null and filenamefull!=@homepath
         /// <summary>
         /// A row is visible to the user when it belongs to them, belongs to 'all', is a path shared
         /// with them exactly, or lies under a folder shared with them. Each shared folder adds its
-        /// own numbered LIKE parameter, so the SQL text grows with the number of shares.
+        /// own numbered prefix parameter, so the SQL text grows with the number of shares.
         /// </summary>
         public List<FileVO> SearchFile(string keyword, string userid, string homepath, long limit, long offset)
         {
@@ -231,10 +225,10 @@ or filenamefull in @sharedpaths
             int folderIndex = 0;
             foreach (var path in sharedfolders)
             {
-                // The leading space and the "/%" suffix matter. The space keeps the SQL valid when
+                // The leading space and the "/" suffix matter. The space keeps the SQL valid when
                 // fragments are joined, and the suffix means "/x" matches "/x/..." but not "/xy".
-                sql += " or filenamefull LIKE @sharedfolder" + folderIndex;
-                paramDic.Add("sharedfolder" + folderIndex, path + "/%");
+                sql += " or substr(filenamefull, 1, length(@sharedfolder" + folderIndex + "))=@sharedfolder" + folderIndex;
+                paramDic.Add("sharedfolder" + folderIndex, path + "/");
                 folderIndex++;
             }
 
@@ -287,8 +281,8 @@ or filenamefull in @sharedpaths
             int folderIndex = 0;
             foreach (var path in sharedfolders)
             {
-                sqlBuilder.Append(" or filenamefull LIKE @sharedfolder").Append(folderIndex);
-                paramDic.Add("sharedfolder" + folderIndex, path + "/%");
+                sqlBuilder.Append(" or substr(filenamefull, 1, length(@sharedfolder").Append(folderIndex).Append("))=@sharedfolder").Append(folderIndex);
+                paramDic.Add("sharedfolder" + folderIndex, path + "/");
                 folderIndex++;
             }
 
@@ -338,8 +332,8 @@ or filenamefull in @sharedpaths
             int folderIndex = 0;
             foreach (var path in sharedfolders)
             {
-                sqlBuilder.Append(" or filenamefull LIKE @sharedfolder").Append(folderIndex);
-                paramDic.Add("sharedfolder" + folderIndex, path + "/%");
+                sqlBuilder.Append(" or substr(filenamefull, 1, length(@sharedfolder").Append(folderIndex).Append("))=@sharedfolder").Append(folderIndex);
+                paramDic.Add("sharedfolder" + folderIndex, path + "/");
                 folderIndex++;
             }
 
@@ -425,19 +419,16 @@ WHERE isdirectory=0 and fromuserid=@fromuserid and ddate IS NULL
         }
 
         /// <summary>
-        /// Totals the live file sizes at every depth under parentpath, using the same "/%" subtree
+        /// Totals the live file sizes at every depth under parentpath, using the same "/" subtree
         /// rule as SyncFolderIndex.
         /// </summary>
         public long CalculateSize(String parentpath) {
-            String parentpathWithLikeSyntax = parentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteScalar(
 @"
 SELECT SUM(filesize) FROM file 
-WHERE isdirectory=0 and ( parentpath=@parentpath or ( parentpath LIKE @parentpathWithLikeSyntax )) and ddate IS NULL
+WHERE isdirectory=0 and ( parentpath=@parentpath or ( substr(parentpath, 1, length(@parentpath) + 1)=@parentpath || '/' )) and ddate IS NULL
 ", new {
-                parentpath = parentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax
+                parentpath = parentpath
             });
         }
 
@@ -470,9 +461,8 @@ WHERE filenamefull=@filenamefull", new
 
         /// <summary>
         /// Stamps every ancestor folder of filenamefull with date, so sync queries notice a change
-        /// deep in the tree. The pattern is built from each row's path: folder "/a" gives "/a/%",
-        /// which "/a/b/c" matches. Because the row's path becomes the pattern, a folder path
-        /// containing % or _ would act as a wildcard.
+        /// deep in the tree. The prefix is built from each row's path: folder "/a" gives "/a/",
+        /// which "/a/b/c" begins with.
         /// </summary>
         public long UpdateParentsUdate(string filenamefull, DateTime date)
         {
@@ -480,7 +470,7 @@ WHERE filenamefull=@filenamefull", new
 @"
 UPDATE file
 SET udate = @date
-WHERE (isdirectory=1) and (@filenamefull like filenamefull || '/%')", new {
+WHERE (isdirectory=1) and (substr(@filenamefull, 1, length(filenamefull) + 1)=filenamefull || '/')", new {
                 date = date,
                 filenamefull = filenamefull
             });
@@ -516,16 +506,14 @@ WHERE filenamefull=@filenamefull and isdirectory=@isdirectory", new
         /// Marks the subtree under "/a" ("/a/..."); the "/" keeps a sibling such as "/ab" out.
         /// </summary>
         public long UpdateDdateByFilenamefullStartedWith(string parentpath, DateTime ddate, DateTime udate) {
-            String parentpathWithLikeSyntax = parentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE file 
 SET ddate=@ddate, udate=@udate
-WHERE filenamefull like @parentpathWithLikeSyntax", new {
+WHERE substr(filenamefull, 1, length(@parentpath) + 1)=@parentpath || '/'", new {
                 ddate = ddate,
                 udate = udate,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax
+                parentpath = parentpath
             });
         }
 
@@ -542,57 +530,50 @@ WHERE parentpath=@parentpath", new {
         }
 
         /// <summary>
-        /// The missing separator makes "/a" also match sibling parents such as "/ab".
+        /// Marks the rows whose parent is "/a" or lies under "/a/"; the "/" keeps sibling parents
+        /// such as "/ab" out.
         /// </summary>
         public long UpdateDdateByParentStartedWith(string parentpath, DateTime ddate, DateTime udate) {
-            String parentpathWithLikeSyntax = parentpath + "%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE file 
 SET ddate=@ddate, udate=@udate
-WHERE parentpath LIKE @parentpathWithLikeSyntax", new {
+WHERE parentpath=@parentpath or substr(parentpath, 1, length(@parentpath) + 1)=@parentpath || '/'", new {
                 ddate = ddate,
                 udate = udate,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax
+                parentpath = parentpath
             });
         }
 
         /// <summary>
-        /// Moves a subtree by rewriting filenamefull only; parentpath is left unchanged. REPLACE
-        /// swaps every occurrence of the old text, not just the prefix. For example, with old "/a"
-        /// and new "/b", "/a/x/a" becomes "/b/x/b".
+        /// Moves a subtree by rewriting filenamefull only; parentpath is left unchanged. Only the
+        /// leading old path is swapped. For example, with old "/a" and new "/b", "/a/x/a" becomes
+        /// "/b/x/a".
         /// </summary>
         public long UpdateParentStartedWith(string oldparentpath, string newparentpath) {
-            String parentpathWithLikeSyntax = oldparentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE file 
-SET filenamefull=REPLACE(filenamefull,@oldparentpath,@newparentpath)
-WHERE filenamefull LIKE @parentpathWithLikeSyntax", new {
+SET filenamefull=@newparentpath || substr(filenamefull, length(@oldparentpath) + 1)
+WHERE substr(filenamefull, 1, length(@oldparentpath) + 1)=@oldparentpath || '/'", new {
                 oldparentpath = oldparentpath,
                 newparentpath = newparentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
             });
         }
 
         /// <summary>
         /// Rewrites both filenamefull and parentpath for rows under oldparentpath. The folder's own
-        /// row is not matched, because the pattern requires a "/" after it. REPLACE swaps every
-        /// occurrence, not only the leading prefix.
+        /// row is not matched, because the prefix requires a "/" after it. Only the leading old
+        /// path is swapped.
         /// </summary>
         public long UpdateFilenamefullStartedWith(string oldparentpath, string newparentpath) {
-            String parentpathWithLikeSyntax = oldparentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE file 
-SET filenamefull=REPLACE(filenamefull,@oldparentpath,@newparentpath), parentpath=REPLACE(parentpath,@oldparentpath,@newparentpath)
-WHERE filenamefull LIKE @parentpathWithLikeSyntax", new {
+SET filenamefull=@newparentpath || substr(filenamefull, length(@oldparentpath) + 1), parentpath=@newparentpath || substr(parentpath, length(@oldparentpath) + 1)
+WHERE substr(filenamefull, 1, length(@oldparentpath) + 1)=@oldparentpath || '/'", new {
                 oldparentpath = oldparentpath,
                 newparentpath = newparentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
             });
         }
 

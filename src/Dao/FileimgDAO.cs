@@ -121,16 +121,14 @@ WHERE filenamefull=@filenamefull", new
         /// Marks the subtree under the path; the "/" keeps sibling paths that share the prefix out.
         /// </summary>
         public long UpdateDdateByFilenamefullStartedWith(string parentpath, DateTime ddate, DateTime udate) {
-            String parentpathWithLikeSyntax = parentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE fileimg 
 SET ddate=@ddate, udate=@udate
-WHERE filenamefull like @parentpathWithLikeSyntax", new {
+WHERE substr(filenamefull, 1, length(@parentpath) + 1)=@parentpath || '/'", new {
                 ddate = ddate,
                 udate = udate,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax
+                parentpath = parentpath
             });
         }
 
@@ -147,19 +145,16 @@ WHERE filenamefull=@filenamefull", new
         }
 
         /// <summary>
-        /// REPLACE swaps every occurrence of oldparentpath in the path, not just the leading one.
+        /// Only the leading oldparentpath is swapped; a later occurrence in the path stays.
         /// </summary>
         public long UpdateFilenamefullStartedWith(string oldparentpath, string newparentpath) {
-            String parentpathWithLikeSyntax = oldparentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(
 @"
 UPDATE fileimg
-SET filenamefull=REPLACE(filenamefull,@oldparentpath,@newparentpath)
-WHERE filenamefull LIKE @parentpathWithLikeSyntax", new {
+SET filenamefull=@newparentpath || substr(filenamefull, length(@oldparentpath) + 1)
+WHERE substr(filenamefull, 1, length(@oldparentpath) + 1)=@oldparentpath || '/'", new {
                 oldparentpath = oldparentpath,
                 newparentpath = newparentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
             });
         }
 

@@ -91,15 +91,14 @@ WHERE filenamefull=@filenamefull and ddate is null
 
         /// <summary>
         /// Returns the path itself plus everything below it, soft-deleted rows included. The "/" in
-        /// the pattern keeps "a/bc" from matching under "a/b".
+        /// the prefix keeps "a/bc" from matching under "a/b".
         /// </summary>
         public List<Offlinefile> GetOfflinefilesUnder (string filenamefull)
         {
-			string pathWithLikeSyntax = filenamefull + "/%";
 			return SQLiteManager.Instance.Query<Offlinefile>(@"
 SELECT * FROM offlinefile 
-WHERE filenamefull=@filenamefull or filenamefull like @pathWithLikeSyntax
-", new { filenamefull = filenamefull, pathWithLikeSyntax = pathWithLikeSyntax });
+WHERE filenamefull=@filenamefull or substr(filenamefull, 1, length(@filenamefull) + 1)=@filenamefull || '/'
+", new { filenamefull = filenamefull });
         }
 
 
@@ -107,13 +106,12 @@ WHERE filenamefull=@filenamefull or filenamefull like @pathWithLikeSyntax
 		/// Same as the one-argument overload, but only this user's live rows.
 		/// </summary>
 		public List<Offlinefile> GetOfflinefilesUnder (string filenamefull, String fromuserid ) {
-			string pathWithLikeSyntax = filenamefull + "/%";
 			return SQLiteManager.Instance.Query<Offlinefile>(@"
 SELECT * FROM offlinefile 
 WHERE (ddate is null) and 
 (fromuserid=@fromuserid) and 
-(filenamefull=@filenamefull or filenamefull like @pathWithLikeSyntax)
-", new { fromuserid = fromuserid, filenamefull = filenamefull, pathWithLikeSyntax = pathWithLikeSyntax });
+(filenamefull=@filenamefull or substr(filenamefull, 1, length(@filenamefull) + 1)=@filenamefull || '/')
+", new { fromuserid = fromuserid, filenamefull = filenamefull });
 		}
 
 		/// <summary>
@@ -128,22 +126,19 @@ WHERE udate>@udate and fromuserid=@fromuserid
 		}
 
         /// <summary>
-        /// REPLACE rewrites every occurrence of oldparentpath in the string, not only the leading
-        /// one. For example, moving "/a" to "/b" turns "/a/x/a/y" into "/b/x/b/y". The path itself
-        /// is not in the WHERE pattern, so only descendants change.
+        /// Only the leading oldparentpath is rewritten. For example, moving "/a" to "/b" turns
+        /// "/a/x/a/y" into "/b/x/a/y". The path itself does not begin with "/a/", so only
+        /// descendants change.
         /// </summary>
         public long UpdateFilenamefullStartedWith( string oldparentpath, string newparentpath )
         {
-            string parentpathWithLikeSyntax = oldparentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(@"
 UPDATE offlinefile 
-SET filenamefull=REPLACE(filenamefull,@oldparentpath,@newparentpath)
-WHERE filenamefull LIKE @parentpathWithLikeSyntax", new
+SET filenamefull=@newparentpath || substr(filenamefull, length(@oldparentpath) + 1)
+WHERE substr(filenamefull, 1, length(@oldparentpath) + 1)=@oldparentpath || '/'", new
             {
                 oldparentpath = oldparentpath,
                 newparentpath = newparentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
             });
         }
 
@@ -164,7 +159,7 @@ SET ddate=@date, udate=@date
         }
 
         /// <summary>
-        /// The pattern is on the stored row, not the parameter: it counts this user's live offline
+        /// The prefix is the stored row, not the parameter: it counts this user's live offline
         /// folders that are strict ancestors of filenamefull. A folder does not count as under
         /// itself, and the isdirectory argument is not used in the query.
         /// </summary>
@@ -173,7 +168,7 @@ SET ddate=@date, udate=@date
             long cnt = SQLiteManager.Instance.ExecuteScalar(@"
 SELECT COUNT(*) FROM offlinefile 
 WHERE ( fromuserid=@userid  and ddate is null ) and 
-( ( @filenamefull LIKE filenamefull || '/%' ) and isdirectory=1)
+( ( substr(@filenamefull, 1, length(filenamefull) + 1)=filenamefull || '/' ) and isdirectory=1)
 "
                 , new
                 {
@@ -197,7 +192,7 @@ WHERE ( fromuserid=@userid  and ddate is null ) and
 
 SELECT * FROM offlinefile 
 WHERE ( ddate is null ) and 
-( ( @filenamefull LIKE filenamefull || '/%' ) and isdirectory=1)
+( ( substr(@filenamefull, 1, length(filenamefull) + 1)=filenamefull || '/' ) and isdirectory=1)
 "
                 , new
                 {
@@ -217,16 +212,15 @@ WHERE ( ddate is null ) and
         /// </summary>
         public long UpdateDdateUnderPath ( string userid, string path, DateTime date )
         {
-            string pathWithLikeSyntax = path + "/%";
             return SQLiteManager.Instance.ExecuteStatement(@"
 UPDATE offlinefile 
 SET ddate=@date, udate=@date
 WHERE ( fromuserid=@userid  ) and 
-( filenamefull LIKE @pathWithLikeSyntax)
+( substr(filenamefull, 1, length(@path) + 1)=@path || '/')
 ", new
             {
                 date = date,
-                pathWithLikeSyntax = pathWithLikeSyntax,
+                path = path,
                 userid = userid,
             });
         }

@@ -113,17 +113,16 @@ WHERE parentpath=@parentpath", new
 		}
 
         /// <summary>
-        /// Plain prefix with no "/" separator, so "/a" also catches children of "/ab". Passing the
-        /// parent's own path covers its whole subtree.
+        /// Rows whose parent is parentpath or lies under it ("/a" or "/a/..."; the "/" keeps
+        /// children of "/ab" out). Passing the parent's own path covers its whole subtree.
         /// </summary>
         public long UpdateDdateByParentStartedWith ( string parentpath, DateTime ddate, DateTime udate ) {
-            string pathWithLikeSyntax = parentpath + "%";
 			return SQLiteManager.Instance.ExecuteStatement (@"
 UPDATE path 
 SET ddate=@ddate, udate=@udate
-WHERE parentpath LIKE @parentpathWithLikeSyntax", new
+WHERE parentpath=@parentpath or substr(parentpath, 1, length(@parentpath) + 1)=@parentpath || '/'", new
                 {
-					parentpathWithLikeSyntax = pathWithLikeSyntax, 
+					parentpath = parentpath, 
 					ddate = ddate, 
 					udate = udate
 				});

@@ -93,12 +93,11 @@ WHERE filenamefull=@filenamefull and isdirectory=@isdirectory
         /// </summary>
         public List<Sharefile> GetSharefilesUnder(string filenamefull)
         {
-            string pathWithLikeSyntax = filenamefull + "/%";
             return SQLiteManager.Instance.Query<Sharefile>(@"
 SELECT * FROM sharefile 
-WHERE filenamefull=@filenamefull or filenamefull like @pathWithLikeSyntax
+WHERE filenamefull=@filenamefull or substr(filenamefull, 1, length(@filenamefull) + 1)=@filenamefull || '/'
 ",
-                new { filenamefull = filenamefull, pathWithLikeSyntax = pathWithLikeSyntax });
+                new { filenamefull = filenamefull });
 
         }
 
@@ -174,7 +173,7 @@ WHERE touserid=@touserid and isdirectory=@isdirectory and ddate is null
             long cnt = SQLiteManager.Instance.ExecuteScalar(@"
 SELECT COUNT(*) FROM sharefile 
 WHERE ( touserid=@touserid  and ddate is null ) and 
-(( filenamefull=@filenamefull and isdirectory=@isdirectory ) or ( ( @filenamefull LIKE filenamefull || '/%' ) and isdirectory=1))
+(( filenamefull=@filenamefull and isdirectory=@isdirectory ) or ( ( substr(@filenamefull, 1, length(filenamefull) + 1)=filenamefull || '/' ) and isdirectory=1))
 "
                 , new
                 {
@@ -197,7 +196,7 @@ WHERE ( touserid=@touserid  and ddate is null ) and
             return SQLiteManager.Instance.QueryOne<Sharefile>(@"
 SELECT * FROM sharefile 
 WHERE ( touserid=@touserid and ddate is null ) and 
-( (filenamefull=@filenamefull and isdirectory=@isdirectory ) or ( (@filenamefull LIKE filenamefull || '/%' ) and isdirectory=1) )
+( (filenamefull=@filenamefull and isdirectory=@isdirectory ) or ( (substr(@filenamefull, 1, length(filenamefull) + 1)=filenamefull || '/' ) and isdirectory=1) )
 ", new
                 {
                     filenamefull = filenamefull,
@@ -208,21 +207,18 @@ WHERE ( touserid=@touserid and ddate is null ) and
 
 
         /// <summary>
-        /// REPLACE swaps every occurrence, not just the prefix, and the folder's own row is left
-        /// unchanged; see the matching method in OfflinefileDAO.
+        /// Only the leading old path is swapped, and the folder's own row is left unchanged; see
+        /// the matching method in OfflinefileDAO.
         /// </summary>
         public long UpdateFilenamefullStartedWith(string oldparentpath, string newparentpath)
         {
-            string parentpathWithLikeSyntax = oldparentpath + "/%";
-
             return SQLiteManager.Instance.ExecuteStatement(@"
 UPDATE sharefile 
-SET filenamefull=REPLACE(filenamefull,@oldparentpath,@newparentpath)
-WHERE filenamefull LIKE @parentpathWithLikeSyntax", new
+SET filenamefull=@newparentpath || substr(filenamefull, length(@oldparentpath) + 1)
+WHERE substr(filenamefull, 1, length(@oldparentpath) + 1)=@oldparentpath || '/'", new
             {
                 oldparentpath = oldparentpath,
                 newparentpath = newparentpath,
-                parentpathWithLikeSyntax = parentpathWithLikeSyntax,
             });
         }
 

@@ -43,6 +43,25 @@ namespace IxdaLin.Tests
             Assert.True(Directory.Exists(TestEnv.Sysfolder + "/Home/" + TestEnv.OwnerUserid));
         }
 
+        /// <summary>Moving a folder's rows rewrites only the leading path; deleting by parent spares a parent named like it.</summary>
+        [Fact]
+        public void FileRowsAreMovedAndDeletedByTheirExactFolderPrefix()
+        {
+            string root = TestEnv.Root + "/datalayer-rows";
+            FileDAO dao = new FileDAO();
+            foreach (string path in new[] { root + "/a/copy" + root + "/a", root + "/a_b/x", root + "/axb/y" })
+            {
+                dao.InsertFile(new FileVO { filenamefull = path, parentpath = path.Substring(0, path.LastIndexOf('/')), isdirectory = 0 });
+            }
+
+            dao.UpdateFilenamefullStartedWith(root + "/a", root + "/b");
+            dao.UpdateDdateByParentStartedWith(root + "/a_b", System.DateTime.UtcNow, System.DateTime.UtcNow);
+
+            Assert.Equal(root + "/b/copy" + root, dao.GetFileVO(root + "/b/copy" + root + "/a", 0)?.parentpath);
+            Assert.Null(dao.GetFileVO(root + "/axb/y", 0).ddate);
+            Assert.NotNull(dao.GetFileVO(root + "/a_b/x", 0).ddate);
+        }
+
         [Fact]
         public void InsertUserRefusesAnInvalidOrTakenUserid()
         {

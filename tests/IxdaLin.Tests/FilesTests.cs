@@ -101,35 +101,57 @@ namespace IxdaLin.Tests
         public void IndexListsTheSystemFolderWithThumbnailsAndFollowsChangesOnDisk()
         {
             string folder = TestEnv.Sysfolder + "/index-" + Guid.NewGuid().ToString("N");
-            Directory.CreateDirectory(folder + "/photos");
+            Directory.CreateDirectory(folder + "/my-photos");
+            Directory.CreateDirectory(folder + "/my_photos");
             File.WriteAllText(folder + "/notes.txt", "first");
             File.WriteAllText(folder + "/notes.txt.bak", "backup");
             File.WriteAllText(folder + "/todo.txt", "a");
-            File.WriteAllBytes(folder + "/photos/pic.png", Png(120, 80));
+            File.WriteAllBytes(folder + "/my-photos/pic.png", Png(120, 80));
 
             FileIndexHelper.Instance.StartIndexing(); // as the services do at program start
             Assert.False(FileIndexHelper.Instance.IsFileIndexFinished());
             Assert.True(TestEnv.WaitFor(FileIndexHelper.Instance.IsFileIndexFinished));
 
             string token = server.Login(TestEnv.OwnerUserid, "files-index-d1");
-            Assert.Equal(new[] { "notes.txt", "notes.txt.bak", "photos", "pic.png", "todo.txt" },
-                Index("files-index-d1", token, folder).Select(r => (string)r["filename"]).OrderBy(n => n));
+            Assert.Equal(new[] { "my-photos", "my_photos", "notes.txt", "notes.txt.bak", "pic.png", "todo.txt" },
+                Index("files-index-d1", token, folder).Select(r => (string)r["filename"]).OrderBy(n => n, StringComparer.Ordinal));
             Assert.Equal(5, (long)Row(Index("files-index-d1", token, folder), "notes.txt")["filesize"]);
-            Assert.True(TestEnv.WaitFor(() => new FileBusiness().GetFileimg(folder + "/photos/pic.png")?.thumb != null));
+            Assert.True(TestEnv.WaitFor(() => new FileBusiness().GetFileimg(folder + "/my-photos/pic.png")?.thumb != null));
 
             using (WsClient client = server.LoggedIn("files-index-u", "files-index-d2"))
             {
                 File.WriteAllText(folder + "/added.txt", "new");
                 File.AppendAllText(folder + "/todo.txt", "bc");
                 File.Delete(folder + "/notes.txt");
+                Directory.Delete(folder + "/my_photos");
                 Assert.NotNull(client.Next(7004, 30000));
                 Assert.True(TestEnv.WaitFor(() =>
                 {
                     JArray rows = Index("files-index-d1", token, folder);
                     return Row(rows, "added.txt") != null && Row(rows, "notes.txt") == null && Row(rows, "notes.txt.bak") != null
-                           && (long)Row(rows, "todo.txt")["filesize"] == 3;
+                           && (long)Row(rows, "todo.txt")["filesize"] == 3 && Row(rows, "my_photos") == null && Row(rows, "pic.png") != null;
                 }));
+                Assert.Null(new FileBusiness().GetFileimg(folder + "/my-photos/pic.png").ddate);
             }
+        }
+
+        [Fact]
+        public void ASharedFolderIsIndexedForItsUserButAFolderNamedLikeItIsNot()
+        {
+            string home = ServerFixture.Home("files-sharer"), friend = ServerFixture.User("files-friend");
+            Directory.CreateDirectory(home + "/my-docs/private");
+            File.WriteAllText(home + "/my-docs/private/diary.txt", "mine");
+            Directory.CreateDirectory(home + "/my_docs");
+            File.WriteAllText(home + "/my_docs/plan.txt", "shared");
+            FileIndexHelper.Instance.CreateFileIndex(home);
+            TestEnv.WaitIndexed();
+            DateTime now = DateTime.UtcNow;
+            new SharefileBusiness().InsertOrUpdateSharefile(new Data.Database.Sharefile { filenamefull = home + "/my_docs", fromuserid = "files-sharer", touserid = friend, isdirectory = 1, cdate = now, udate = now });
+            string token = server.Login(friend, "files-friend-d1");
+
+            Assert.Equal(new[] { "plan.txt" }, Index("files-friend-d1", token, home + "/my_docs").Select(r => (string)r["filename"]));
+            Assert.Equal(403, (int)server.Post("/rest/sync/syncfileindex", new { did = "files-friend-d1", token, filenamefull = home + "/my-docs/private", isdirectory = 1, page_no = 1, max_result = 10, row_count = -1, page_count = -1 })["rcode"]);
+            Assert.Null(new FileBusiness().GetSharefileForPath(friend, home + "/my-docs/private/diary.txt", 0));
         }
 
         [Fact]

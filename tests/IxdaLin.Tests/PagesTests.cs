@@ -217,6 +217,10 @@ namespace IxdaLin.Tests
             string file = ServerFixture.Home(TestEnv.OwnerUserid) + "/pages-move.txt";
             File.WriteAllText(file, "moved");
             string newSysfolder = TestEnv.Root + "/pages-move/" + Resources.SysFolderName;
+            // A shared folder holding a copy whose path repeats the system folder's.
+            string copy = "/Home/" + TestEnv.OwnerUserid + "/pages-copy" + TestEnv.Sysfolder;
+            DateTime now = DateTime.UtcNow;
+            new SharefileBusiness().InsertOrUpdateSharefile(new Sharefile { filenamefull = TestEnv.Sysfolder + copy, fromuserid = TestEnv.OwnerUserid, touserid = "pages-friend", isdirectory = 1, cdate = now, udate = now });
             Control settings = ShowSettings();
             try
             {
@@ -243,6 +247,7 @@ namespace IxdaLin.Tests
                 Assert.Equal(newSysfolder, ui.On(() => UiThread.Field<Label>(settings, "label_SysfolderVal").Text));
                 Assert.Equal("moved", File.ReadAllText(newSysfolder + "/Home/" + TestEnv.OwnerUserid + "/pages-move.txt"));
                 Assert.False(Directory.Exists(TestEnv.Sysfolder));
+                Assert.NotNull(new Dao.SharefileDAO().GetSharefile(newSysfolder + copy, TestEnv.OwnerUserid, "pages-friend", 1));
             }
             finally
             {
