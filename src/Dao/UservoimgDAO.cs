@@ -42,10 +42,11 @@ CREATE TABLE IF NOT EXISTS uservoimg (
 
             return SQLiteManager.Instance.ExecuteStatement (@"
 UPDATE uservoimg 
-SET size_r=@size_r ,size_t=@size_t, udate=@udate, thumb=@thumb, raw=@raw
+SET size_r=@size_r ,size_t=@size_t, udate=@udate, thumb=@thumb, raw=@raw, ext=@ext
 WHERE userid=@userid", new 
 				{ 
 					userid = userid, 
+					ext = ext, 
 					thumb = thumb, 
 					raw = raw, 
 					size_t = size_t, 
