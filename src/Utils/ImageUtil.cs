@@ -209,7 +209,7 @@ namespace IxdaLin.Utils
             var resizedPoint = new Point(0, 0);
             var destX = 0;
             var destY = 0;
-            var destWidth = height;
+            var destWidth = width;
             var destHeight = height;
 
             if (image.Width < image.Height)
