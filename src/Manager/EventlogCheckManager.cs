@@ -13,6 +13,7 @@ namespace IxdaLin.Manager
         public static EventlogCheckManager Instance { get { return instance; } }
 
         private bool running = false;
+        private int checkLoop = 0;
         private DateTime lastCheckTime = DateTime.MinValue;
 
         private EventlogCheckManager() { }
@@ -29,7 +30,9 @@ namespace IxdaLin.Manager
             EventlogBusiness ebiz = new EventlogBusiness();
 
             running = true;
-            while (running)
+            // A loop stopped while it waits ends when it wakes, even after a new start.
+            int loop = ++checkLoop;
+            while (running && loop == checkLoop)
             {
                 try
                 {

@@ -13,6 +13,7 @@ namespace IxdaLin.Manager
         private static FileChangedAppNotifyManager instance = new FileChangedAppNotifyManager();
         public static FileChangedAppNotifyManager Instance { get { return instance; } }
         private bool runningSendNofityThread = false;
+        private int sendNotifyLoop = 0;
         private DateTime lastCheckTime = DateTime.MinValue;
         /// <summary>
         /// Keyed by user id. Keys are never removed; a user's list is cleared after each send and
@@ -66,14 +67,15 @@ namespace IxdaLin.Manager
         {
             logger.Debug(string.Format("CheckFileChangedEventAndSendNotify Start, runningSendNofityThread:{0}", runningSendNofityThread));
             // A second start while the loop runs returns here, so only one send loop exists at a
-            // time.
+            // time. A loop stopped while it waits ends when it wakes, even after a new start.
             if (runningSendNofityThread) { return; }
 
             NotifyBusiness nbiz = new NotifyBusiness();
             CloudpcBusiness cbiz = new CloudpcBusiness();
 
             runningSendNofityThread = true;
-            while (runningSendNofityThread)
+            int loop = ++sendNotifyLoop;
+            while (runningSendNofityThread && loop == sendNotifyLoop)
             {
                 try
                 {
