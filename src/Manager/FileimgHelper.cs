@@ -26,9 +26,10 @@ namespace IxdaLin.Manager
 
         /// <summary>
         /// Keys are compared by exact, case-sensitive string. They must be the same filenamefull
-        /// form that GenerateFileThumb checks.
+        /// form that GenerateFileThumb checks. Upload threads and the job share it under its lock.
         /// </summary>
         HashSet<string> uploadingFiles = new HashSet<string>();
+        private readonly object jobLock = new object();
 
         public FileimgHelper() { }
 
@@ -68,14 +69,17 @@ namespace IxdaLin.Manager
 
         private async void CreateFileimgJob()
         {
-            if (working)            
+            lock (jobLock)
             {
-                logger.Debug("nowCreateFileimg... perform later!");
-                shouldReDoing = true;
-                return;
+                if (working)            
+                {
+                    logger.Debug("nowCreateFileimg... perform later!");
+                    shouldReDoing = true;
+                    return;
+                }
+                working = true;
             }
             jobFinished = false;
-            working = true;
             shouldReDoing = false;
             forceStop = false;
 
@@ -117,7 +121,9 @@ namespace IxdaLin.Manager
             logger.Debug("fimg:" + fileimg.filenamefull);
             try
             {
-                if (uploadingFiles.Contains(fileimg.filenamefull))
+                bool uploading;
+                lock (uploadingFiles) { uploading = uploadingFiles.Contains(fileimg.filenamefull); }
+                if (uploading)
                 {
                     logger.Error("File uploading, skip!" + fileimg.filenamefull);
                     // An uploading file is left for a repeat pass rather than thumbnailed
@@ -170,11 +176,14 @@ namespace IxdaLin.Manager
         {
             try
             {
-                uploadingFiles.Add(filenamefull);
-                logger.Debug(string.Format("uploadingFiles Count:{0}", uploadingFiles.Count));
-                foreach(var k in uploadingFiles)
+                lock (uploadingFiles)
                 {
-                    logger.Debug(string.Format("f:{0}", k));
+                    uploadingFiles.Add(filenamefull);
+                    logger.Debug(string.Format("uploadingFiles Count:{0}", uploadingFiles.Count));
+                    foreach(var k in uploadingFiles)
+                    {
+                        logger.Debug(string.Format("f:{0}", k));
+                    }
                 }
             }
             catch (Exception e)
@@ -186,13 +195,16 @@ namespace IxdaLin.Manager
         {
             try
             {
-                if (uploadingFiles.Contains(filenamefull))
+                lock (uploadingFiles)
                 {
-                    uploadingFiles.Remove(filenamefull);
-                    logger.Debug(string.Format("uploadingFiles Count:{0}", uploadingFiles.Count));
-                    foreach (var k in uploadingFiles)
+                    if (uploadingFiles.Contains(filenamefull))
                     {
-                        logger.Debug(string.Format("f:{0}", k));
+                        uploadingFiles.Remove(filenamefull);
+                        logger.Debug(string.Format("uploadingFiles Count:{0}", uploadingFiles.Count));
+                        foreach (var k in uploadingFiles)
+                        {
+                            logger.Debug(string.Format("f:{0}", k));
+                        }
                     }
                 }
             }
