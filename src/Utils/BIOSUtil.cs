@@ -10,8 +10,8 @@ namespace IxdaLin.Utils
 
         public static void testInfo1()
         {
-            ManagementClass mbs = new ManagementClass("Win32_ComputerSystemProduct");
-            var instances = mbs.GetInstances();
+            using ManagementClass mbs = new ManagementClass("Win32_ComputerSystemProduct");
+            using var instances = mbs.GetInstances();
             if (instances.Count != 0)
             {
                 foreach (var instance in instances)
@@ -27,8 +27,8 @@ namespace IxdaLin.Utils
 
         public static void testInfo2()
         {
-            ManagementClass mbs = new ManagementClass("Win32_ComputerSystem");
-            var instances = mbs.GetInstances();
+            using ManagementClass mbs = new ManagementClass("Win32_ComputerSystem");
+            using var instances = mbs.GetInstances();
             if (instances.Count != 0)
             {
                 foreach (ManagementObject item in instances)
@@ -65,8 +65,8 @@ namespace IxdaLin.Utils
 
         public static void testInfo()
         {
-            ManagementObjectSearcher query = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS");
-            ManagementObjectCollection queryCollection = query.Get();
+            using ManagementObjectSearcher query = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS");
+            using ManagementObjectCollection queryCollection = query.Get();
             foreach (ManagementObject mo in queryCollection)
             {
                 logger.Debug(string.Format("Name : {0}", mo["Name"]));
@@ -80,7 +80,7 @@ namespace IxdaLin.Utils
                 logger.Debug(string.Format("Caption : {0}", mo["Caption"]));
                 logger.Debug(string.Format("Description : {0}", mo["Description"]));
                 logger.Debug(string.Format("InstallableLanguages : {0}", Convert.ToUInt16(mo["InstallableLanguages"])));
-                logger.Debug(string.Format("InstallDate : {0}", Convert.ToDateTime(mo["InstallDate"])));
+                logger.Debug(string.Format("InstallDate : {0}", mo["InstallDate"]));
                 logger.Debug(string.Format("Manufacturer : {0}", mo["Manufacturer"]));
                 logger.Debug(string.Format("PrimaryBIOS : {0}", mo["PrimaryBIOS"]));
                 logger.Debug(string.Format("ReleaseDate : {0}", mo["ReleaseDate"]));
