@@ -32,11 +32,10 @@ CREATE TABLE IF NOT EXISTS userauth (
         }
 
         /// <summary>
-        /// An empty string, which resetInvalidRegisterid writes, still passes IS NOT NULL, so
-        /// callers get those rows too.
+        /// Leaves out the empty string that resetInvalidRegisterid writes, as well as NULL.
         /// </summary>
         public List<Userauth> GetUserauthWithValidRegisterid ( ) {
-            return SQLiteManager.Instance.Query<Userauth>( @"SELECT * FROM userauth WHERE registerid IS NOT NULL");
+            return SQLiteManager.Instance.Query<Userauth>( @"SELECT * FROM userauth WHERE registerid IS NOT NULL and registerid<>''");
         }
 
         public Userauth GetUserauth ( string userid, string did ) {

@@ -47,7 +47,7 @@ namespace IxdaLin.Manager
                 UserBusiness userBusiness = new UserBusiness();
                 foreach (Userauth auth in new UserauthDAO().GetUserauthWithValidRegisterid())
                 {
-                    // resetInvalidRegisterid leaves an empty string, which the query still returns.
+                    // The query already leaves out the empty string that resetInvalidRegisterid writes.
                     if (string.IsNullOrEmpty(auth.registerid) || (userid != null && !string.Equals(userid, auth.userid)))
                     {
                         continue;
