@@ -5,7 +5,7 @@ namespace IxdaLin.Utils
 {
     public class DataValidator
     {
-        public static Regex useridRegex = new Regex(@"^[A-Za-z0-9\u002D\u002E\u005F]{3,20}$");
+        public static Regex useridRegex = new Regex(@"^[A-Za-z0-9\u002D\u002E\u005F]{3,20}\z");
 
         /// <summary>
         /// Returns null when valid, otherwise the localized error message.
