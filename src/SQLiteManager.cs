@@ -362,11 +362,11 @@ ADD COLUMN filenotify_timeinterval INTEGER"
                 }
                 catch (InvalidOperationException ioe)
                 {
-                    Console.WriteLine("QueryOne InvalidOperationException, sql:{0}, errmsg:{1}", sql, ioe.Message);
+                    logger.Error("QueryOne InvalidOperationException, sql:{0}, errmsg:{1}", sql, ioe.Message);
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("QueryOne unexpected error, sql:{0}, errmsg:{1}", sql, e.Message);
+                    logger.Error("QueryOne unexpected error, sql:{0}, errmsg:{1}", sql, e.Message);
                 }
             }
             return result;
