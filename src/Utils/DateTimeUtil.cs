@@ -18,7 +18,7 @@ namespace IxdaLin.Utils
                 {
                     try
                     {
-                        dt = datetime.Value.ToString(format);
+                        dt = datetime.Value.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception e)
                     {
