@@ -14,6 +14,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using IxdaLin.Business;
+using IxdaLin.Data;
 using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
 using System.Threading;
@@ -287,7 +288,7 @@ namespace IxdaLin
             try
             {
                 WsApiIn wsApiIn = JsonConvert.DeserializeObject<WsApiIn>(json);
-                if (wsApiIn.msgid == 1001)
+                if (wsApiIn.msgid == (int)WsApiType.WsApiInLogin)
                 {
                     WsApiInLogin loginIn = JsonConvert.DeserializeObject<WsApiInLogin>(json);
                     UserBusiness ubiz = new UserBusiness();

@@ -3,6 +3,7 @@ using Dapper.Contrib.Extensions;
 using JWT;
 using JWT.Serializers;
 using IxdaLin.Business;
+using IxdaLin.Data;
 using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
 using IxdaLin.Dao;
@@ -40,47 +41,47 @@ namespace IxdaLin.Business
             try
             {
                 WsApiIn commonInput = Newtonsoft.Json.JsonConvert.DeserializeObject<WsApiIn>(wsApiInJStr);
-                if (commonInput.msgid == 2001)
+                if (commonInput.msgid == (int)WsApiType.WsApiInListFile)
                 {
                     jOut = ListFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2002)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInCreateDirectory)
                 {
                     jOut = CreateDirectory(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2003)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInMoveFile)
                 {
                     jOut = MoveFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2004)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInDeleteFile)
                 {
                     jOut = DeleteFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2005)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInCopyFile)
                 {
                     jOut = CopyFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2006)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInSearchFile)
                 {
                     jOut = SearchFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2007)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInGetFileInfo)
                 {
                     jOut = GetFileInfo(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2008)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInRecentFile)
                 {
                     jOut = RecentFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2101)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInShareFile)
                 {
                     jOut = ShareFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2102)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInOfflineFile)
                 {
                     jOut = OfflineFile(wsApiInJStr, wsclientmgr);
                 }
-                else if (commonInput.msgid == 2104)
+                else if (commonInput.msgid == (int)WsApiType.WsApiInOfflineFileList)
                 {
                     jOut = OfflineFileList(wsApiInJStr, wsclientmgr);
                 }
@@ -100,7 +101,7 @@ namespace IxdaLin.Business
         {
             WsApiOutLogin jOut = new WsApiOutLogin();
             jOut.taskid = apiIn.taskid;
-            jOut.msgid = 5001;
+            jOut.msgid = (int)WsApiType.WsApiOutLogin;
             jOut.rcode = 404;
             jOut.rdesc = "Not found!";
 
@@ -129,7 +130,7 @@ namespace IxdaLin.Business
         {
             WsApiOutLogin jOut = new WsApiOutLogin();
             jOut.taskid = apiIn.taskid;
-            jOut.msgid = 5001;
+            jOut.msgid = (int)WsApiType.WsApiOutLogin;
 
             if (userauth != null)
             {
@@ -155,7 +156,7 @@ namespace IxdaLin.Business
                 WsApiIn2001ListFile apiIn = Newtonsoft.Json.JsonConvert.DeserializeObject<WsApiIn2001ListFile>(wsApiInJStr);
 
                 apiOut.taskid = apiIn.taskid;
-                apiOut.msgid = 6001;
+                apiOut.msgid = (int)WsApiType.WsApiOutListFile;
 
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
@@ -279,7 +280,7 @@ namespace IxdaLin.Business
 
             WsApiOut6002CreateDirectory apiOut = new WsApiOut6002CreateDirectory();
             apiOut.taskid = apiIn.taskid;
-            apiOut.msgid = 6002;
+            apiOut.msgid = (int)WsApiType.WsApiOutCreateDirectory;
             apiOut.filenamefull = apiIn.filenamefull;
 
             try
@@ -352,7 +353,7 @@ namespace IxdaLin.Business
 
             WsApiOut6003MoveFile apiOut = new WsApiOut6003MoveFile();
             apiOut.taskid = apiIn.taskid;
-            apiOut.msgid = 6003;
+            apiOut.msgid = (int)WsApiType.WsApiOutMoveFile;
             apiOut.filenamefull = apiIn.filenamefull;
             apiOut.isdirectory = apiIn.isdirectory;
             apiOut.newfilenamefull = apiIn.newfilenamefull;
@@ -509,7 +510,7 @@ namespace IxdaLin.Business
 
             WsApiOut6004DeleteFile apiOut = new WsApiOut6004DeleteFile();
             apiOut.taskid = apiIn.taskid;
-            apiOut.msgid = 6004;
+            apiOut.msgid = (int)WsApiType.WsApiOutDeleteFile;
             apiOut.filenamefull = apiIn.filenamefull;
             apiOut.isdirectory = apiIn.isdirectory;
 
@@ -585,7 +586,7 @@ namespace IxdaLin.Business
 
             WsApiOut6005CopyFile apiOut = new WsApiOut6005CopyFile();
             apiOut.taskid = apiIn.taskid;
-            apiOut.msgid = 6005;
+            apiOut.msgid = (int)WsApiType.WsApiOutCopyFile;
             apiOut.filenamefull = apiIn.filenamefull;
             apiOut.isdirectory = apiIn.isdirectory;
             apiOut.newfilenamefull = apiIn.newfilenamefull;
@@ -659,7 +660,7 @@ namespace IxdaLin.Business
                 WsApiIn2006SearchFile apiIn = Newtonsoft.Json.JsonConvert.DeserializeObject<WsApiIn2006SearchFile>(wsApiInJStr);
 
                 apiOut.taskid = apiIn.taskid;
-                apiOut.msgid = 6006;
+                apiOut.msgid = (int)WsApiType.WsApiOutSearchFile;
 
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
@@ -746,7 +747,7 @@ namespace IxdaLin.Business
                 WsApiIn2007GetFileInfo apiIn = Newtonsoft.Json.JsonConvert.DeserializeObject<WsApiIn2007GetFileInfo>(wsApiInJStr);
 
                 apiOut.taskid = apiIn.taskid;
-                apiOut.msgid = 6007;
+                apiOut.msgid = (int)WsApiType.WsApiOutGetFileInfo;
 
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
@@ -818,7 +819,7 @@ namespace IxdaLin.Business
                 WsApiIn2008RecentFile apiIn = Newtonsoft.Json.JsonConvert.DeserializeObject<WsApiIn2008RecentFile>(wsApiInJStr);
 
                 apiOut.taskid = apiIn.taskid;
-                apiOut.msgid = 6008;
+                apiOut.msgid = (int)WsApiType.WsApiOutRecentFile;
 
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
@@ -881,7 +882,7 @@ namespace IxdaLin.Business
             responseObj.filenamefull = requestObj.filenamefull;
             responseObj.isdirectory = requestObj.isdirectory;
             responseObj.taskid = requestObj.taskid;
-            responseObj.msgid = 6101;
+            responseObj.msgid = (int)WsApiType.WsApiOutShareFile;
 
             try
             {
@@ -1026,7 +1027,7 @@ namespace IxdaLin.Business
             responseObj.filenamefull = requestObj.filenamefull;
             responseObj.isdirectory = requestObj.isdirectory;
             responseObj.taskid = requestObj.taskid;
-            responseObj.msgid = 6102;
+            responseObj.msgid = (int)WsApiType.WsApiOutOfflineFile;
 
             try
             {
@@ -1106,7 +1107,7 @@ namespace IxdaLin.Business
 
             WsApiOut6104OfflinefileList responseObj = new WsApiOut6104OfflinefileList();
             responseObj.taskid = requestObj.taskid;
-            responseObj.msgid = 6104;
+            responseObj.msgid = (int)WsApiType.WsApiOutOfflineFileList;
 
             try
             {
@@ -1186,7 +1187,7 @@ namespace IxdaLin.Business
         {
             WsApi7001AccountUpdated apiOut = new WsApi7001AccountUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7001;
+            apiOut.msgid = (int)WsApiType.WsApiAccountUpdated;
             apiOut.fromuserid = userid;
             apiOut.action = action;
 
@@ -1199,7 +1200,7 @@ namespace IxdaLin.Business
         {
             WsApi7006CloudpcUpdated apiOut = new WsApi7006CloudpcUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7006;
+            apiOut.msgid = (int)WsApiType.WsApiCloudpcUpdated;
 
             string jOut = Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
 
@@ -1210,7 +1211,7 @@ namespace IxdaLin.Business
         {
             WsApi7007NotifyUpdated apiOut = new WsApi7007NotifyUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7007;
+            apiOut.msgid = (int)WsApiType.WsApiNotifyUpdated;
 
             string jOut = Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
 
@@ -1221,7 +1222,7 @@ namespace IxdaLin.Business
         {
             WsApi7007NotifyUpdated apiOut = new WsApi7007NotifyUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7007;
+            apiOut.msgid = (int)WsApiType.WsApiNotifyUpdated;
 
             string jOut = Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
 
@@ -1232,7 +1233,7 @@ namespace IxdaLin.Business
         {
             WsApi7002SharefileUpdated apiOut = new WsApi7002SharefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7002;
+            apiOut.msgid = (int)WsApiType.WsApiSharefileUpdated;
             apiOut.filenamefull = filenamefull;
             apiOut.fromuserid = fromuserid;
             apiOut.touserid = touserid;
@@ -1248,7 +1249,7 @@ namespace IxdaLin.Business
         {
             WsApi7002SharefileUpdated apiOut = new WsApi7002SharefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7002;
+            apiOut.msgid = (int)WsApiType.WsApiSharefileUpdated;
             apiOut.filenamefull = "";
             apiOut.fromuserid = "";
             apiOut.touserid = "";
@@ -1263,7 +1264,7 @@ namespace IxdaLin.Business
         {
             WsApi7002SharefileUpdated apiOut = new WsApi7002SharefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7002;
+            apiOut.msgid = (int)WsApiType.WsApiSharefileUpdated;
             apiOut.filenamefull = "";
             apiOut.fromuserid = "";
             apiOut.touserid = "";
@@ -1278,7 +1279,7 @@ namespace IxdaLin.Business
         {
             WsApi7003OfflinefileUpdated apiOut = new WsApi7003OfflinefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7003;
+            apiOut.msgid = (int)WsApiType.WsApiOfflinefileUpdated;
             apiOut.filenamefull = "";
             apiOut.action = action;
 
@@ -1291,7 +1292,7 @@ namespace IxdaLin.Business
         {
             WsApi7003OfflinefileUpdated apiOut = new WsApi7003OfflinefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7003;
+            apiOut.msgid = (int)WsApiType.WsApiOfflinefileUpdated;
             apiOut.filenamefull = filenamefull;
             apiOut.action = action;
 
@@ -1305,7 +1306,7 @@ namespace IxdaLin.Business
         {
             WsApi7003OfflinefileUpdated apiOut = new WsApi7003OfflinefileUpdated();
             apiOut.taskid = 0;
-            apiOut.msgid = 7003;
+            apiOut.msgid = (int)WsApiType.WsApiOfflinefileUpdated;
             apiOut.filenamefull = "";
             apiOut.action = action;
 
@@ -1318,7 +1319,7 @@ namespace IxdaLin.Business
         {
             WsApi7004FileChanged apiOut = new WsApi7004FileChanged();
             apiOut.taskid = 0;
-            apiOut.msgid = 7004;
+            apiOut.msgid = (int)WsApiType.WsApiFileChanged;
             string jOut = Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
 
             WebSocketServer.Instance.BroadcastMessage(jOut, null);
@@ -1328,7 +1329,7 @@ namespace IxdaLin.Business
         {
             WsApi7004FileChanged apiOut = new WsApi7004FileChanged();
             apiOut.taskid = 0;
-            apiOut.msgid = 7004;
+            apiOut.msgid = (int)WsApiType.WsApiFileChanged;
             string jOut = Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
 
             WebSocketServer.Instance.BroadcastMessageTo(useridlist, jOut);
