@@ -294,7 +294,7 @@ namespace IxdaLin
                     UserBusiness ubiz = new UserBusiness();
                     Userauth userauth = ubiz.GetUserauth(loginIn.did, loginIn.token);
                     WsApiOutLogin loginOut = wbiz.Login(loginIn, userauth);
-                    if (loginOut.rcode == 200)
+                    if (loginOut.rcode == WsApiOut.RCODE_OK)
                     {
 			            if (client != null)
 			            {

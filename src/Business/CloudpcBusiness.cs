@@ -28,7 +28,7 @@ namespace IxdaLin.Business
                 if (cloudpc == null)
                 {
                     //not found
-                    apiout.rcode = 404;
+                    apiout.rcode = ApiOut.RCODE_NOT_FOUND;
                     apiout.rdesc = "Not Found";
                     return apiout;
                 }
@@ -45,7 +45,7 @@ namespace IxdaLin.Business
                 logger.Error(e);
                 // A new object is used so that fields filled in before the failure are not sent.
                 apiout = new ApiOutRestInfoVersion();
-                apiout.rcode = 500;
+                apiout.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiout.rdesc = "System Error";
             }
 

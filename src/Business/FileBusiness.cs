@@ -66,7 +66,7 @@ namespace IxdaLin.Business
                 if (string.IsNullOrEmpty(homefolderpath))
                 {
                     logger.Debug("homefolderpath is empty");
-                    apiOut.rcode = 500;
+                    apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                     apiOut.rdesc = "System Error";
                     return apiOut;
                 }
@@ -74,7 +74,7 @@ namespace IxdaLin.Business
                 if (!CheckFileAccessRight(userauth.userid, apiIn.filenamefull, apiIn.isdirectory))
                 {
                     logger.Debug("CheckFileAccessRight failed");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
                     return apiOut;
                 }
@@ -128,7 +128,7 @@ namespace IxdaLin.Business
             catch (FormatException fx)
             {
                 logger.Error(fx);
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }

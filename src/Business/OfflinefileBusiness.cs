@@ -67,7 +67,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestSyncOfflinefile();
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }
@@ -75,7 +75,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestSyncOfflinefile();
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error!";
                 return apiOut;
             }

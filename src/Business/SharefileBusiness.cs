@@ -66,7 +66,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestSyncSharefile();
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }
@@ -74,7 +74,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestSyncSharefile();
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error!";
                 return apiOut;
             }

@@ -32,7 +32,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 403,
+                    rcode = ApiOut.RCODE_UNAUTHORIZED,
                     rdesc = "Unauthorized"
                 };
             }
@@ -43,7 +43,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 403,
+                    rcode = ApiOut.RCODE_UNAUTHORIZED,
                     rdesc = "Unauthorized"
                 };
             }
@@ -52,7 +52,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 403,
+                    rcode = ApiOut.RCODE_UNAUTHORIZED,
                     rdesc = "Unauthorized"
                 };
             }
@@ -64,7 +64,7 @@ namespace IxdaLin.Business
                 logger.Error("user login but cloudpc is null!");
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 500,
+                    rcode = ApiOut.RCODE_UNEXPECTED_ERROR,
                     rdesc = "System error!"
                 };
             }
@@ -102,7 +102,7 @@ namespace IxdaLin.Business
 
             return new ApiOutRestUserLogin
             {
-                rcode = 200,
+                rcode = ApiOut.RCODE_OK,
                 rdesc = "OK",
                 did = apiIn.did,
                 token = jwtToken,
@@ -124,7 +124,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserQrcode
                 {
-                    rcode = 404,
+                    rcode = ApiOut.RCODE_NOT_FOUND,
                     rdesc = "Not Found"
                 };
             }
@@ -133,7 +133,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 403,
+                    rcode = ApiOut.RCODE_UNAUTHORIZED,
                     rdesc = "Unauthorized"
                 };
             }
@@ -144,7 +144,7 @@ namespace IxdaLin.Business
             {
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 403,
+                    rcode = ApiOut.RCODE_UNAUTHORIZED,
                     rdesc = "Unauthorized"
                 };
             }
@@ -158,7 +158,7 @@ namespace IxdaLin.Business
                 logger.Error("user login but cloudpc is null!");
                 return new ApiOutRestUserLogin
                 {
-                    rcode = 500,
+                    rcode = ApiOut.RCODE_UNEXPECTED_ERROR,
                     rdesc = "System error!"
                 };
             }
@@ -195,7 +195,7 @@ namespace IxdaLin.Business
             InsertOrUpdateUserauth(newauth, unow);
 
             ApiOutRestUserQrcode apiOut = new ApiOutRestUserQrcode();
-            apiOut.rcode = 200;
+            apiOut.rcode = ApiOut.RCODE_OK;
             apiOut.rdesc = "OK";
             apiOut.did = apiIn.did;
             apiOut.token = jwtToken;
@@ -238,7 +238,7 @@ namespace IxdaLin.Business
                 logger.Error(ex);
                 return new ApiOutRestUserLogout
                 {
-                    rcode = 500,
+                    rcode = ApiOut.RCODE_UNEXPECTED_ERROR,
                     rdesc = "System Error"
                 };
             }
@@ -303,7 +303,7 @@ namespace IxdaLin.Business
                 logger.Error(ex);
                 return new ApiOutRestUserRenewToken
                 {
-                    rcode = 500,
+                    rcode = ApiOut.RCODE_UNEXPECTED_ERROR,
                     rdesc = "System Error"
                 };
             }
@@ -365,7 +365,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(foex);
                 apiOut = new ApiOutRestUserUpdateInfo();
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }
@@ -373,7 +373,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestUserUpdateInfo();
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error!";
                 return apiOut;
             }
@@ -425,7 +425,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestUserUpdatePd();
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error!";
                 return apiOut;
             }
@@ -484,7 +484,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(foex);
                 apiOut = new ApiOutRestSyncCloudpc();
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }
@@ -546,7 +546,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(foex);
                 apiOut = new ApiOutRestSyncUser();
-                apiOut.rcode = 400;
+                apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                 apiOut.rdesc = "Invalid Date Format";
                 return apiOut;
             }
@@ -554,7 +554,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(ex);
                 apiOut = new ApiOutRestSyncUser();
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error!";
                 return apiOut;
             }

@@ -102,7 +102,7 @@ namespace IxdaLin.Business
             WsApiOutLogin jOut = new WsApiOutLogin();
             jOut.taskid = apiIn.taskid;
             jOut.msgid = (int)WsApiType.WsApiOutLogin;
-            jOut.rcode = 404;
+            jOut.rcode = ApiOut.RCODE_NOT_FOUND;
             jOut.rdesc = "Not found!";
 
             try
@@ -111,7 +111,7 @@ namespace IxdaLin.Business
                 Userauth userauth = userBusiness.GetUserauth(apiIn.did, apiIn.token);
                 if (userauth != null)
                 {
-                    jOut.rcode = 200;
+                    jOut.rcode = ApiOut.RCODE_OK;
                     jOut.rdesc = "OK";
                 }
                 else
@@ -134,13 +134,13 @@ namespace IxdaLin.Business
 
             if (userauth != null)
             {
-                jOut.rcode = 200;
+                jOut.rcode = ApiOut.RCODE_OK;
                 jOut.rdesc = "OK";
             }
             else
             {
                 logger.Error("websocketLogin, cannot find userauth!");
-                jOut.rcode = 404;
+                jOut.rcode = ApiOut.RCODE_NOT_FOUND;
                 jOut.rdesc = "Not Found!";
             }
 
@@ -161,7 +161,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -172,7 +172,7 @@ namespace IxdaLin.Business
                 bool hasAccess = fileBusiness.CheckFileAccessRight(wsclientmgr.userid, apiIn.parentpath, 1);
                 if (!hasAccess)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -184,7 +184,7 @@ namespace IxdaLin.Business
                 if (string.IsNullOrEmpty(localHomeFolderPath))
                 {
                     logger.Error("homefolderpath is empty!");
-                    apiOut.rcode = 500;
+                    apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                     apiOut.rdesc = "System Error";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -193,7 +193,7 @@ namespace IxdaLin.Business
                 if (cloudpc == null || string.IsNullOrEmpty(cloudpc.sysfolder))
                 {
                     logger.Error(string.Format("sysfolder is empty! cloudpc:{0}", cloudpc));
-                    apiOut.rcode = 500;
+                    apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                     apiOut.rdesc = "System Error";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -235,13 +235,13 @@ namespace IxdaLin.Business
                     {
                         if (FileIndexHelper.Instance.IsFileIndexFinished())
                         {
-                            apiOut.rcode = 404;
+                            apiOut.rcode = ApiOut.RCODE_NOT_FOUND;
                             apiOut.rdesc = "Not Found";
                             return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                         }
                         else
                         {
-                            apiOut.rcode = 409;
+                            apiOut.rcode = WsApiOut.RCODE_BUSY;
                             apiOut.rdesc = "Busy";
                             return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                         }
@@ -250,7 +250,7 @@ namespace IxdaLin.Business
 
                 if (pageCount > 0 && pageNo > pageCount)
                 {
-                    apiOut.rcode = 400;
+                    apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                     apiOut.rdesc = "Bad Request";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -258,7 +258,7 @@ namespace IxdaLin.Business
                 List<FileVO> filelist = fileDao.GetFileList(apiIn.parentpath, localHomeFolderPath, limit, offset);
                 logger.Debug(string.Format("GetFileList:{0}", filelist.Count));
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
 
                 apiOut.SetObjsFromFilevos(pageNo, maxResult, pageCount, rowCount, apiIn.parentpath, filelist);
@@ -267,7 +267,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -288,7 +288,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -307,7 +307,7 @@ namespace IxdaLin.Business
                 bool hasWriteRight = fileBusiness.CheckFileWriteRight(wsclientmgr.userid, apiIn.filenamefull);
                 if (!hasWriteRight)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -333,14 +333,14 @@ namespace IxdaLin.Business
                 Directory.CreateDirectory(apiIn.filenamefull);
                 fileBusiness.InsertOrUpdateFileVO(apiIn.filenamefull, 1, fileUserid);
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
             }
             catch (Exception e)
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -363,7 +363,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -375,7 +375,7 @@ namespace IxdaLin.Business
                 bool hasWriteRight2 = hasWriteRight1 && fileBusiness.CheckFileWriteRight(wsclientmgr.userid, apiIn.newfilenamefull);
                 if (!hasWriteRight1 || !hasWriteRight2)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -445,19 +445,19 @@ namespace IxdaLin.Business
                     }
                 }
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
             }
             catch (FileNotFoundException)
             {
-                apiOut.rcode = 404;
+                apiOut.rcode = ApiOut.RCODE_NOT_FOUND;
                 apiOut.rdesc = "Not Found";
             }
             catch (Exception e)
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -519,7 +519,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -530,7 +530,7 @@ namespace IxdaLin.Business
                 bool hasWriteRight = fileBusiness.CheckFileWriteRight(wsclientmgr.userid, apiIn.filenamefull);
                 if (!hasWriteRight)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -555,7 +555,7 @@ namespace IxdaLin.Business
                     }
                     else
                     {
-                        apiOut.rcode = 404;
+                        apiOut.rcode = ApiOut.RCODE_NOT_FOUND;
                         apiOut.rdesc = "Not Found";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                     }
@@ -566,14 +566,14 @@ namespace IxdaLin.Business
                     fileBusiness.PerformDeleteFileVO(apiIn.filenamefull);
                 }
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
             }
             catch (Exception e)
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -596,7 +596,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -608,7 +608,7 @@ namespace IxdaLin.Business
                 bool hasWriteRight = hasAccessRight && fileBusiness.CheckFileWriteRight(wsclientmgr.userid, apiIn.newfilenamefull);
                 if (!hasAccessRight || !hasWriteRight)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -633,14 +633,14 @@ namespace IxdaLin.Business
                     File.Copy(apiIn.filenamefull, apiIn.newfilenamefull);
                 }
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
             }
             catch (Exception e)
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -665,7 +665,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -677,7 +677,7 @@ namespace IxdaLin.Business
                 string localHomeFolderPath = cloudpcBusiness.GetHomeFolderPath();
                 if (string.IsNullOrEmpty(localHomeFolderPath))
                 {
-                    apiOut.rcode = 500;
+                    apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                     apiOut.rdesc = "System Error";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -685,7 +685,7 @@ namespace IxdaLin.Business
                 string keyword = apiIn.keyword;
                 if (string.IsNullOrEmpty(keyword))
                 {
-                    apiOut.rcode = 400;
+                    apiOut.rcode = ApiOut.RCODE_BAD_REQUEST;
                     apiOut.rdesc = "Bad Request";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -722,7 +722,7 @@ namespace IxdaLin.Business
                 List<FileVO> filelist = fileDao.SearchFile(keyword, wsclientmgr.userid, localHomeFolderPath, limit, offset);
                 logger.Debug(string.Format("GetFileList:{0}", filelist.Count));
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
 
                 apiOut.SetObjsFromFilevos(pageNo, maxResult, pageCount, rowCount, apiIn.keyword, filelist);
@@ -731,7 +731,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -752,7 +752,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -762,7 +762,7 @@ namespace IxdaLin.Business
                 bool hasAccess = fileBusiness.CheckFileAccessRight(wsclientmgr.userid, apiIn.filenamefull, apiIn.isdirectory);
                 if (!hasAccess)
                 {
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -770,7 +770,7 @@ namespace IxdaLin.Business
 
                 if (string.IsNullOrEmpty(apiIn.filenamefull))
                 {
-                    apiOut.rcode = 404;
+                    apiOut.rcode = ApiOut.RCODE_NOT_FOUND;
                     apiOut.rdesc = "Not Found";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -783,27 +783,27 @@ namespace IxdaLin.Business
                 {
                     if (FileIndexHelper.Instance.IsFileIndexFinished())
                     {
-                        apiOut.rcode = 404;
+                        apiOut.rcode = ApiOut.RCODE_NOT_FOUND;
                         apiOut.rdesc = "Not Found";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                     }
                     else
                     {
-                        apiOut.rcode = 409;
+                        apiOut.rcode = WsApiOut.RCODE_BUSY;
                         apiOut.rdesc = "Busy";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                     }
                 }
 
                 apiOut.SetObjFromFilevo(filevo);
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
             }
             catch (Exception e)
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -824,7 +824,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    apiOut.rcode = 403;
+                    apiOut.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     apiOut.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
@@ -837,7 +837,7 @@ namespace IxdaLin.Business
                 string localHomeFolderPath = cloudpcBusiness.GetHomeFolderPath();
                 if (string.IsNullOrEmpty(localHomeFolderPath))
                 {
-                    apiOut.rcode = 500;
+                    apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                     apiOut.rdesc = "System Error";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(apiOut);
                 }
@@ -858,7 +858,7 @@ namespace IxdaLin.Business
 
                 List<FileVO> dbRecentFilevos = fileDao.RecentFile(wsclientmgr.userid, cdateMin, localHomeFolderPath, RECENT_FILE_COUNT, 0);
 
-                apiOut.rcode = 200;
+                apiOut.rcode = ApiOut.RCODE_OK;
                 apiOut.rdesc = "OK";
 
                 apiOut.SetObjsFromFilevo(dbRecentFilevos);
@@ -867,7 +867,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                apiOut.rcode = 500;
+                apiOut.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System Error";
             }
 
@@ -889,7 +889,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    responseObj.rcode = 403;
+                    responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     responseObj.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
@@ -901,13 +901,13 @@ namespace IxdaLin.Business
                 {
                     if (FileIndexHelper.Instance.IsFileIndexFinished())
                     {
-                        responseObj.rcode = 404;
+                        responseObj.rcode = ApiOut.RCODE_NOT_FOUND;
                         responseObj.rdesc = "Not Found";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                     }
                     else
                     {
-                        responseObj.rcode = 409;
+                        responseObj.rcode = WsApiOut.RCODE_BUSY;
                         responseObj.rdesc = "Busy";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                     }
@@ -927,7 +927,7 @@ namespace IxdaLin.Business
                     bool isFileOwner = fileBusiness.IsFileOwner(wsclientmgr.userid, requestObj.filenamefull);
                     if (!isFileOwner)
                     {
-                        responseObj.rcode = 403;
+                        responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                         responseObj.rdesc = "Unauthrozed";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                     }
@@ -951,7 +951,7 @@ namespace IxdaLin.Business
                             if (dbSharefile == null)
                             {
                                 logger.Error("cannot find sharefile:" + requestObj.filenamefull + ", fromuserid:" + requestObj.fromuserid + ", touserid:" + requestObj.touserid);
-                                responseObj.rcode = 404;
+                                responseObj.rcode = ApiOut.RCODE_NOT_FOUND;
                                 responseObj.rdesc = "Not Found";
                                 return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                             }
@@ -959,7 +959,7 @@ namespace IxdaLin.Business
                             if (string.IsNullOrEmpty(dbSharefile.fromuserid))
                             {
                                 logger.Error("dbSharefile.fromuserid is empty");
-                                responseObj.rcode = 404;
+                                responseObj.rcode = ApiOut.RCODE_NOT_FOUND;
                                 responseObj.rdesc = "Not Found";
                                 return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                             }
@@ -968,7 +968,7 @@ namespace IxdaLin.Business
                         }
                         else
                         {
-                            responseObj.rcode = 403;
+                            responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                             responseObj.rdesc = "Unauthrozed";
                             return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                         }
@@ -978,7 +978,7 @@ namespace IxdaLin.Business
                 }
                 else
                 {
-                    responseObj.rcode = 400;
+                    responseObj.rcode = ApiOut.RCODE_BAD_REQUEST;
                     responseObj.rdesc = "Bad Request";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                 }
@@ -1000,7 +1000,7 @@ namespace IxdaLin.Business
                     }
                 }
 
-                responseObj.rcode = 200;
+                responseObj.rcode = ApiOut.RCODE_OK;
                 responseObj.rdesc = "OK";
 
                 SharefileUpdated(requestObj.filenamefull, sharefileToSave.fromuserid, requestObj.touserid, requestObj.action);
@@ -1012,7 +1012,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                responseObj.rcode = 500;
+                responseObj.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 responseObj.rdesc = "System Error";
             }
 
@@ -1034,7 +1034,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    responseObj.rcode = 403;
+                    responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     responseObj.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
@@ -1044,7 +1044,7 @@ namespace IxdaLin.Business
                 bool hasAccess = fileBusiness.CheckFileAccessRight(wsclientmgr.userid, requestObj.filenamefull, requestObj.isdirectory);
                 if (!hasAccess)
                 {
-                    responseObj.rcode = 403;
+                    responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     responseObj.rdesc = "Unauthrozed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                 }
@@ -1052,7 +1052,7 @@ namespace IxdaLin.Business
                 OfflinefileBusiness offlinefileBusiness = new OfflinefileBusiness();
                 if (offlinefileBusiness.IsUnderOfflineFolder(wsclientmgr.userid, requestObj.filenamefull, requestObj.isdirectory))
                 {
-                    responseObj.rcode = 405;
+                    responseObj.rcode = ApiOut.RCODE_NOT_ALLOWED;
                     responseObj.rdesc = "Not Allowed";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                 }
@@ -1078,14 +1078,14 @@ namespace IxdaLin.Business
                 }
                 else
                 {
-                    responseObj.rcode = 400;
+                    responseObj.rcode = ApiOut.RCODE_BAD_REQUEST;
                     responseObj.rdesc = "Bad Request";
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                 }
 
                 offlinefileBusiness.InsertOrUpdateOfflinefile(offlinefileToSave);
 
-                responseObj.rcode = 200;
+                responseObj.rcode = ApiOut.RCODE_OK;
                 responseObj.rdesc = "OK";
 
                 OfflineFileUpdated(requestObj.filenamefull, wsclientmgr.userid, requestObj.action);
@@ -1094,7 +1094,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                responseObj.rcode = 500;
+                responseObj.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 responseObj.rdesc = "System Error";
             }
 
@@ -1114,7 +1114,7 @@ namespace IxdaLin.Business
                 if (wsclientmgr == null || !wsclientmgr.LoginTime.HasValue)
                 {
                     logger.Error("client LoginTime == null ");
-                    responseObj.rcode = 403;
+                    responseObj.rcode = ApiOut.RCODE_UNAUTHORIZED;
                     responseObj.rdesc = "Unauthrozed";
 
                     return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
@@ -1159,14 +1159,14 @@ namespace IxdaLin.Business
                     }
                     else
                     {
-                        responseObj.rcode = 400;
+                        responseObj.rcode = ApiOut.RCODE_BAD_REQUEST;
                         responseObj.rdesc = "Bad Request";
                         return Newtonsoft.Json.JsonConvert.SerializeObject(responseObj);
                     }
                     offlinefileBusiness.InsertOrUpdateOfflinefile(offlinefileToSave);
                 }
 
-                responseObj.rcode = 200;
+                responseObj.rcode = ApiOut.RCODE_OK;
                 responseObj.rdesc = "OK";
                 responseObj.offlinefiles = filteredFiles;
 
@@ -1176,7 +1176,7 @@ namespace IxdaLin.Business
             {
                 logger.Error(e);
 
-                responseObj.rcode = 500;
+                responseObj.rcode = ApiOut.RCODE_UNEXPECTED_ERROR;
                 responseObj.rdesc = "System Error";
             }
 

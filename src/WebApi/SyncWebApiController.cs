@@ -30,7 +30,7 @@ namespace IxdaLin.WebApi
                 logger.Error(ex);
 
                 apiOut = new ApiOutRestSyncCloudpc();
-                apiOut.rcode = 500;
+                apiOut.rcode = RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System error!";
             }
 

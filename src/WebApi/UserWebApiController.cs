@@ -106,7 +106,7 @@ namespace IxdaLin.WebApi
                 logger.Error(ex);
 
                 apiOut = new ApiOutRestUserLogin();
-                apiOut.rcode = 500;
+                apiOut.rcode = RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System error!";
             }
 
@@ -143,7 +143,7 @@ namespace IxdaLin.WebApi
                 logger.Error(ex);
 
                 apiOut = new ApiOutRestUserLogout();
-                apiOut.rcode = 500;
+                apiOut.rcode = RCODE_UNEXPECTED_ERROR;
                 apiOut.rdesc = "System error!";
             }
 
