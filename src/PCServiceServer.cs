@@ -4,6 +4,7 @@ using EmbedIO;
 using EmbedIO.Security;
 using EmbedIO.WebApi;
 using IxdaLin.Business;
+using IxdaLin.Data;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using IxdaLin.WebApi;
@@ -79,7 +80,7 @@ namespace IxdaLin
             CloudpcBusiness business = new CloudpcBusiness();
             Cloudpc cloudpc = business.GetCloudpc();
 
-            var port = 9000;
+            var port = Const.DEFAULT_WEBSERVER_PORT;
             if(cloudpc != null && cloudpc.port> 0)
             {
                 logger.Debug("cloudpc.port:{port}", cloudpc.port);

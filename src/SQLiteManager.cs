@@ -6,6 +6,7 @@ using System.IO;
 using Dapper;
 using Dapper.Contrib.Extensions;
 using IxdaLin.Dao;
+using IxdaLin.Data;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using IxdaLin.Properties;
@@ -214,7 +215,7 @@ ADD COLUMN filenotify_timeinterval INTEGER"
                         );
                 }
                 //init 300 second (5 minutes)
-                cloudpcDAO.UpdateFileNotifyTime(300, DateTime.UtcNow);
+                cloudpcDAO.UpdateFileNotifyTime(Const.DEFAULT_FILE_NOTIFY_TIME, DateTime.UtcNow);
 
                 cloudpcDAO.UpdateDbversion(3);
             }

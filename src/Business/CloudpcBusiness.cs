@@ -1,4 +1,5 @@
 using IxdaLin.Dao;
+using IxdaLin.Data;
 using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
@@ -93,7 +94,7 @@ namespace IxdaLin.Business
             string myip_list = NetUtils.GetMyIPList(";");
             cloudpc.hosts = myip_list;
 
-            cloudpc.port = 9000;
+            cloudpc.port = Const.DEFAULT_WEBSERVER_PORT;
 
             cloudpc.cdate = DateTime.UtcNow;
             cloudpc.udate = DateTime.UtcNow;
@@ -103,8 +104,8 @@ namespace IxdaLin.Business
             cloudpc.sysfolder = TextUtil.ToUnixPath(cloudpc.sysfolder);
             SysfolderSettingHelper.Instance.SetSysFolderPath(cloudpc.sysfolder);
 
-            cloudpc.dbversion = 3;
-            cloudpc.filenotify_timeinterval = 300;
+            cloudpc.dbversion = SQLiteManager.CURRENT_DB_VER;
+            cloudpc.filenotify_timeinterval = Const.DEFAULT_FILE_NOTIFY_TIME;
 
             CloudpcDAO cloudpcDao = new CloudpcDAO();
             // The cloud PC row is inserted before the user.

@@ -1,4 +1,5 @@
 using IxdaLin.Dao;
+using IxdaLin.Data;
 using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
 using Newtonsoft.Json.Linq;
@@ -129,8 +130,8 @@ namespace IxdaLin.Business
         {
             EventlogDAO dao = new EventlogDAO();
 
-            // Passes 10000 to the DAO as the number of entries to keep.
-            return dao.DeleteOldLogs(10000);
+            // Passes EVENTLOG_RESERVED_ROWS (10000) to the DAO as the number of entries to keep.
+            return dao.DeleteOldLogs(Const.EVENTLOG_RESERVED_ROWS);
         }
 
     }

@@ -1,4 +1,5 @@
 using IxdaLin.Business;
+using IxdaLin.Data;
 using IxdaLin.Data.Database;
 using NLog;
 using System;
@@ -36,10 +37,10 @@ namespace IxdaLin.Manager
             {
                 try
                 {
-                    // 1 * 6 * 60 * 60 = 21600 seconds. The loop wakes hourly, so deletion runs on
+                    // CHECK_EVENTLOG_TIME is 21600 seconds. The loop wakes hourly, so deletion runs on
                     // the first wake at least six hours after the last success. lastCheckTime
                     // starts at MinValue, so the first pass always deletes.
-                    if ((DateTime.UtcNow - lastCheckTime).TotalSeconds >= 1 * 6 * 60 * 60) //6 hour
+                    if ((DateTime.UtcNow - lastCheckTime).TotalSeconds >= Const.CHECK_EVENTLOG_TIME) //6 hour
                     {
                         ebiz.DeleteOldLogs();
                         // This is set only after DeleteOldLogs returns. A throw leaves it
@@ -55,7 +56,7 @@ namespace IxdaLin.Manager
 
                 // A stop request is seen only after this delay ends, so the loop can outlive
                 // StopChecking by up to an hour.
-                await Task.Delay(1000 * 60 * 60); // wait 1 hour
+                await Task.Delay(1000 * Const.CHECK_EVENTLOG_TIME_MIN); // wait 1 hour
             }
 
             logger.Debug("StartChecking End");

@@ -1,4 +1,5 @@
 using IxdaLin.Business;
+using IxdaLin.Data;
 using IxdaLin.Data.Database;
 using NLog;
 using System;
@@ -83,7 +84,7 @@ namespace IxdaLin.Manager
                     bool isWaiting = true;
 
                     //every some seconds, can be modifed in settings
-                    int interval = 5 * 60; // 5 minutes
+                    int interval = Const.DEFAULT_FILE_NOTIFY_TIME; // 5 minutes
                     // With no cloudpc record, the 5-minute default stays.
                     var cloudpc = cbiz.GetCloudpc();
                     if(cloudpc != null)
@@ -93,7 +94,7 @@ namespace IxdaLin.Manager
                     // Intervals of 1 to 59 seconds are raised to 60. Zero or negative ("never",
                     // stored as -1 by the Settings page) keeps waiting, so nothing is sent.
                     if (interval > 0) { 
-                        if (interval < 1 * 60) { interval = 1 * 60; }
+                        if (interval < Const.FILE_NOTIFY_TIME_MIN) { interval = Const.FILE_NOTIFY_TIME_MIN; }
                     } else { isWaiting = true; }
 
                     // Example: with interval 300, the loop rechecks once a minute, so sends land
