@@ -468,8 +468,8 @@ namespace IxdaLin.Business
                     offlinefileDao.SetAllDeleted(udate);
 
                     WebsocketBusiness websocketBiz = new WebsocketBusiness();
-                    websocketBiz.SharefileUpdatedAll(1);
-                    websocketBiz.OfflineFileUpdatedAll(1);
+                    websocketBiz.SharefileUpdatedAll(WebsocketBusiness.SHARE_FILE_ACTION_DELETE);
+                    websocketBiz.OfflineFileUpdatedAll(WebsocketBusiness.OFFLINE_FILE_ACTION_DELETE);
 
                     FileIndexHelper.Instance.CreateFileIndex(cp.sysfolder);
                 }
@@ -740,7 +740,7 @@ namespace IxdaLin.Business
                 }
                 else
                 {
-                    fvo.filetype = 0;
+                    fvo.filetype = FILE_TYPE_ALL;
                     fvo.fromuserid = "all"; // folder has no from userid
                 }
 
@@ -772,12 +772,12 @@ namespace IxdaLin.Business
                 fvo.filename = di.Name;
                 if (string.IsNullOrEmpty(userid))
                 {
-                    fvo.filetype = 0;
+                    fvo.filetype = FILE_TYPE_ALL;
                     fvo.fromuserid = "all";
                 }
                 else
                 {
-                    fvo.filetype = 1;
+                    fvo.filetype = FILE_TYPE_PERSONAL;
                     fvo.fromuserid = userid;
                 }
 
@@ -814,7 +814,7 @@ namespace IxdaLin.Business
                 else
                 {
                     fvo.parentpath = TextUtil.ToUnixPath(Path.GetDirectoryName(fi.FullName));
-                    fvo.filetype = 0;
+                    fvo.filetype = FILE_TYPE_ALL;
                     fvo.fromuserid = "all";
                 }
 
@@ -848,12 +848,12 @@ namespace IxdaLin.Business
                 fvo.parentpath = TextUtil.ToUnixPath(Path.GetDirectoryName(fi.FullName));
                 if (!string.IsNullOrEmpty(userid) && !string.Equals(userid, "all"))
                 {
-                    fvo.filetype = 1;
+                    fvo.filetype = FILE_TYPE_PERSONAL;
                     fvo.fromuserid = userid;
                 }
                 else
                 {
-                    fvo.filetype = 0;
+                    fvo.filetype = FILE_TYPE_ALL;
                     fvo.fromuserid = "all";
                 }
 

@@ -384,7 +384,7 @@ namespace IxdaLin.Business
             // The branch for a removal requested by the target returned early above, so this
             // condition is only true on paths that already returned; in practice the push goes to
             // touserid.
-            if(action == 1 && string.Equals(apiSenderUserid, touserid ))
+            if(action == WebsocketBusiness.SHARE_FILE_ACTION_DELETE && string.Equals(apiSenderUserid, touserid ))
             {
                 notifyTouser = fromuserid;
             }
@@ -402,7 +402,7 @@ namespace IxdaLin.Business
         {
             NotifyMsg nMsg = new NotifyMsg();
 
-            if (action == 1)
+            if (action == WebsocketBusiness.SHARE_FILE_ACTION_DELETE)
             {
                 if (string.Equals(apiSenderUserid, touserid))
                 {

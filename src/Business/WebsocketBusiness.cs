@@ -996,7 +996,7 @@ namespace IxdaLin.Business
                     if (offlinefilesUpdateCount > 0)
                     {
                         List <string> useridlist = new List<string>() { sharefileToSave.touserid };
-                        OfflineFileUpdatedForUsers(useridlist, SHARE_FILE_ACTION_DELETE);
+                        OfflineFileUpdatedForUsers(useridlist, OFFLINE_FILE_ACTION_DELETE);
                     }
                 }
 
