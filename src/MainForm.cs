@@ -98,7 +98,7 @@ namespace IxdaLin
                 SMBIOS sMBIOS = new SMBIOS();
                 if (!sMBIOS.IsPELRAVELManufacturerName() || !sMBIOS.IsPELRAVELAllowedProductName())
                 {
-                    // Set before Close so Form1_FormClosing lets the form really close instead of
+                    // Set before Close so MainForm_FormClosing lets the form really close instead of
                     // hiding it.
                     invalidDeviceClose = true;
                     new UnsupportedDeviceFormDialog(this).ShowDialog(this);
@@ -161,7 +161,7 @@ namespace IxdaLin
             Cloudpc cloudpc1 = cloudpcBusinessForFolder.GetCloudpc();
             if (cloudpc1 != null && Directory.Exists(cloudpc1.sysfolder))
             {
-                // With no close flag set, Form1_FormClosing turns this Close into a hide, so
+                // With no close flag set, MainForm_FormClosing turns this Close into a hide, so
                 // startup ends with only the tray icon. Without the folder, the settings view is
                 // shown instead.
                 Close();
@@ -174,9 +174,9 @@ namespace IxdaLin
         /// Confirm close by user or by os
         /// (strat windows 10 1903 clicking x will trigger form closing as well)
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            logger.Debug("Form1_FormClosing");
+            logger.Debug("MainForm_FormClosing");
 
             if (systemTrayClose)
             {
@@ -364,7 +364,7 @@ namespace IxdaLin
         private void button_Close_Click(object sender, EventArgs e)
         {
             WindowState = FormWindowState.Minimized;
-            // Form1_FormClosing cancels this Close and hides the form unless a close flag is set.
+            // MainForm_FormClosing cancels this Close and hides the form unless a close flag is set.
             Close();
         }
 

@@ -74,7 +74,7 @@ namespace IxdaLin
             this.pictureBox_Minimize.Size = new System.Drawing.Size(12, 12);
             this.pictureBox_Minimize.TabIndex = 22;
             this.pictureBox_Minimize.TabStop = false;
-            this.pictureBox_Minimize.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.pictureBox_Minimize.Click += new System.EventHandler(this.pictureBox_Minimize_Click);
             // 
             // SetupWizardForm
             // 
@@ -90,7 +90,7 @@ namespace IxdaLin
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "SetupWizardForm";
             this.Text = "FirstSetupForm";
-            this.Load += new System.EventHandler(this.FirstSetupForm_Load);
+            this.Load += new System.EventHandler(this.SetupWizardForm_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox_Close)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox_Minimize)).EndInit();
             this.ResumeLayout(false);

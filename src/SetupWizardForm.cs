@@ -42,7 +42,7 @@ namespace IxdaLin
         }
 
 
-        private void FirstSetupForm_Load(object sender, EventArgs e)
+        private void SetupWizardForm_Load(object sender, EventArgs e)
         {
             setupWizardUserControl = new SetupWizardUserControl(this);
             // Clearing first keeps only one wizard control in the panel.
@@ -55,7 +55,7 @@ namespace IxdaLin
 
         }
 
-        private void pictureBox1_Click(object sender, EventArgs e)
+        private void pictureBox_Minimize_Click(object sender, EventArgs e)
         {
             WindowState = FormWindowState.Minimized;
         }

@@ -68,7 +68,7 @@ namespace IxdaLin.UI.SubView
             this.chart_Usage.Size = new System.Drawing.Size(391, 268);
             this.chart_Usage.TabIndex = 0;
             this.chart_Usage.Text = "Usage Chart";
-            this.chart_Usage.Click += new System.EventHandler(this.chart1_Click);
+            this.chart_Usage.Click += new System.EventHandler(this.chart_Usage_Click);
             // 
             // label_UsedData
             // 
@@ -167,7 +167,7 @@ namespace IxdaLin.UI.SubView
             this.Controls.Add(this.chart_Usage);
             this.Name = "DataUsageUserControl";
             this.Size = new System.Drawing.Size(560, 420);
-            this.Load += new System.EventHandler(this.DiskUsageUserControl_Load);
+            this.Load += new System.EventHandler(this.DataUsageUserControl_Load);
             ((System.ComponentModel.ISupportInitialize)(this.chart_Usage)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();

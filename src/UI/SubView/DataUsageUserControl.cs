@@ -146,13 +146,13 @@ namespace IxdaLin.UI.SubView
         /// Registering happens in Load, after the handle exists, because the callbacks below
         /// marshal through Invoke.
         /// </summary>
-        private void DiskUsageUserControl_Load(object sender, EventArgs e)
+        private void DataUsageUserControl_Load(object sender, EventArgs e)
         {
             //sign file observer
             FileIndexHelper.Instance.AddFileChangedObserver("DataUsageUserControl", this);
         }
 
-        private void chart1_Click(object sender, EventArgs e)
+        private void chart_Usage_Click(object sender, EventArgs e)
         {
 
         }

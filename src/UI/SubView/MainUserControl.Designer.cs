@@ -65,7 +65,7 @@ namespace IxdaLin.UI.SubView
             this.panel_Left.Name = "panel_Left";
             this.panel_Left.Size = new System.Drawing.Size(240, 420);
             this.panel_Left.TabIndex = 14;
-            this.panel_Left.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel2_MouseDown);
+            this.panel_Left.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panel_Left_MouseDown);
             // 
             // panel1
             // 
@@ -261,7 +261,7 @@ namespace IxdaLin.UI.SubView
             this.panel_Right.Name = "panel_Right";
             this.panel_Right.Size = new System.Drawing.Size(560, 420);
             this.panel_Right.TabIndex = 13;
-            this.panel_Right.Paint += new System.Windows.Forms.PaintEventHandler(this.panel1_Paint_1);
+            this.panel_Right.Paint += new System.Windows.Forms.PaintEventHandler(this.panel_Right_Paint);
             // 
             // MainUserControl
             // 

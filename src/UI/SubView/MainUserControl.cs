@@ -298,12 +298,12 @@ namespace IxdaLin.UI.SubView
             accountUserControl.Show();
         }
 
-        private void panel1_Paint_1(object sender, PaintEventArgs e)
+        private void panel_Right_Paint(object sender, PaintEventArgs e)
         {
 
         }
 
-        private void panel2_MouseDown(object sender, MouseEventArgs e)
+        private void panel_Left_MouseDown(object sender, MouseEventArgs e)
         {
             // Dragging the left panel moves the whole form.
             mainForm.PerformDragForm(sender, e);

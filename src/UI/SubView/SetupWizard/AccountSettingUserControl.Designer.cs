@@ -321,7 +321,7 @@ namespace IxdaLin.UI.SubView.SetupWizard
             this.ForeColor = System.Drawing.SystemColors.Window;
             this.Name = "AccountSettingUserControl";
             this.Size = new System.Drawing.Size(800, 420);
-            this.Load += new System.EventHandler(this.CreateAccountUserControl_Load);
+            this.Load += new System.EventHandler(this.AccountSettingUserControl_Load);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
             this.panel_ConfirmPd.ResumeLayout(false);

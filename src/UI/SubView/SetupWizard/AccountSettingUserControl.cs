@@ -95,7 +95,7 @@ namespace IxdaLin.UI.SubView.SetupWizard
         /// Replaces the "error hint" text set in the designer so the step opens with no errors
         /// shown.
         /// </summary>
-        private void CreateAccountUserControl_Load(object sender, EventArgs e)
+        private void AccountSettingUserControl_Load(object sender, EventArgs e)
         {
             label_UseridError.Text = "";
             label_UsernameError.Text = "";	
