@@ -162,7 +162,7 @@ namespace IxdaLin
                .WithModule(new ActionModule("/", HttpVerbs.Any, ctx =>
                {
                    logger.Error($"Attempted to request unknown endpoint {ctx.Request.HttpMethod}:{ctx.Request.Url}");
-                   return ctx.SendDataAsync(new cl<string>("Error"));
+                   return ctx.SendDataAsync(new CredentialReply<string>("Error"));
                }));
             }
             else
@@ -181,7 +181,7 @@ namespace IxdaLin
                .WithModule(new ActionModule("/", HttpVerbs.Any, ctx =>
                {
                    logger.Error($"Attempted to request unknown endpoint {ctx.Request.HttpMethod}:{ctx.Request.Url}");
-                   return ctx.SendDataAsync(new cl<string>("Error"));
+                   return ctx.SendDataAsync(new CredentialReply<string>("Error"));
                }));
             }
             // start server check login websocket thread
@@ -268,9 +268,9 @@ namespace IxdaLin
         }
 
         #region unit
-        public class cl<T>
+        public class CredentialReply<T>
         {
-            public cl(T credential)
+            public CredentialReply(T credential)
             {
                 this.credential = credential;
             }

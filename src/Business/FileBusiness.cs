@@ -1054,9 +1054,9 @@ namespace IxdaLin.Business
                 }
                 else
                 {
-                    string maybeUsername = remainingpath.Substring(0, firstDSPos);
-                    if (DataValidator.validUserid(maybeUsername) == null)
-                        userid = maybeUsername;
+                    string maybeUserid = remainingpath.Substring(0, firstDSPos);
+                    if (DataValidator.validUserid(maybeUserid) == null)
+                        userid = maybeUserid;
                 }
             }
             else

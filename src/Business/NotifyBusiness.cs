@@ -628,16 +628,16 @@ namespace IxdaLin.Business
 
             Notify notify = new Notify();
             UservoDAO uservoDao = new UservoDAO();
-            Uservo tent = uservoDao.getUservoByUserid(userid);
+            Uservo toUser = uservoDao.getUservoByUserid(userid);
 
             notify.fromusername = "";
             notify.fromuserid = "";
             notify.touserid = userid;
             // An unknown user still gets a notice, with the userid standing in for the display
             // name.
-            if (tent != null)
+            if (toUser != null)
             {
-                notify.tousername = tent.username;
+                notify.tousername = toUser.username;
             }
             else
             {
@@ -688,14 +688,14 @@ namespace IxdaLin.Business
 
             Notify notify = new Notify();
             UservoDAO uservoDao = new UservoDAO();
-            Uservo tent = uservoDao.getUservoByUserid(userid);
+            Uservo toUser = uservoDao.getUservoByUserid(userid);
 
             notify.fromusername = "";
             notify.fromuserid = "";
             notify.touserid = userid;
-            if (tent != null)
+            if (toUser != null)
             {
-                notify.tousername = tent.username;
+                notify.tousername = toUser.username;
             }
             else
             {
@@ -805,14 +805,14 @@ namespace IxdaLin.Business
 
             Notify notify = new Notify();
             UservoDAO uservoDao = new UservoDAO();
-            Uservo tent = uservoDao.getUservoByUserid(userid);
+            Uservo toUser = uservoDao.getUservoByUserid(userid);
 
             notify.fromusername = "";
             notify.fromuserid = "";
             notify.touserid = userid;
-            if (tent != null)
+            if (toUser != null)
             {
-                notify.tousername = tent.username;
+                notify.tousername = toUser.username;
             }
             else
             {
@@ -914,14 +914,14 @@ namespace IxdaLin.Business
 
             Notify notify = new Notify();
             UservoDAO uservoDao = new UservoDAO();
-            Uservo tent = uservoDao.getUservoByUserid(userid);
+            Uservo toUser = uservoDao.getUservoByUserid(userid);
 
             notify.fromusername = "";
             notify.fromuserid = "";
             notify.touserid = userid;
-            if (tent != null)
+            if (toUser != null)
             {
-                notify.tousername = tent.username;
+                notify.tousername = toUser.username;
             }
             else
             {

@@ -120,10 +120,10 @@ namespace IxdaLin.Business
             logger.Debug(string.Format("UpdateOfflinefilesForCancelledSharefile, count:{0}", offlinefiles.Count));
             foreach (Offlinefile offlinefile in offlinefiles)
             {
-                bool b = sharefileDAO.HasAccessRight(userid, offlinefile.filenamefull, offlinefile.isdirectory);
-                logger.Debug(string.Format("userid:{0}, path:{1}, accessRight:{2}", offlinefile.fromuserid, offlinefile.filenamefull, b));
+                bool hasAccessRight = sharefileDAO.HasAccessRight(userid, offlinefile.filenamefull, offlinefile.isdirectory);
+                logger.Debug(string.Format("userid:{0}, path:{1}, accessRight:{2}", offlinefile.fromuserid, offlinefile.filenamefull, hasAccessRight));
                 // Entries still reachable through another share are left untouched.
-                if (b == false)
+                if (hasAccessRight == false)
                 {
                     result += offlinefileDAO.UpdateOfflinefile(offlinefile.filenamefull, offlinefile.fromuserid, offlinefile.isdirectory,
                         date, date);

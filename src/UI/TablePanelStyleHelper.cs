@@ -27,9 +27,9 @@ namespace IxdaLin.UI
 
         public Brush GetCellBgColorBrush()
         {
-            var earthColor = ColorTranslator.FromHtml(Resources.TabelCellBgColor);
+            var cellBgColor = ColorTranslator.FromHtml(Resources.TabelCellBgColor);
             // Alpha 255 forces the colour to be fully opaque whatever alpha the HTML value gave.
-            return new SolidBrush(Color.FromArgb(255, earthColor));
+            return new SolidBrush(Color.FromArgb(255, cellBgColor));
         }
     }
 }

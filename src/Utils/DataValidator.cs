@@ -18,8 +18,8 @@ namespace IxdaLin.Utils
             }
             // Both anchors make a non-empty match span the whole id, so a length of 0 means it is
             // not 3 to 20 letters, digits, hyphens, dots or underscores.
-            int matchCount = useridRegex.Match(userid).Length;
-            if(matchCount == 0)
+            int matchLength = useridRegex.Match(userid).Length;
+            if(matchLength == 0)
             {
                 return Properties.strings.ErrorMsgInvalidUserid;
             }

@@ -94,7 +94,7 @@ namespace IxdaLin.Utils
         public static bool IsPortAvailable(int port)
         {
             ArrayList usedPort = new ArrayList();
-            ListAvailableTCPPort(ref usedPort);
+            ListUsedTCPPort(ref usedPort);
             return !usedPort.Contains(port);
 
         }
@@ -102,7 +102,7 @@ namespace IxdaLin.Utils
         /// Appends to usedPort without clearing it. A port shared by several connections is added
         /// once per connection.
         /// </summary>
-        public static void ListAvailableTCPPort(ref ArrayList usedPort)
+        public static void ListUsedTCPPort(ref ArrayList usedPort)
         {
             IPGlobalProperties iProperties = IPGlobalProperties.GetIPGlobalProperties();
             IEnumerator enumerator = iProperties.GetActiveTcpConnections().GetEnumerator();

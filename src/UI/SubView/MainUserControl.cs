@@ -402,9 +402,9 @@ namespace IxdaLin.UI.SubView
         private void button_Reset_Click(object sender, EventArgs e)
         {
             // Clear database
-            FileBusiness gb = new FileBusiness();
+            FileBusiness fileBusiness = new FileBusiness();
             // Unlike Refresh, this empties the stored index before rebuilding it.
-            gb.ClearFileIndex();
+            fileBusiness.ClearFileIndex();
 
             // Get service folder in database
             CloudpcBusiness bus = new CloudpcBusiness();

@@ -545,8 +545,8 @@ namespace IxdaLin.UI.SubView
                 string stateStr = (online && isServerAvailable) ? strings.Account_OnlineState : strings.Account_OfflineState;
                 // The client IP becomes the tooltip of the device label.
                 var clientIP = WebSocketServer.Instance.GetClientIP(auth.userid, auth.did);
-                string typeName = $"{auth.devicename}({stateStr})";
-                Label deviceLabel = CreateTableLabel(typeName, 175, ContentAlignment.MiddleLeft, clientIP);
+                string deviceText = $"{auth.devicename}({stateStr})";
+                Label deviceLabel = CreateTableLabel(deviceText, 175, ContentAlignment.MiddleLeft, clientIP);
                 devicesTablePanel.Controls.Add(deviceLabel, 0, RowIndex);
                 deviceStatusLabels[auth.did] = deviceLabel;
                 // cdate is converted to local time and shown as month/day only.
@@ -759,8 +759,8 @@ namespace IxdaLin.UI.SubView
                 bool online = WebSocketServer.Instance.IsOnline(userid, did);
                 string stateStr = (online && serverAvailable) ? strings.Account_OnlineState : strings.Account_OfflineState;
                 var clientIP = WebSocketServer.Instance.GetClientIP(userauth.userid, userauth.did);
-                string typeName = $"{userauth.devicename}({stateStr})";
-                deviceLabel.Text = typeName;
+                string deviceText = $"{userauth.devicename}({stateStr})";
+                deviceLabel.Text = deviceText;
 
                 deviceToolTip.SetToolTip(deviceLabel, clientIP);
             }

@@ -163,7 +163,7 @@ namespace IxdaLin.UI.SubView
                 // Content rows are 45 high while the table reserves 54 for each.
                 stateContentTablePanel.RowStyles.Add(new RowStyle(SizeType.Absolute, ROW_HEIGHT-5));
                 int currentRow = stateContentTablePanel.RowCount - 1;//add以0開始
-                Label nameLabel;
+                Label statusLabel;
 
                 try
                 {
@@ -199,9 +199,9 @@ namespace IxdaLin.UI.SubView
 
                 // "On" needs both a live connection and a local IP.
                 bool isOnline = WebSocketServer.Instance.IsOnline(uservo.userid);
-                nameLabel = this.CreateTableLabel(isOnline && isServerAvailable ? "On" : "-", ContentAlignment.MiddleCenter);
-                userStatusLabels[uservo.userid] = nameLabel;
-                stateContentTablePanel.Controls.Add(nameLabel, 3, currentRow);
+                statusLabel = this.CreateTableLabel(isOnline && isServerAvailable ? "On" : "-", ContentAlignment.MiddleCenter);
+                userStatusLabels[uservo.userid] = statusLabel;
+                stateContentTablePanel.Controls.Add(statusLabel, 3, currentRow);
             }
             catch (Exception ex)
             {
