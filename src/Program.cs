@@ -38,7 +38,7 @@ namespace IxdaLin
                     {
                         if (process.Id != curProcess.Id)
                         {
-                            ActiveByLocalRequest();
+                            ActivateByLocalRequest();
                             break;
                         }
                     }
@@ -46,7 +46,7 @@ namespace IxdaLin
             }
         }
 
-        private static void ActiveByLocalRequest()
+        private static void ActivateByLocalRequest()
         {
             var client = new System.Net.Http.HttpClient();
             CloudpcBusiness business = new CloudpcBusiness();

@@ -177,7 +177,7 @@ namespace IxdaLin.Business
             }
         }
 
-        public void UpdateCludpcName(string name)
+        public void UpdateCloudpcName(string name)
         {
             try
             {

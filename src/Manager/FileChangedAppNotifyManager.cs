@@ -13,7 +13,7 @@ namespace IxdaLin.Manager
         private static Logger logger = LogManager.GetCurrentClassLogger();
         private static FileChangedAppNotifyManager instance = new FileChangedAppNotifyManager();
         public static FileChangedAppNotifyManager Instance { get { return instance; } }
-        private bool runningSendNofityThread = false;
+        private bool runningSendNotifyThread = false;
         private int sendNotifyLoop = 0;
         private DateTime lastCheckTime = DateTime.MinValue;
         /// <summary>
@@ -61,22 +61,22 @@ namespace IxdaLin.Manager
 
         public void StopCheckingFileChangedEventAndSendNotify()
         {
-            runningSendNofityThread = false;
+            runningSendNotifyThread = false;
         }
 
         public async void StartCheckingFileChangedEventAndSendNotify()
         {
-            logger.Debug(string.Format("CheckFileChangedEventAndSendNotify Start, runningSendNofityThread:{0}", runningSendNofityThread));
+            logger.Debug(string.Format("CheckFileChangedEventAndSendNotify Start, runningSendNotifyThread:{0}", runningSendNotifyThread));
             // A second start while the loop runs returns here, so only one send loop exists at a
             // time. A loop stopped while it waits ends when it wakes, even after a new start.
-            if (runningSendNofityThread) { return; }
+            if (runningSendNotifyThread) { return; }
 
             NotifyBusiness nbiz = new NotifyBusiness();
             CloudpcBusiness cbiz = new CloudpcBusiness();
 
-            runningSendNofityThread = true;
+            runningSendNotifyThread = true;
             int loop = ++sendNotifyLoop;
-            while (runningSendNofityThread && loop == sendNotifyLoop)
+            while (runningSendNotifyThread && loop == sendNotifyLoop)
             {
                 try
                 {

@@ -71,14 +71,14 @@ namespace IxdaLin.UI
 
             Controls.Add(headerPanel);
 
-            headerPanel.MouseDown += new MouseEventHandler(this.PerformGragForHeader_MouseDown);
+            headerPanel.MouseDown += new MouseEventHandler(this.PerformDragForHeader_MouseDown);
 
             // Sent to the back so the other child controls stay on top and clickable over the
             // header.
             headerPanel.SendToBack();
         }
 
-        public void PerformGragForHeader_MouseDown(object sender, MouseEventArgs e)
+        public void PerformDragForHeader_MouseDown(object sender, MouseEventArgs e)
         {
             // Controls made with the parameterless constructor have no form, so dragging does
             // nothing.

@@ -19,9 +19,9 @@ namespace IxdaLin.UI
             // height.
             recObject.Height = this.cellHeight;
             // A new brush is created for every cell paint and disposed once the cell is filled.
-            using (var cellPainBrush = this.GetCellBgColorBrush())
+            using (var cellPaintBrush = this.GetCellBgColorBrush())
             {
-                e.Graphics.FillRectangle(cellPainBrush, recObject);
+                e.Graphics.FillRectangle(cellPaintBrush, recObject);
             }
         }
 

@@ -44,7 +44,7 @@ namespace IxdaLin.Utils
         /// <summary>
         /// Unlike GetMyIP, DNS errors propagate. Returns an empty string when no address qualifies.
         /// </summary>
-        public static String GetMyIPList(string seperatorChar = ";")
+        public static String GetMyIPList(string separatorChar = ";")
         {
             IPHostEntry host;
             host = Dns.GetHostEntry(Dns.GetHostName());
@@ -60,7 +60,7 @@ namespace IxdaLin.Utils
                      }
                  }
              }
-            return String.Join(seperatorChar, iplist);
+            return String.Join(separatorChar, iplist);
         }
 
         /// <summary>

@@ -25,12 +25,12 @@ namespace IxdaLin.WebApi
         [Route(HttpVerbs.Get, "/download")]
         public async Task GetBinary()
         {
-            var fileNmae = "./test_download.png";
+            var fileName = "./test_download.png";
 
             using (var stream = HttpContext.OpenResponseStream())
             {
-                var fileInfo = new FileInfo(fileNmae);
-                using (var fileStream = new FileStream(fileNmae, FileMode.Open, FileAccess.Read))
+                var fileInfo = new FileInfo(fileName);
+                using (var fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 using (var ms = new MemoryStream())
                 {
                     Response.ContentType = "image/png";
@@ -91,7 +91,7 @@ namespace IxdaLin.WebApi
         }
 
         [Route(HttpVerbs.Get, "/")]
-        public string GetBaseRespance()
+        public string GetBaseResponse()
         {
             return "Base Response";
         }

@@ -98,7 +98,7 @@ namespace IxdaLin.Tests
             }
             finally
             {
-                new CloudpcBusiness().UpdateCludpcName(oldName);
+                new CloudpcBusiness().UpdateCloudpcName(oldName);
             }
         }
 
@@ -611,10 +611,10 @@ namespace IxdaLin.Tests
 
             Assert.Equal(6, rows());
             Assert.Equal("1 / 2", pageInfo());
-            ui.Click(notify, "label_NextButon");
+            ui.Click(notify, "label_NextButton");
             Assert.Equal(2, rows());
             Assert.Equal("2 / 2", pageInfo());
-            ui.Click(notify, "label_NextButon");
+            ui.Click(notify, "label_NextButton");
             Assert.Equal("2 / 2", pageInfo());
             ui.Click(notify, "label_PrevButton");
             Assert.Equal("1 / 2", pageInfo());

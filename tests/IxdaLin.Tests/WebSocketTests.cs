@@ -212,7 +212,7 @@ namespace IxdaLin.Tests
                 Assert.Equal(TestEnv.OwnerUserid, (string)client.Next(7001)["fromuserid"]);
 
                 CloudpcBusiness cloudpc = new CloudpcBusiness();
-                cloudpc.UpdateCludpcName(cloudpc.GetCloudpc().cloudpcname);
+                cloudpc.UpdateCloudpcName(cloudpc.GetCloudpc().cloudpcname);
                 Assert.NotNull(client.Next(7006));
 
                 new NotifyBusiness().SendAccountUpdatedNotify(new UserBusiness().GetUservoByUserid(TestEnv.OwnerUserid));

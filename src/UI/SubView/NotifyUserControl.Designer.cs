@@ -21,7 +21,7 @@ namespace IxdaLin.UI.SubView
             this.panel_NotifyHeader = new System.Windows.Forms.Panel();
             this.label_PageInfo = new System.Windows.Forms.Label();
             this.label_PrevButton = new System.Windows.Forms.Label();
-            this.label_NextButon = new System.Windows.Forms.Label();
+            this.label_NextButton = new System.Windows.Forms.Label();
             this.panel_Notify = new System.Windows.Forms.Panel();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox_Line)).BeginInit();
@@ -93,22 +93,22 @@ namespace IxdaLin.UI.SubView
             this.label_PrevButton.MouseLeave += new System.EventHandler(this.label_PrevButton_MouseLeave);
             this.label_PrevButton.MouseUp += new System.Windows.Forms.MouseEventHandler(this.label_PrevButton_MouseUp);
             // 
-            // label_NextButon
+            // label_NextButton
             // 
-            this.label_NextButon.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.label_NextButon.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
-            this.label_NextButon.ForeColor = System.Drawing.SystemColors.Window;
-            this.label_NextButon.Image = global::IxdaLin.Properties.Resources.btn_next_nor;
-            this.label_NextButon.Location = new System.Drawing.Point(525, 388);
-            this.label_NextButon.Name = "label_NextButon";
-            this.label_NextButon.Size = new System.Drawing.Size(22, 21);
-            this.label_NextButon.TabIndex = 31;
-            this.label_NextButon.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.label_NextButon.Click += new System.EventHandler(this.label_NextButon_Click);
-            this.label_NextButon.MouseDown += new System.Windows.Forms.MouseEventHandler(this.label_NextButon_MouseDown);
-            this.label_NextButon.MouseEnter += new System.EventHandler(this.label_NextButon_MouseEnter);
-            this.label_NextButon.MouseLeave += new System.EventHandler(this.label_NextButon_MouseLeave);
-            this.label_NextButon.MouseUp += new System.Windows.Forms.MouseEventHandler(this.label_NextButon_MouseUp);
+            this.label_NextButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.label_NextButton.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
+            this.label_NextButton.ForeColor = System.Drawing.SystemColors.Window;
+            this.label_NextButton.Image = global::IxdaLin.Properties.Resources.btn_next_nor;
+            this.label_NextButton.Location = new System.Drawing.Point(525, 388);
+            this.label_NextButton.Name = "label_NextButton";
+            this.label_NextButton.Size = new System.Drawing.Size(22, 21);
+            this.label_NextButton.TabIndex = 31;
+            this.label_NextButton.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.label_NextButton.Click += new System.EventHandler(this.label_NextButton_Click);
+            this.label_NextButton.MouseDown += new System.Windows.Forms.MouseEventHandler(this.label_NextButton_MouseDown);
+            this.label_NextButton.MouseEnter += new System.EventHandler(this.label_NextButton_MouseEnter);
+            this.label_NextButton.MouseLeave += new System.EventHandler(this.label_NextButton_MouseLeave);
+            this.label_NextButton.MouseUp += new System.Windows.Forms.MouseEventHandler(this.label_NextButton_MouseUp);
             // 
             // panel_Notify
             // 
@@ -130,7 +130,7 @@ namespace IxdaLin.UI.SubView
             this.Controls.Add(this.panel_NotifyHeader);
             this.Controls.Add(this.label_PageInfo);
             this.Controls.Add(this.label_PrevButton);
-            this.Controls.Add(this.label_NextButon);
+            this.Controls.Add(this.label_NextButton);
             this.Controls.Add(this.panel_Notify);
             this.DoubleBuffered = true;
             this.Name = "NotifyUserControl";
@@ -143,7 +143,7 @@ namespace IxdaLin.UI.SubView
         }
 
         private System.Windows.Forms.Panel panel_Notify;
-        private System.Windows.Forms.Label label_NextButon;
+        private System.Windows.Forms.Label label_NextButton;
         private System.Windows.Forms.Label label_PrevButton;
         private System.Windows.Forms.Label label_PageInfo;
         private System.Windows.Forms.PictureBox pictureBox_Line;

@@ -271,7 +271,7 @@ namespace IxdaLin.UI.SubView
 
         }
 
-        private void label_NextButon_Click(object sender, EventArgs e)
+        private void label_NextButton_Click(object sender, EventArgs e)
         {
             int newOffset = notifyOffset + PAGE_SIZE;
             // Moves forward only while the new offset still points at an existing item. With 12
@@ -375,24 +375,24 @@ namespace IxdaLin.UI.SubView
 
 
         // NEXT Button Clicked
-        private void label_NextButon_MouseDown(object sender, MouseEventArgs e)
+        private void label_NextButton_MouseDown(object sender, MouseEventArgs e)
         {
-            label_NextButon.Image = Resources.btn_next_pre;
+            label_NextButton.Image = Resources.btn_next_pre;
         }
 
-        private void label_NextButon_MouseEnter(object sender, EventArgs e)
+        private void label_NextButton_MouseEnter(object sender, EventArgs e)
         {
-            label_NextButon.Image = Resources.btn_next_over;
+            label_NextButton.Image = Resources.btn_next_over;
         }
 
-        private void label_NextButon_MouseLeave(object sender, EventArgs e)
+        private void label_NextButton_MouseLeave(object sender, EventArgs e)
         {
-            label_NextButon.Image = Resources.btn_next_nor;
+            label_NextButton.Image = Resources.btn_next_nor;
         }
 
-        private void label_NextButon_MouseUp(object sender, MouseEventArgs e)
+        private void label_NextButton_MouseUp(object sender, MouseEventArgs e)
         {
-            label_NextButon.Image = Resources.btn_next_over;
+            label_NextButton.Image = Resources.btn_next_over;
         }
     }
 }

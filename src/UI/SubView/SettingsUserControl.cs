@@ -20,7 +20,7 @@ namespace IxdaLin.UI.SubView
 
         /// <summary>
         /// Tracks the start-at-logon state shown by the picture box. It is set on load from whether
-        /// the Run value exists, and only ToggleStartOnBootSeeting flips it.
+        /// the Run value exists, and only ToggleStartOnBootSetting flips it.
         /// </summary>
         bool pictureBoxStartOnBootChecked;
         /// <summary>
@@ -405,7 +405,7 @@ namespace IxdaLin.UI.SubView
             var newName = textBox_CloudpcNameSetting.Text;
             // Storage is updated before the main view, so the main view never shows an unsaved
             // name.
-            cloudpcBiz.UpdateCludpcName(newName);
+            cloudpcBiz.UpdateCloudpcName(newName);
             currentCloudpcName = newName;
             mainUserControl.UpdateCloudpcName(newName);
         }
@@ -446,15 +446,15 @@ namespace IxdaLin.UI.SubView
 
         private void pictureBox_CheckStartOnBoot_Click(object sender, EventArgs e)
         {
-            ToggleStartOnBootSeeting();
+            ToggleStartOnBootSetting();
         }
 
         private void label_CheckStartOnBoot_Click(object sender, EventArgs e)
         {
-            ToggleStartOnBootSeeting();
+            ToggleStartOnBootSetting();
         }
 
-        private void ToggleStartOnBootSeeting()
+        private void ToggleStartOnBootSetting()
         {
             // Uses the per-user Run key. The value name is AppName and the data is the executable
             // path.
