@@ -147,7 +147,6 @@ namespace IxdaLin
                 catch (Exception ex)
                 {
                     logger.Error(ex);
-                    string errorMessageForUser = ex.Message;
                 }
 
             }

@@ -62,8 +62,6 @@ namespace IxdaLin
                     System.Net.Http.HttpContent httpContent = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>());
                     var postTask = client.PostAsync($"https://127.0.0.1:{cloudpc.port}/rest/info/activate", httpContent);
                     postTask.Wait();
-                    var status = postTask.Result.StatusCode;
-
                 }
                 catch (Exception e)
                 {

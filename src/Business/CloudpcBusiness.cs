@@ -129,8 +129,6 @@ namespace IxdaLin.Business
                 CloudpcDAO cloudpcDao = new CloudpcDAO();
                 cloudpcDao.updateSysfolder(folderPath, DateTime.UtcNow);
 
-                FileBusiness fileBusiness = new FileBusiness();
-
                 FileDAO fileDao = new FileDAO();
                 FileimgDAO fileimgDao = new FileimgDAO();
                 // The file and image indexes are cleared before the rebuild, because their entries

@@ -659,9 +659,6 @@ namespace IxdaLin.Business
             OfflinefileDAO offlinefileDao = new OfflinefileDAO();
             List<Offlinefile> offlinefilelist = offlinefileDao.GetOfflinefilesUnder(filenamefull);
             var offlineuserids = new HashSet<string>();
-            bool isMoveingToSameUserPath =
-                !string.IsNullOrEmpty(olduserid) &&
-                string.Equals(olduserid, newuserid); //true if moving new file to the same personal folder
             logger.Debug($"{olduserid},{newuserid},{isMovingToSameUserPath}");
             //move the existing record
             foreach (Offlinefile off in offlinefilelist)
@@ -698,7 +695,7 @@ namespace IxdaLin.Business
                     offlinefileBiz.InsertOrUpdateOfflinefile(off);
 
                     //cover the path in the filenamefull has the same userid with the touserid at the begining, we need to create new sharefile
-                    if (isMoveingToSameUserPath)
+                    if (isMovingToSameUserPath)
                     {
                         offlinefileBiz.InsertOrUpdateOfflinefile(newofflinefile);
                     }

@@ -599,7 +599,6 @@ namespace IxdaLin.Business
             Cloudpc cloudpc = cpcbiz.GetCloudpc();
             if (cloudpc != null)
             {
-                string cloudpcname = cloudpc.cloudpcname;
                 int iTimeval = cloudpc.filenotify_timeinterval;
 
                 if (iTimeval >= 3600)
@@ -660,7 +659,6 @@ namespace IxdaLin.Business
             Cloudpc cloudpc = cpcbiz.GetCloudpc();
             if (cloudpc != null)
             {
-                string cloudpcname = cloudpc.cloudpcname;
                 int iTimeval = cloudpc.filenotify_timeinterval;
 
                 if (iTimeval >= 3600)

@@ -849,11 +849,7 @@ namespace IxdaLin.Business
                 Uservo uservo = uservoDao.getUservoByUserid(wsclientmgr.userid);
                 if (uservo != null)
                 {
-                    DateTime? cdate = uservo.cdate;
-                    if (cdate != null)
-                    {
-                        cdateMin = uservo.cdate;
-                    }
+                    cdateMin = uservo.cdate;
                 }
 
                 List<FileVO> dbRecentFilevos = fileDao.RecentFile(wsclientmgr.userid, cdateMin, localHomeFolderPath, RECENT_FILE_COUNT, 0);

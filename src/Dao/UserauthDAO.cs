@@ -13,8 +13,6 @@ namespace IxdaLin.Dao
     {
         public void createTable()
         {
-            SQLiteManager sqliteMgr = SQLiteManager.Instance;
-
             SQLiteManager.Instance.createTable(@"
 CREATE TABLE IF NOT EXISTS userauth (
     id INTEGER PRIMARY KEY AUTOINCREMENT,

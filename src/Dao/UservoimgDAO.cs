@@ -11,8 +11,6 @@ namespace IxdaLin.Dao
     {
         public void createTable()
         {
-            SQLiteManager sqliteMgr = SQLiteManager.Instance;
-
             SQLiteManager.Instance.createTable(@"
 CREATE TABLE IF NOT EXISTS uservoimg (
     id INTEGER PRIMARY KEY AUTOINCREMENT,

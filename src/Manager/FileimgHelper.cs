@@ -35,8 +35,7 @@ namespace IxdaLin.Manager
 
         private static FileimgHelper createInstance()
         {
-            var newinstance = new FileimgHelper();
-            return newinstance;
+            return new FileimgHelper();
         }
 
         Thread generateFileimgThread;

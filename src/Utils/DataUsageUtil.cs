@@ -62,7 +62,6 @@ namespace IxdaLin.Utils
         /// </summary>
         public static Tuple<decimal, string> ToReadableSizeTuple(Int64 bytes)
         {
-            Tuple<decimal, string> tuple = new Tuple<decimal, string>(0, "KB");
             int counter = 0;
             decimal number = (decimal)bytes;
             while (Math.Round(number / 1024) >= 1)
@@ -70,8 +69,7 @@ namespace IxdaLin.Utils
                 number = number / 1024;
                 counter++;
             }
-            tuple = new Tuple<decimal, string>(number, suffixes[counter]);
-            return tuple;
+            return new Tuple<decimal, string>(number, suffixes[counter]);
         }
 
     }

@@ -313,7 +313,7 @@ namespace IxdaLin.UI.SubView
                     }
                     // Resized to 120x120 to match the picture box. The flag is set only after this
                     // succeeds, so a failure keeps the previous picture and flag.
-                    pictureBox_ProfileImage.BackgroundImage = (Image)Utils.ImageUtil.GetResizedImageFromFile(filename, 120, 120);
+                    pictureBox_ProfileImage.BackgroundImage = Utils.ImageUtil.GetResizedImageFromFile(filename, 120, 120);
                     profileImgSelected = true;
                 }
                 catch (ArgumentException ex)

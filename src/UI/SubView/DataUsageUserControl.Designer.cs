@@ -53,7 +53,7 @@ namespace IxdaLin.UI.SubView
             this.chart_Usage.Enabled = false;
             legend1.BackColor = System.Drawing.Color.Transparent;
             legend1.Font = new System.Drawing.Font("微軟正黑體", 12F);
-            legend1.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(19)))), ((int)(((byte)(19)))), ((int)(((byte)(19))))); ;
+            legend1.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(19)))), ((int)(((byte)(19)))), ((int)(((byte)(19)))));
             legend1.IsTextAutoFit = false;
             legend1.Name = "Legend1";
             this.chart_Usage.Legends.Add(legend1);
@@ -73,7 +73,7 @@ namespace IxdaLin.UI.SubView
             // label_UsedData
             // 
             this.label_UsedData.AutoSize = true;
-            this.label_UsedData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_UsedData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_UsedData.ForeColor = System.Drawing.SystemColors.Window;
             this.label_UsedData.Location = new System.Drawing.Point(397, 67);
             this.label_UsedData.Name = "label_UsedData";
@@ -84,7 +84,7 @@ namespace IxdaLin.UI.SubView
             // label_AvailableData
             // 
             this.label_AvailableData.AutoSize = true;
-            this.label_AvailableData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_AvailableData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_AvailableData.ForeColor = System.Drawing.SystemColors.Window;
             this.label_AvailableData.Location = new System.Drawing.Point(397, 90);
             this.label_AvailableData.Name = "label_AvailableData";
@@ -96,7 +96,7 @@ namespace IxdaLin.UI.SubView
             // label_OtherData
             // 
             this.label_OtherData.AutoSize = true;
-            this.label_OtherData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_OtherData.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_OtherData.ForeColor = System.Drawing.SystemColors.Window;
             this.label_OtherData.Location = new System.Drawing.Point(397, 116);
             this.label_OtherData.Name = "label_OtherData";
@@ -108,7 +108,7 @@ namespace IxdaLin.UI.SubView
             // label_OtherDataUnit
             // 
             this.label_OtherDataUnit.AutoSize = true;
-            this.label_OtherDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_OtherDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_OtherDataUnit.ForeColor = System.Drawing.SystemColors.Window;
             this.label_OtherDataUnit.Location = new System.Drawing.Point(453, 116);
             this.label_OtherDataUnit.Name = "label_OtherDataUnit";
@@ -120,7 +120,7 @@ namespace IxdaLin.UI.SubView
             // label_AvailableDataUnit
             // 
             this.label_AvailableDataUnit.AutoSize = true;
-            this.label_AvailableDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_AvailableDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_AvailableDataUnit.ForeColor = System.Drawing.SystemColors.Window;
             this.label_AvailableDataUnit.Location = new System.Drawing.Point(453, 90);
             this.label_AvailableDataUnit.Name = "label_AvailableDataUnit";
@@ -132,7 +132,7 @@ namespace IxdaLin.UI.SubView
             // label_UsedDataUnit
             // 
             this.label_UsedDataUnit.AutoSize = true;
-            this.label_UsedDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0x88)));
+            this.label_UsedDataUnit.Font = new System.Drawing.Font("微軟正黑體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
             this.label_UsedDataUnit.ForeColor = System.Drawing.SystemColors.Window;
             this.label_UsedDataUnit.Location = new System.Drawing.Point(453, 67);
             this.label_UsedDataUnit.Name = "label_UsedDataUnit";

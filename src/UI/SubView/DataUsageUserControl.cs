@@ -113,9 +113,9 @@ namespace IxdaLin.UI.SubView
 
             // n1 gives one decimal with group separators in the current culture, e.g. 1234.56
             // shows as "1,234.6" under en-US.
-            label_UsedData.Text = $"{resultUsed.Item1:n1}" ?? "";
-            label_AvailableData.Text = $"{resultAvailable.Item1:n1}" ?? "";
-            label_OtherData.Text = $"{resultOthers.Item1:n1}" ?? "";
+            label_UsedData.Text = $"{resultUsed.Item1:n1}";
+            label_AvailableData.Text = $"{resultAvailable.Item1:n1}";
+            label_OtherData.Text = $"{resultOthers.Item1:n1}";
 
             label_UsedDataUnit.Text = resultUsed.Item2 ?? "";
             label_AvailableDataUnit.Text = resultAvailable.Item2 ?? "";

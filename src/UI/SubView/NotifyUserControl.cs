@@ -309,8 +309,7 @@ namespace IxdaLin.UI.SubView
             {
                 table.RowCount++;
                 table.Height = table.RowCount * (ROW_HEIGHT + 4);
-                int height = ROW_HEIGHT;
-                table.RowStyles.Add(new RowStyle(SizeType.Absolute, height));
+                table.RowStyles.Add(new RowStyle(SizeType.Absolute, ROW_HEIGHT));
 
                 int rowIndex = table.RowCount - 1;
                 table.Controls.Add(CreateHeaderTableLabel(strings.Notify_HeaderContent, 300, ContentAlignment.MiddleLeft), 0, rowIndex); //msg content (Column Index = 0)

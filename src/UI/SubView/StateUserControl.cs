@@ -210,7 +210,7 @@ namespace IxdaLin.UI.SubView
         }
         private Label CreateHeaderTableLabel(string labelText, ContentAlignment align = ContentAlignment.MiddleCenter)
         {
-            Label iconLabel = new Label()
+            return new Label()
             {         
                 Text = labelText,
                 ForeColor = ColorTranslator.FromHtml(Resources.HeaderTextColor),
@@ -219,13 +219,12 @@ namespace IxdaLin.UI.SubView
                 BackColor = Color.Transparent,
                 Font = new Font(strings.UIDefaultFont, 10, FontStyle.Bold)
             };
-            return iconLabel;
         }
 
         private Label CreateTableLabel(string labelText,ContentAlignment align=ContentAlignment.MiddleCenter)
         {
 
-            Label iconLabel = new Label()
+            return new Label()
             {
                 
                 Text = labelText,
@@ -235,7 +234,6 @@ namespace IxdaLin.UI.SubView
                 BackColor = Color.Transparent,
                 Font = new Font(strings.UIDefaultFont, 9, FontStyle.Regular)
             };
-            return iconLabel;
         }
 
         private void panel_StateContent_Paint(object sender, PaintEventArgs e)
