@@ -13,7 +13,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using EmbedIO.Actions;
-using static System.Console;
 using EmbedIO.Net;
 
 namespace IxdaLin

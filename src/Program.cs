@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using IxdaLin.Business;
 using IxdaLin.Data.Database;
 using NLog.Config;
-using static System.Net.WebRequestMethods;
-using static System.Xml.Schema.XmlSchemaInference;
-using Microsoft.SqlServer.Server;
 
 namespace IxdaLin
 {

@@ -12,8 +12,6 @@ using IxdaLin.Manager;
 using IxdaLin.Properties;
 using NLog;
 using IxdaLin.Utils;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using static IxdaLin.PCServiceServer;
 
 namespace IxdaLin
 {

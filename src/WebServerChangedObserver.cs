@@ -1,6 +1,3 @@
-using System.Security;
-using NLog;
-
 namespace IxdaLin
 {
     public interface WebServerChangedObserver

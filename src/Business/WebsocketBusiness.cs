@@ -1,8 +1,3 @@
-using Dapper;
-using Dapper.Contrib.Extensions;
-using JWT;
-using JWT.Serializers;
-using IxdaLin.Business;
 using IxdaLin.Data;
 using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
@@ -12,10 +7,7 @@ using IxdaLin.Utils;
 using NLog;
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.IO;
-using System.Web;
-using System.Web.Script.Serialization;
 
 namespace IxdaLin.Business
 {

@@ -1,9 +1,6 @@
-using Dapper;
 using IxdaLin.Data.Database;
-using IxdaLin.Utils;
 using System;
 using System.Collections.Generic;
-using static Dapper.SqlMapper;
 
 namespace IxdaLin.Dao
 {

@@ -6,12 +6,8 @@ using IxdaLin.Data.API;
 using IxdaLin.Data.Database;
 using System;
 using System.IO;
-using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
 using static IxdaLin.Data.API.ApiOut;
-using Converters = Newtonsoft.Json.Converters;
-using Formatting = Newtonsoft.Json.Formatting;
-using JsonConvert = Newtonsoft.Json.JsonConvert;
 
 namespace IxdaLin.WebApi
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using IxdaLin.Business;
@@ -10,7 +9,6 @@ using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using IxdaLin.Properties;
 using IxdaLin.UI.SubView.FormDialog;
-using IxdaLin.UI.SubView;
 using IxdaLin.Utils;
 
 namespace IxdaLin.UI.SubView

@@ -7,7 +7,6 @@ using IxdaLin.Business;
 using IxdaLin.Data.Database;
 using IxdaLin.Manager;
 using IxdaLin.Properties;
-using IxdaLin.UI.SubView.SetupWizard;
 using IxdaLin.Utils;
 
 namespace IxdaLin.UI.SubView

@@ -7,7 +7,6 @@ using IxdaLin.Manager;
 using IxdaLin.Properties;
 using IxdaLin.UI.SubView.FormDialog;
 using IxdaLin.Utils;
-using Newtonsoft.Json;
 
 namespace IxdaLin.UI.SubView.SetupWizard
 {
