@@ -190,9 +190,9 @@ namespace IxdaLin.UI.SubView
 
             // These widths must match the label widths passed in AddRow and AddHeaderRow, or text
             // is clipped or misaligned.
-            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 300)); // headerText  
-            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 75)); // whoReadIt
-            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120)); // markAsRead
+            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 300)); // msg content
+            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 75)); // target
+            panel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120)); // notify date
             return panel;
 
         }
