@@ -256,7 +256,7 @@ namespace IxdaLin
             logger.Debug(String.Format("{0}", currentTime.Ticks - notifyIconOtherClickTime.Ticks));
             // Ticks are 100 ns, so 10,000,000 ticks is one second. A menu click or double click
             // within 1 s before this check cancels the folder open.
-            if (currentTime.Ticks - notifyIconOtherClickTime.Ticks < 10000000)
+            if (currentTime.Ticks - notifyIconOtherClickTime.Ticks < TimeSpan.TicksPerSecond)
             {
                 logger.Debug("notifyIcon recently clicked! skip");
                 return;

@@ -694,7 +694,7 @@ namespace IxdaLin.Business
                     off.udate = udate;
                     offlinefileBiz.InsertOrUpdateOfflinefile(off);
 
-                    //cover the path in the filenamefull has the same userid with the touserid at the begining, we need to create new sharefile
+                    //cover the path in the filenamefull has the same userid with the touserid at the begining, we need to create new offlinefile
                     if (isMovingToSameUserPath)
                     {
                         offlinefileBiz.InsertOrUpdateOfflinefile(newofflinefile);

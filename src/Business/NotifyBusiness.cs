@@ -753,7 +753,6 @@ namespace IxdaLin.Business
             notify.fromuserid = "";
             notify.touserid = "";
             notify.tousername = "";
-            notify.tousername = "";
             notify.msg = JsonConvert.SerializeObject(nMsg);
             notify.cdate = DateTime.UtcNow;
 
