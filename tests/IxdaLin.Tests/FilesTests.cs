@@ -172,6 +172,8 @@ namespace IxdaLin.Tests
             watch.EnableRaisingEvents = false;
             try
             {
+                // A folder scan still queued by an earlier test would record the file as it stood mid-upload.
+                Assert.True(TestEnv.WaitFor(FileIndexHelper.Instance.IsFileIndexFinished));
                 Assert.Equal(200, Upload("files-up-d1", token, "2", home + "/whole.bin", content));
                 Assert.Equal(content.Length, new FileDAO().GetFileVO(home + "/whole.bin", 0).filesize);
             }
