@@ -7,11 +7,13 @@ using System.Net.Http;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Net.WebSockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IxdaLin.Business;
 using IxdaLin.Data.Database;
+using IxdaLin.Manager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -42,6 +44,8 @@ namespace IxdaLin.Tests
         public ServerFixture()
         {
             cloudpcPort = TestEnv.InitiatedCloudpc().port;
+            // A thumbnail job that an earlier test's stop reached drops the requests made while it runs: let it end first.
+            Assert.True(TestEnv.WaitFor(() => !(bool)typeof(FileimgHelper).GetField("working", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FileimgHelper.Instance)));
             new CloudpcBusiness().UpdateCloudpcPort(FreePort());
             PCServiceServer.Instance.AddWebserverChangedObserver(observerName, this);
             PCServiceServer.Instance.Start();
